@@ -1,4 +1,3 @@
-using Office365Checker.controls;
 using System;
 using System.IO;
 using System.Security;

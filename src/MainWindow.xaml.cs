@@ -175,6 +175,14 @@ namespace Office365Checker
     /// The same member list type is reused for role members and for privileged assignment members,
     /// so one user template can render both.
     /// </summary>
+    public class AAD_User
+    {
+        public string displayName { get; set; }
+        public string givenName { get; set; }
+        public string surname { get; set; }
+        public string email { get; set; }
+    }
+
     public class AAD_RoleMembers : ObservableCollection<AAD_User> { }
 
     public class AAD_Role
@@ -200,6 +208,31 @@ namespace Office365Checker
 
     public class AAD_Licenses : ObservableCollection<AAD_License> { }
 
+    public class AAD_Info
+    {
+        public string displayName { get; set; }
+        public string street { get; set; }
+        public string city { get; set; }
+        public string postalCode { get; set; }
+        public string country { get; set; }
+        public string countryLetterCode { get; set; }
+        public string telephoneNumber { get; set; }
+        public string privacyContact { get; set; }
+        public string privacyUrl { get; set; }
+        public string userCount { get; set; }
+    }
+
+    public class AAD_AdminUnit
+    {
+        public string id { get; set; }
+        public string displayName { get; set; }
+        public string description { get; set; }
+        public string membershipRule { get; set; }
+        public string membershipType { get; set; }
+        public string membershipRuleProcessingState { get; set; }
+        public string isMembershipRestricted { get; set; }
+        public AAD_AppPermissions list { get; set; }
+    }
     public class AAD_AdminUnits : ObservableCollection<AAD_AdminUnit> { }
 
     /// <summary>
@@ -269,6 +302,13 @@ namespace Office365Checker
 
     public class Ex_Litigations : ObservableCollection<Ex_Litigation> { }
 
+    public class Ex_DLP
+    {
+        public string name { get; set; }
+        public string description { get; set; }
+        public string mode { get; set; }
+        public string state { get; set; }
+    }
     public class Ex_DLPs : ObservableCollection<Ex_DLP> { }
 
     /// <summary>
@@ -599,6 +639,19 @@ namespace Office365Checker
 
     #region irm
 
+    public class SC_IRMPolicy
+    {
+        public string name { get; set; }
+        public string scenario { get; set; }
+        public string workload { get; set; }
+        public string type { get; set; }
+        public string comment { get; set; }
+        public string createdBy { get; set; }
+        public string modification { get; set; }
+        public string Id { get; set; }
+        public bool enabled { get; set; }
+    }
+
     public class SC_IRMPolicies : ObservableCollection<SC_IRMPolicy> { }
     #endregion irm
 
@@ -700,6 +753,63 @@ namespace Office365Checker
     }
     public class Tms_MsgRules : ObservableCollection<Tms_MsgRule> { }
 
+    public class Tms_MeetingRule
+    {
+        public string identity { get; set; }
+        public string description { get; set; }
+        public Boolean AllowAnonymousUsersToDialOut { get; set; }
+        public Boolean AllowAnonymousUsersToStartMeeting { get; set; }
+        public Boolean AllowChannelMeetingScheduling { get; set; }
+        public Boolean AllowCloudRecording { get; set; }
+        public Boolean AllowCloudRecordingForCalls { get; set; }
+        public Boolean AllowExternalParticipantGiveRequestControl { get; set; }
+        public Boolean AllowIPVideo { get; set; }
+        public Boolean AllowMeetNow { get; set; }
+        public Boolean AllowOrganizersToOverrideLobbySettings { get; set; }
+        public Boolean AllowOutlookAddIn { get; set; }
+        public Boolean AllowParticipantGiveRequestControl { get; set; }
+        public Boolean AllowPowerPointSharing { get; set; }
+        public Boolean AllowPrivateMeetingScheduling { get; set; }
+        public Boolean AllowPrivateMeetNow { get; set; }
+        public Boolean AllowPSTNUsersToBypassLobby { get; set; }
+        public Boolean AllowSharedNotes { get; set; }
+        public Boolean AllowTranscription { get; set; }
+        public Boolean AllowWhiteboard { get; set; }
+        public Boolean AllowMeetingReactions { get; set; }
+        public Boolean AllowMeetingRegistration { get; set; }
+        public string AutoAdmittedUsers { get; set; }
+        public string ScreenSharingMode { get; set; }
+        public string AllowEngagementReport { get; set; }
+        public string RecordingStorageMode { get; set; }
+        public string VideoFiltersMode { get; set; }
+        public string MeetingRecordingExpirationDays { get; set; }
+        public string LiveCaptionsEnabledType { get; set; }
+        public string MeetingChatEnabledType { get; set; }
+        public string AllowNDIStreaming { get; set; }
+        public string AllowBreakoutRooms { get; set; }
+        public string AllowMeetingCoach { get; set; }
+        public string ChannelRecordingDownload { get; set; }
+        public string AllowTasksFromTranscript { get; set; }
+        public string InfoShownInReportMode { get; set; }
+        public string QnAEngagementMode { get; set; }
+        public string AllowAvatarsInGallery { get; set; }
+        public string AllowWatermarkForScreenSharing { get; set; }
+        public string AllowWatermarkForCameraVideo { get; set; }
+        public string IPAudioMode { get; set; }
+        public string IPVideoMode { get; set; }
+        public string ExplicitRecordingConsent { get; set; }
+        public string AudibleRecordingNotification { get; set; }
+        public string SpeakerAttributionMode { get; set; }
+        public string CopyRestriction { get; set; }
+        public string RoomPeopleNameUserOverride { get; set; }
+        public string CopilotWithoutTranscript { get; set; }
+        public string Copilot { get; set; }
+        public string AutomaticallyStartCopilot { get; set; }
+        public string VoiceIsolation { get; set; }
+        public string EnrollUserOverride { get; set; }
+        public string RoomAttributeUserOverride { get; set; }
+        public int userCount { get; set; }
+    }
     public class Tms_MeetingRules : ObservableCollection<Tms_MeetingRule> { }
 
     public class Tms_EventRule
@@ -774,6 +884,14 @@ namespace Office365Checker
     }
     public class Tms_WPPolicies : ObservableCollection<Tms_WPPolicy> { }
 
+    #region viva
+    public class Viva_Info
+    {
+        public string name { get; set; }
+    }
+    public class Viva_Roles : ObservableCollection<Records.UsersTeams.Viva_Role> { }
+    #endregion viva
+
     #endregion teams
 
     #region audit
@@ -801,5 +919,80 @@ namespace Office365Checker
     }
     public class AuditOperations : ObservableCollection<AuditOperation> { }
 
+
+    public class AuditLogRecord
+    {
+        public string RecordType { get; set; }
+        public AuditOperations Operations { get; set; }
+    }
+    public class AuditLogNew : ObservableCollection<AuditLogRecord> { }
+
     #endregion audit
+
+    #region commerce
+    public class SSP_Policy
+    {
+        public string product { get; set; }
+        public string productID { get; set; }
+        public string setting { get; set; }
+    }
+    public class SSP_Policies : ObservableCollection<SSP_Policy> { }
+    #endregion commerce
+
+    #region org settings
+    public class KeyValue
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+    }
+
+    public class Org_Info
+    {
+        public string displayname { get; set; }
+        public string notificationLanguage { get; set; }
+        public string technicalContact { get; set; }
+        public string globalPrivacyContact { get; set; }
+        public string privacyStatementURL { get; set; }
+    }
+
+    public class Org_Location
+    {
+        public string exoDisplayName { get; set; }
+        public string exoDataLocation { get; set; }
+        public string spoDisplayName { get; set; }
+        public string spoDataLocation { get; set; }
+        public string teamsDisplayName { get; set; }
+        public string teamsDataLocation { get; set; }
+        public string EOPDisplayName { get; set; }
+        public string EOPDataLocation { get; set; }
+        public string VivaTopicDisplayName { get; set; }
+        public string VivaTopicDataLocation { get; set; }
+        public string VivaConnDisplayName { get; set; }
+        public string VivaConnDataLocation { get; set; }
+        public string OneDriveDisplayName { get; set; }
+        public string OneDriveDataLocation { get; set; }
+        public string isDataLocationPartial { get; set; }
+        public string isDataLocationEmpty { get; set; }
+    }
+
+    public class Org_License
+    {
+        public string name { get; set; }
+        public string accountSkuId { get; set; }
+        public int totalUnits { get; set; }
+        public int consumedUnits { get; set; }
+        public int availableUnits { get; set; }
+    }
+    public class Org_Licenses : ObservableCollection<Org_License> { }
+    public class Org_GraphDataConnect : ObservableCollection<KeyValue> { }
+    public class Org_Reports : ObservableCollection<KeyValue> { }
+    public class Org_Analytics : ObservableCollection<KeyValue> { }
+    public class Org_Bookings : ObservableCollection<KeyValue> { }
+    public class Org_Forms : ObservableCollection<KeyValue> { }
+    public class Org_Cortana : ObservableCollection<KeyValue> { }
+    public class Org_ItemInsights : ObservableCollection<KeyValue> { }
+    public class Org_MeetingInsights : ObservableCollection<KeyValue> { }
+    public class Org_Lockbox : ObservableCollection<KeyValue> { }
+    public class Org_Productivity : ObservableCollection<KeyValue> { }
+    #endregion org settings
 }

@@ -71,6 +71,41 @@ namespace Office365Checker
 
     }
 
+    public class Service  //  one service (key/subkey) of a template
+    {
+        public int id { get; set; }
+        public int key { get; set; }
+        public int subKey { get; set; }
+        public string name { get; set; }
+        public int graphEnabled { get; set; }
+    }
+
+    public class Report  //  one row of the report list
+    {
+        public string GUID { get; set; }
+        public int template { get; set; }
+        public string templateName { get; set; }
+        public DateTime runDate { get; set; }
+        public string result { get; set; }
+        public string comment { get; set; }
+        public int export { get; set; }
+        public int print { get; set; }
+        public bool baseline { get; set; }
+        public Services services { get; set; } = new Services();
+    }
+
+    public class ExportReport  //  a report with its data, as written to the .tra export file
+    {
+        public string GUID { get; set; }
+        public int template { get; set; }
+        public string templateName { get; set; }
+        public string runDate { get; set; }
+        public string result { get; set; }
+        public string comment { get; set; }
+        public string DBID { get; set; }
+        public Datasets datasets { get; set; } = new Datasets();
+    }
+
     public class TemplateList : ObservableCollection<Template>
     {
     }

@@ -147,10 +147,10 @@ namespace Office365Checker
             DBcommand.ExecuteNonQuery();
             using (HttpClient httpClient = new HttpClient())
             {
-                // A null token means no token was obtained; that case only shows a message box and
+                // An empty token means no token was obtained; that case only shows a message box and
                 // leaves the checkbox as it is.
                 string token = await GraphHelper.GetAccessToken(App.Settings["TenantId"], App.Settings["ClientId"], App.Settings["ClientSecret"]);
-                if (token != null)
+                if (token.Length > 0)
                 {
                     txt_block.Text = "AccessToken: OK" + Environment.NewLine;
                     // The bearer token goes on this client's default headers, so it applies to

@@ -9,7 +9,6 @@ using Microsoft.Data.Sqlite;
 using Microsoft.Win32;
 using MessageBox = System.Windows.MessageBox;
 using System.IO;
-using Office365Checker.Class;
 using ListBox = System.Windows.Controls.ListBox;
 using ListBoxItem = System.Windows.Controls.ListBoxItem;
 using System.Management.Automation.Runspaces;

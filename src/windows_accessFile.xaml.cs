@@ -97,8 +97,8 @@ namespace Office365Checker
         {
             using (HttpClient httpClient = new HttpClient())
             {
-                var apiResult = await GraphHelper.GetAccessToken(App.Settings["TenantId"], App.Settings["ClientId"], App.Settings["ClientSecret"]);
-                if (apiResult != null)
+                var apiResult = await GraphHelper.GetAccessToken(txt_tenantId.Text, txt_clientId.Text, txt_clientSecret.Text);
+                if (apiResult.Length > 0)
                 {
                     // After a successful token request the credential fields are locked, so the
                     // checked values cannot change before the file is created.
