@@ -1,8 +1,81 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Microsoft.Data.Sqlite;
 
 namespace Office365Checker
 {
+    /// <summary>
+    /// Interaktionslogik für MainWindow.xaml: main menu on the left, the views in mainContainer.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// The status bar's centre text, static so that the views can reach it by the class name.
+        /// </summary>
+        public static TextBlock stb_Center;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            stb_Center = txt_stbCenter;
+            addTile(Properties.Language.btn_overview, "O365.png", (s, e) => showView(new view_Overview(), Properties.Language.btn_overview, "O365.png"));
+            addTile(Properties.Language.btn_exit, "cancel.png", (s, e) => Close());
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            AppStart();
+            showView(new view_Overview(), Properties.Language.btn_overview, "O365.png");
+        }
+
+        private void addTile(string text, string image, RoutedEventHandler click)
+        {
+            cmdItem tile = new cmdItem();
+            tile.tb_command.Text = text;
+            tile.image.Source = new BitmapImage(new Uri("/Images/" + image, UriKind.Relative));
+            tile.button1.Click += click;
+            menuContainer.Children.Add(tile);
+        }
+
+        private void showView(UserControl view, string title, string image)
+        {
+            mainContainer.Content = view;
+            areaTitle.Text = title;
+            areaImage.Source = new BitmapImage(new Uri("/Images/" + image, UriKind.Relative));
+        }
+
+        /// <summary>
+        /// Start of the program, and again after another database was chosen: creates the data
+        /// folders and opens the database of Settings.DBPath, created from Office365Checker.sql when
+        /// the file does not exist yet.
+        /// </summary>
+        public static void AppStart()
+        {
+            Directory.CreateDirectory(@"C:\Data\office365checker\certs");
+            Directory.CreateDirectory(@"C:\Data\office365checker\PS");
+            string dbPath = Properties.Settings.Default.DBPath;
+            bool newDB = !File.Exists(dbPath);
+            App.DBconn = new SqliteConnection("Data Source=" + dbPath);
+            App.DBconn.Open();
+            if (newDB)
+            {
+                // DBID and installDate are written only here: the trial counts from installDate.
+                new SqliteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Office365Checker.sql")), App.DBconn).ExecuteNonQuery();
+                SqliteCommand cmd = new SqliteCommand("UPDATE Settings SET Value=@value WHERE Type=@type", App.DBconn);
+                cmd.Parameters.AddWithValue("@type", "DBID");
+                cmd.Parameters.AddWithValue("@value", Guid.NewGuid().ToString());
+                cmd.ExecuteNonQuery();
+                cmd.Parameters["@type"].Value = "installDate";
+                cmd.Parameters["@value"].Value = DateTime.Now.ToString("yyyy-MM-dd");
+                cmd.ExecuteNonQuery();
+            }
+        }
+    }
+
 
     /// <summary>
     /// A directory app with its granted permissions. Each permission carries its own roles, so this
