@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Management.Automation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -23,6 +24,7 @@ namespace Office365Checker
             InitializeComponent();
             stb_Center = txt_stbCenter;
             addTile(Properties.Language.btn_overview, "O365.png", (s, e) => showView(new view_Overview(), Properties.Language.btn_overview, "O365.png"));
+            addTile(Properties.Language.btn_settings, "settings.png", (s, e) => showView(new view_Settings(), Properties.Language.btn_settings, "settings.png"));
             addTile(Properties.Language.btn_exit, "cancel.png", (s, e) => Close());
         }
 
@@ -72,6 +74,70 @@ namespace Office365Checker
                 cmd.Parameters["@type"].Value = "installDate";
                 cmd.Parameters["@value"].Value = DateTime.Now.ToString("yyyy-MM-dd");
                 cmd.ExecuteNonQuery();
+            }
+            if (!File.Exists(@"C:\Data\office365checker\PS\installNuGet.ps1"))
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "installNuGet.ps1"), @"C:\Data\office365checker\PS\installNuGet.ps1");
+            view_Settings.getSettings();
+            view_Setting_PS.checkLicense();
+        }
+
+        public static bool installEXOV2()
+        {
+            stb_Center.Text = Properties.Language.str_installEXOv2;
+            bool ok = saveModule("ExchangeOnlineManagement");
+            stb_Center.Text = ok ? Properties.Language.str_installEXOv2Success : Properties.Language.str_installEXOv2Error;
+            return ok;
+        }
+
+        public static bool copyADmodule() { return copyModule("AzureAD"); }
+        public static bool copyTeamsModule() { return copyModule("MicrosoftTeams"); }
+        public static bool copyMSCommerceModul() { return copyModule("MSCommerce"); }
+        public static bool copyOrgSettingsModul() { return copyModule("O365Essentials"); }
+        public static bool copyAADPreviewModul() { return copyModule("AzureADPreview"); }
+
+        public static bool copyPSmodules()
+        {
+            bool ok = copyADmodule();
+            ok &= copyTeamsModule();
+            ok &= copyMSCommerceModul();
+            ok &= copyOrgSettingsModul();
+            ok &= copyAADPreviewModul();
+            return ok;
+        }
+
+        private static bool copyModule(string module)
+        {
+            bool ok = saveModule(module);
+            stb_Center.Text = module + ": " + (ok ? Properties.Language.str_psinstallationsuccess : Properties.Language.str_psinstallationfail);
+            return ok;
+        }
+
+        /// <summary>
+        /// Puts the module under C:\Data\Office365Checker\PS\&lt;Module&gt;\&lt;version&gt;\ with Save-Module,
+        /// the layout that view_Setting_PS lists; a failure is logged and gives false.
+        /// </summary>
+        private static bool saveModule(string module)
+        {
+            try
+            {
+                using (PowerShell ps = PowerShell.Create())
+                {
+                    ps.AddCommand("Save-Module").AddParameter("Name", module).AddParameter("Path", @"C:\Data\Office365Checker\PS").AddParameter("Force");
+                    ps.Invoke();
+                    if (ps.HadErrors) throw new Exception(string.Join(Environment.NewLine, ps.Streams.Error));
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                using (StreamWriter sw = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
+                {
+                    sw.WriteLine("-------------------------------------------------------");
+                    sw.WriteLine(DateTime.Now.ToString() + ": (PS Modul " + module + ") " + ex.Message + Environment.NewLine);
+                    sw.WriteLine("-------------------------------------------------------");
+                    sw.Close();
+                }
+                return false;
             }
         }
     }

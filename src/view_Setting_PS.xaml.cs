@@ -795,7 +795,7 @@ namespace Office365Checker
             }
         }
 
-        private void checkLicense()
+        public static void checkLicense()
         {
 
             // With a licence file, only the first line is used. It decrypts to fields separated by

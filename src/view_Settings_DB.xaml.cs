@@ -202,6 +202,9 @@ namespace Office365Checker
             if (dlgsave.ShowDialog() == true)
             {
                 var filepath = dlgsave.FileName;
+                // The file is closed first: an open connection and SQLite's pool hold it.
+                App.DBconn.Close();
+                SqliteConnection.ClearAllPools();
                 try
                 {
                     // File.Move fails when the target already exists; the catch deletes the target
@@ -215,7 +218,6 @@ namespace Office365Checker
                 }
 
                 txt_DBPath.Text = filepath;
-                // Replaces the shared connection without closing the old one.
                 App.DBconn = new SqliteConnection(@"Data Source=" + filepath);
                 // Saved last, so the setting changes only after the file was moved.
                 Settings.Default.DBPath = filepath;

@@ -126,7 +126,7 @@ namespace Office365Checker
         }
         
         
-        private void getSettings()
+        public static void getSettings()
         {
             SqliteCommand sql = new SqliteCommand("", App.DBconn);
             sql.CommandText = "SELECT * FROM Settings";

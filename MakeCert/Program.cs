@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+namespace MakeCert
+{
+    /// <summary>
+    /// MakeCert "domain" "file" "password": writes a self-signed certificate for CN=domain (RSA 2048,
+    /// server authentication, valid two years) as a PFX protected by the password. view_SettingsCert
+    /// starts it; windows_AccessFile reads the domain back from the friendly name.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length != 3)
+            {
+                Console.Error.WriteLine("MakeCert \"domain\" \"file\" \"password\"");
+                return 1;
+            }
+            try
+            {
+                using (RSA rsa = RSA.Create(2048))
+                {
+                    var request = new CertificateRequest("CN=" + args[0], rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                    request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
+                    using (X509Certificate2 cert = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2)))
+                    {
+                        // The friendly name is kept in the PFX on Windows only.
+                        if (OperatingSystem.IsWindows()) cert.FriendlyName = args[0];
+                        File.WriteAllBytes(args[1], cert.Export(X509ContentType.Pfx, args[2]));
+                    }
+                }
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+                return 1;
+            }
+        }
+    }
+}
