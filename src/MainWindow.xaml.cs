@@ -24,6 +24,7 @@ namespace Office365Checker
             InitializeComponent();
             stb_Center = txt_stbCenter;
             addTile(Properties.Language.btn_overview, "O365.png", (s, e) => showView(new view_Overview(), Properties.Language.btn_overview, "O365.png"));
+            addTile(Properties.Language.btn_templates, "invoice.png", (s, e) => showView(new view_Templates(), Properties.Language.btn_templates, "invoice.png"));
             addTile(Properties.Language.btn_settings, "settings.png", (s, e) => showView(new view_Settings(), Properties.Language.btn_settings, "settings.png"));
             addTile(Properties.Language.btn_exit, "cancel.png", (s, e) => Close());
         }
