@@ -23,7 +23,14 @@ namespace Office365Checker
         {
             InitializeComponent();
             stb_Center = txt_stbCenter;
+            // The collectors move Elapsed from their worker thread.
+            App.runningInfo.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "Elapsed")
+                    Dispatcher.BeginInvoke(new Action(() => StatusBar_Progress.Value = App.runningInfo.Elapsed));
+            };
             addTile(Properties.Language.btn_overview, "O365.png", (s, e) => showView(new view_Overview(), Properties.Language.btn_overview, "O365.png"));
+            addTile(Properties.Language.btn_reports, "books.png", (s, e) => showView(new view_Reports(), Properties.Language.btn_reports, "books.png"));
             addTile(Properties.Language.btn_templates, "invoice.png", (s, e) => showView(new view_Templates(), Properties.Language.btn_templates, "invoice.png"));
             addTile(Properties.Language.btn_settings, "settings.png", (s, e) => showView(new view_Settings(), Properties.Language.btn_settings, "settings.png"));
             addTile(Properties.Language.btn_exit, "cancel.png", (s, e) => Close());

@@ -252,6 +252,7 @@ namespace Office365Checker {
 				rd_Certificate.IsChecked = false;
 				rd_Certificate.IsEnabled = false;
 				rd_User.IsChecked = true;
+				rd_User_Click(rd_User, null);
 			}
 		}
 

@@ -182,6 +182,87 @@ namespace Office365Checker
             // Return the hexadecimal string.
             return sBuilder.ToString();
         }
+        /// <summary>
+        /// Schreibt den Bericht, wie er angezeigt wird, in ein Word-Dokument: title, date, result and
+        /// comment, then each area's header and the texts of its entries. Word stays open with the
+        /// document for the user.
+        /// </summary>
+        void printTemplate(Object sender, RoutedEventArgs e)
+        {
+            this.Cursor = System.Windows.Input.Cursors.Wait;
+            try
+            {
+                if (App.WordApp == null)
+                {
+                    App.WordApp = new Microsoft.Office.Interop.Word.Application();
+                }
+                Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
+                object missing = System.Reflection.Missing.Value;
+                word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+                Microsoft.Office.Interop.Word.Selection selection = word.Selection;
+                Object styleHeading1 = Microsoft.Office.Interop.Word.WdBuiltinStyle.wdStyleHeading1;
+
+                selection.Font.Size = 32;
+                selection.TypeText("Microsoft 365 Checker\n");
+                selection.TypeParagraph();
+                selection.Font.Size = 12;
+                selection.TypeText(this.textBlock1.Text + ": " + this.txt_runDate.Text + "\n");
+                selection.TypeText(this.textBlock2.Text + ": " + this.txt_result.Text + "\n");
+                selection.TypeText(this.textBlock6.Text + ": " + this.txt_comment.Text + "\n");
+                selection.TypeParagraph();
+
+                foreach (UIElement area in stackContent.Children)
+                {
+                    selection.set_Style(ref styleHeading1);
+                    selection.TypeText((LogicalTreeHelper.FindLogicalNode(area, "lbl_Header") as Label)?.Content + "");
+                    selection.TypeParagraph();
+                    if (area is view_AADInfo info)
+                    {
+                        foreach (Label value in new[] { info.lbl_name, info.lbl_street, info.lbl_city, info.lbl_country, info.lbl_telephone, info.lbl_privacyContact, info.lbl_privacyURL, info.lbl_userCount })
+                        {
+                            if ((value.Content + "").Length > 0) selection.TypeText(value.Content + "\n");
+                        }
+                    }
+                    else
+                    {
+                        typeTexts(selection, area);
+                    }
+                    selection.TypeParagraph();
+                }
+                word.Visible = true;
+            }
+            catch (Exception ex)
+            {
+                // A Word that the user has closed is started again on the next click.
+                App.WordApp = null;
+                using (StreamWriter sw = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
+                {
+                    sw.WriteLine("-------------------------------------------------------");
+                    sw.WriteLine(DateTime.Now.ToString() + ": (Word) " + ex.Message + Environment.NewLine);
+                    sw.WriteLine("-------------------------------------------------------");
+                    sw.Close();
+                }
+            }
+            this.Cursor = System.Windows.Input.Cursors.Arrow;
+        }
+
+        /// <summary>
+        /// The texts of the entries of an area, in the order in which they are shown.
+        /// </summary>
+        private static void typeTexts(Microsoft.Office.Interop.Word.Selection selection, DependencyObject element)
+        {
+            foreach (object child in LogicalTreeHelper.GetChildren(element))
+            {
+                if (child is TextBox text && text.Text.Length > 0)
+                {
+                    selection.TypeText(text.Text + "\n");
+                }
+                if (child is DependencyObject dependencyObject)
+                {
+                    typeTexts(selection, dependencyObject);
+                }
+            }
+        }
         void newTemplate(Object sender, RoutedEventArgs e)
         {
             MainWindow win = Application.Current.MainWindow as MainWindow;
@@ -441,6 +522,7 @@ namespace Office365Checker
                             viewSCAdminlogging.Background = Brushes.AntiqueWhite;
                             viewSCAdminlogging.lbl_Header.Content = "Logging für Administrator-Aktivitäten: " + sc_Adminlogging.enabled;
                             viewSCAdminlogging.img_Header.Source = new BitmapImage(new Uri("/Images/rz12.png", UriKind.Relative));
+                            stackContent.Children.Add(viewSCAdminlogging);
                             break;
                         case "SC_Searches":
                             SC_Searches scSearches = JsonConvert.DeserializeObject<SC_Searches>(json);

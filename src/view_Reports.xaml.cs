@@ -186,14 +186,14 @@ namespace Office365Checker
                 {
                     if (NewReport.txt_userName.Text.Length > 0)
                     {
-                        if (NewReport.txt_password.SecurePassword.Length > 0 || NewReport.lockedMode == true || App.Settings["useMFA"] == "1")
+                        if (NewReport.txt_pw_1.Text.Length > 0 || NewReport.lockedMode == true || App.Settings["useMFA"] == "1")
                         {
                             if (!NewReport.lockedMode)
                             {
                                 App.userName = NewReport.txt_userName.Text;
                                 if (App.Settings["useMFA"] == "0")
                                 {
-                                    App.password = NewReport.txt_password.SecurePassword;
+                                    getPW(NewReport.txt_pw_1.Text);
                                 }
 
                             }
