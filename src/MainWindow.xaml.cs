@@ -32,6 +32,7 @@ namespace Office365Checker
             addTile(Properties.Language.btn_overview, "O365.png", (s, e) => showView(new view_Overview(), Properties.Language.btn_overview, "O365.png"));
             addTile(Properties.Language.btn_reports, "books.png", (s, e) => showView(new view_Reports(), Properties.Language.btn_reports, "books.png"));
             addTile(Properties.Language.btn_templates, "invoice.png", (s, e) => showView(new view_Templates(), Properties.Language.btn_templates, "invoice.png"));
+            addTile(Properties.Language.btn_compare, "scan.png", (s, e) => showView(new view_Compare(), Properties.Language.btn_compare, "scan.png"));
             addTile(Properties.Language.btn_settings, "settings.png", (s, e) => showView(new view_Settings(), Properties.Language.btn_settings, "settings.png"));
             addTile(Properties.Language.btn_exit, "cancel.png", (s, e) => Close());
         }

@@ -263,7 +263,7 @@ namespace Office365Checker
 
                 if (System.Windows.MessageBox.Show(Office365Checker.Properties.Language.str_PDFtext, Office365Checker.Properties.Language.str_SavePDF, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
-                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = App.Settings["docPath"] + "\\" + file });
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = App.Settings["docPath"] + "\\" + file, UseShellExecute = true });
                 }
             }
             catch
@@ -272,6 +272,56 @@ namespace Office365Checker
             }
             Cursor = Cursors.Arrow;
 
+        }
+        /// <summary>
+        /// Schreibt den Vergleich, wie ihn die Kacheln zeigen, in ein Word-Dokument: the two report
+        /// dates, then each area that differs with its deleted, added and changed counts. Word stays
+        /// open with the document for the user.
+        /// </summary>
+        private void cmd3_click(object sender, RoutedEventArgs e)
+        {
+            Cursor = Cursors.Wait;
+            try
+            {
+                if (App.WordApp == null)
+                {
+                    App.WordApp = new Microsoft.Office.Interop.Word.Application();
+                }
+                Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
+                object missing = System.Reflection.Missing.Value;
+                word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+                Microsoft.Office.Interop.Word.Selection selection = word.Selection;
+                Object styleHeading1 = Microsoft.Office.Interop.Word.WdBuiltinStyle.wdStyleHeading1;
+
+                selection.Font.Size = 32;
+                selection.TypeText("Microsoft 365 Checker\n");
+                selection.TypeParagraph();
+                selection.TypeText(Office365Checker.Properties.Language.str_comparison + "\n");
+                selection.Font.Size = 12;
+                selection.TypeText("Original\n" + strOriginalDate);
+                selection.TypeText("\n" + Office365Checker.Properties.Language.str_comparison + "\n" + strCompareDate);
+                selection.TypeParagraph();
+                selection.TypeParagraph();
+
+                foreach (CompareDifferenceNew area in stpCompare.Items)
+                {
+                    selection.set_Style(ref styleHeading1);
+                    selection.TypeText(area.lbl_Text.Text);
+                    selection.TypeParagraph();
+                    selection.TypeText(area.lbl_Deleted.Content + ": " + area.lbl_DeletedNo.Content + "\n");
+                    selection.TypeText(area.lbl_Added.Content + ": " + area.lbl_AddedNo.Content + "\n");
+                    selection.TypeText(area.lbl_Changed.Content + ": " + area.lbl_ChangedNo.Content + "\n");
+                    selection.TypeParagraph();
+                }
+                word.Visible = true;
+            }
+            catch (Exception ex)
+            {
+                // A Word that the user has closed is started again on the next click.
+                App.WordApp = null;
+                writeLog("Word: " + ex.Message);
+            }
+            Cursor = Cursors.Arrow;
         }
         /// <summary>
         /// Loads the JSON of both selected reports, area by area, then fills the left list with one
@@ -558,7 +608,7 @@ namespace Office365Checker
                         writeLog(root);
                         // AAD_Info holds a single object, so MemberPath names the property that
                         // differs; when it is null, the object's displayName is used as the label.
-                        Comparer<AAD_Info> comparer = new Comparer<AAD_Info>();
+                        ObjectsComparer.Comparer<AAD_Info> comparer = new ObjectsComparer.Comparer<AAD_Info>();
                         AAD_Info original = JsonConvert.DeserializeObject<AAD_Info>(strOriginal[x, 1]);
                         AAD_Info compare = JsonConvert.DeserializeObject<AAD_Info>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -581,7 +631,7 @@ namespace Office365Checker
                 case "AAD_Roles":
                     {
                         writeLog(root);
-                        Comparer<AAD_Roles> comparer = new Comparer<AAD_Roles>();
+                        ObjectsComparer.Comparer<AAD_Roles> comparer = new ObjectsComparer.Comparer<AAD_Roles>();
                         AAD_Roles original = JsonConvert.DeserializeObject<AAD_Roles>(strOriginal[x, 1]);
                         AAD_Roles compare = JsonConvert.DeserializeObject<AAD_Roles>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -621,7 +671,7 @@ namespace Office365Checker
                 case "AAD_Apps":
                     {
                         writeLog(root);
-                        Comparer<AAD_Apps> comparer = new Comparer<AAD_Apps>();
+                        ObjectsComparer.Comparer<AAD_Apps> comparer = new ObjectsComparer.Comparer<AAD_Apps>();
                         AAD_Apps original = JsonConvert.DeserializeObject<AAD_Apps>(strOriginal[x, 1]);
                         AAD_Apps compare = JsonConvert.DeserializeObject<AAD_Apps>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -653,7 +703,7 @@ namespace Office365Checker
                 case "Ex_Info":
                     {
                         writeLog("EX_Info");
-                        Comparer<Ex_Info> comparer = new Comparer<Ex_Info>();
+                        ObjectsComparer.Comparer<Ex_Info> comparer = new ObjectsComparer.Comparer<Ex_Info>();
                         Ex_Info original = JsonConvert.DeserializeObject<Ex_Info>(strOriginal[x, 1]);
                         Ex_Info compare = JsonConvert.DeserializeObject<Ex_Info>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -677,7 +727,7 @@ namespace Office365Checker
                 case "Ex_TrpRules":
                     {
                         writeLog("EX_TrpRules");
-                        Comparer<Ex_TrpRules> comparer = new Comparer<Ex_TrpRules>();
+                        ObjectsComparer.Comparer<Ex_TrpRules> comparer = new ObjectsComparer.Comparer<Ex_TrpRules>();
                         Ex_TrpRules original = JsonConvert.DeserializeObject<Ex_TrpRules>(strOriginal[x, 1]);
                         Ex_TrpRules compare = JsonConvert.DeserializeObject<Ex_TrpRules>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -717,7 +767,7 @@ namespace Office365Checker
                         // tile instead of letting the exception leave the method.
                         try
                         {
-                            Comparer<Ex_Litigation> comparer = new Comparer<Ex_Litigation>();
+                            ObjectsComparer.Comparer<Ex_Litigation> comparer = new ObjectsComparer.Comparer<Ex_Litigation>();
                             Ex_Litigation original = JsonConvert.DeserializeObject<Ex_Litigation>(strOriginal[x, 1]);
                             Ex_Litigation compare = JsonConvert.DeserializeObject<Ex_Litigation>(strCompare[x, 1]);
                             comparer.Compare(original, compare, out differences);
@@ -751,7 +801,7 @@ namespace Office365Checker
                 case "Ex_DLPs":
                     {
                         writeLog("Ex_DLPs");
-                        Comparer<Ex_DLPs> comparer = new Comparer<Ex_DLPs>();
+                        ObjectsComparer.Comparer<Ex_DLPs> comparer = new ObjectsComparer.Comparer<Ex_DLPs>();
                         Ex_DLPs original = JsonConvert.DeserializeObject<Ex_DLPs>(strOriginal[x, 1]);
                         Ex_DLPs compare = JsonConvert.DeserializeObject<Ex_DLPs>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -781,7 +831,7 @@ namespace Office365Checker
                 case "Ex_Journal":
                     {
                         writeLog("Ex_Journal");
-                        Comparer<Ex_Journals> comparer = new Comparer<Ex_Journals>();
+                        ObjectsComparer.Comparer<Ex_Journals> comparer = new ObjectsComparer.Comparer<Ex_Journals>();
                         Ex_Journals original = JsonConvert.DeserializeObject<Ex_Journals>(strOriginal[x, 1]);
                         Ex_Journals compare = JsonConvert.DeserializeObject<Ex_Journals>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -811,7 +861,7 @@ namespace Office365Checker
                 case "Ex_eDiscoveries":
                     {
                         writeLog("Ex_eDiscoveries");
-                        Comparer<Ex_eDiscoveries> comparer = new Comparer<Ex_eDiscoveries>();
+                        ObjectsComparer.Comparer<Ex_eDiscoveries> comparer = new ObjectsComparer.Comparer<Ex_eDiscoveries>();
                         Ex_eDiscoveries original = JsonConvert.DeserializeObject<Ex_eDiscoveries>(strOriginal[x, 1]);
                         Ex_eDiscoveries compare = JsonConvert.DeserializeObject<Ex_eDiscoveries>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -841,7 +891,7 @@ namespace Office365Checker
                 case "SC_DLPs":
                     {
                         writeLog("SC_DLPs");
-                        Comparer<SC_DLPs> comparer = new Comparer<SC_DLPs>();
+                        ObjectsComparer.Comparer<SC_DLPs> comparer = new ObjectsComparer.Comparer<SC_DLPs>();
                         SC_DLPs original = JsonConvert.DeserializeObject<SC_DLPs>(strOriginal[x, 1]);
                         SC_DLPs compare = JsonConvert.DeserializeObject<SC_DLPs>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -871,7 +921,7 @@ namespace Office365Checker
                 case "SC_Audits":
                     {
                         writeLog("SC_Audits");
-                        Comparer<SC_Audits> comparer = new Comparer<SC_Audits>();
+                        ObjectsComparer.Comparer<SC_Audits> comparer = new ObjectsComparer.Comparer<SC_Audits>();
                         SC_Audits original = JsonConvert.DeserializeObject<SC_Audits>(strOriginal[x, 1]);
                         SC_Audits compare = JsonConvert.DeserializeObject<SC_Audits>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -901,7 +951,7 @@ namespace Office365Checker
                 case "SC_ActivityAlerts":
                     {
                         writeLog("SC_ActivityAlerts");
-                        Comparer<SC_ActivityAlerts> comparer = new Comparer<SC_ActivityAlerts>();
+                        ObjectsComparer.Comparer<SC_ActivityAlerts> comparer = new ObjectsComparer.Comparer<SC_ActivityAlerts>();
                         SC_ActivityAlerts original = JsonConvert.DeserializeObject<SC_ActivityAlerts>(strOriginal[x, 1]);
                         SC_ActivityAlerts compare = JsonConvert.DeserializeObject<SC_ActivityAlerts>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -931,7 +981,7 @@ namespace Office365Checker
                 case "SC_ProtectionAlerts":
                     {
                         writeLog("SC_ProtectionAlerts");
-                        Comparer<SC_ProtectionAlerts> comparer = new Comparer<SC_ProtectionAlerts>();
+                        ObjectsComparer.Comparer<SC_ProtectionAlerts> comparer = new ObjectsComparer.Comparer<SC_ProtectionAlerts>();
                         SC_ProtectionAlerts original = JsonConvert.DeserializeObject<SC_ProtectionAlerts>(strOriginal[x, 1]);
                         SC_ProtectionAlerts compare = JsonConvert.DeserializeObject<SC_ProtectionAlerts>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -961,7 +1011,7 @@ namespace Office365Checker
                 case "SC_Adminlogging":
                     {
                         writeLog("SC_AdminLogging");
-                        Comparer<SC_Adminlogging> comparer = new Comparer<SC_Adminlogging>();
+                        ObjectsComparer.Comparer<SC_Adminlogging> comparer = new ObjectsComparer.Comparer<SC_Adminlogging>();
                         SC_Adminlogging original = JsonConvert.DeserializeObject<SC_Adminlogging>(strOriginal[x, 1]);
                         SC_Adminlogging compare = JsonConvert.DeserializeObject<SC_Adminlogging>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -993,7 +1043,7 @@ namespace Office365Checker
                 case "SC_Searches":
                     {
                         writeLog("SC_Searches");
-                        Comparer<SC_Searches> comparer = new Comparer<SC_Searches>();
+                        ObjectsComparer.Comparer<SC_Searches> comparer = new ObjectsComparer.Comparer<SC_Searches>();
                         SC_Searches original = JsonConvert.DeserializeObject<SC_Searches>(strOriginal[x, 1]);
                         SC_Searches compare = JsonConvert.DeserializeObject<SC_Searches>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1023,7 +1073,7 @@ namespace Office365Checker
                 case "SC_eDiscoveries":
                     {
                         writeLog("SC_eDiscoberies");
-                        Comparer<SC_eDiscoveries> comparer = new Comparer<SC_eDiscoveries>();
+                        ObjectsComparer.Comparer<SC_eDiscoveries> comparer = new ObjectsComparer.Comparer<SC_eDiscoveries>();
                         SC_eDiscoveries original = JsonConvert.DeserializeObject<SC_eDiscoveries>(strOriginal[x, 1]);
                         SC_eDiscoveries compare = JsonConvert.DeserializeObject<SC_eDiscoveries>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1056,7 +1106,7 @@ namespace Office365Checker
                         // Advanced eDiscoveries share the SC_eDiscoveries model; the " advanced"
                         // suffix on the label is the only thing that sets them apart in the
                         // output.
-                        Comparer<SC_eDiscoveries> comparer = new Comparer<SC_eDiscoveries>();
+                        ObjectsComparer.Comparer<SC_eDiscoveries> comparer = new ObjectsComparer.Comparer<SC_eDiscoveries>();
                         SC_eDiscoveries original = JsonConvert.DeserializeObject<SC_eDiscoveries>(strOriginal[x, 1]);
                         SC_eDiscoveries compare = JsonConvert.DeserializeObject<SC_eDiscoveries>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1086,7 +1136,7 @@ namespace Office365Checker
                 case "SC_DSRs":
                     {
                         writeLog("SC_DSRs");
-                        Comparer<SC_DSRs> comparer = new Comparer<SC_DSRs>();
+                        ObjectsComparer.Comparer<SC_DSRs> comparer = new ObjectsComparer.Comparer<SC_DSRs>();
                         SC_DSRs original = JsonConvert.DeserializeObject<SC_DSRs>(strOriginal[x, 1]);
                         SC_DSRs compare = JsonConvert.DeserializeObject<SC_DSRs>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1118,7 +1168,7 @@ namespace Office365Checker
                         writeLog("SC_CompBoundaries");
                         // Compliance boundaries use the SC_Roles model, so their elements are
                         // labelled by name like the roles.
-                        Comparer<SC_Roles> comparer = new Comparer<SC_Roles>();
+                        ObjectsComparer.Comparer<SC_Roles> comparer = new ObjectsComparer.Comparer<SC_Roles>();
                         SC_Roles original = JsonConvert.DeserializeObject<SC_Roles>(strOriginal[x, 1]);
                         SC_Roles compare = JsonConvert.DeserializeObject<SC_Roles>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1149,7 +1199,7 @@ namespace Office365Checker
                     {
                         {
                             writeLog("SC_Roles");
-                            Comparer<SC_Roles> comparer = new Comparer<SC_Roles>();
+                            ObjectsComparer.Comparer<SC_Roles> comparer = new ObjectsComparer.Comparer<SC_Roles>();
                             SC_Roles original = JsonConvert.DeserializeObject<SC_Roles>(strOriginal[x, 1]);
                             SC_Roles compare = JsonConvert.DeserializeObject<SC_Roles>(strCompare[x, 1]);
                             comparer.Compare(original, compare, out differences);
@@ -1180,7 +1230,7 @@ namespace Office365Checker
                 case "Tms_Info":
                     {
                         writeLog("Tms_Info");
-                        Comparer<Tms_Info> comparer = new Comparer<Tms_Info>();
+                        ObjectsComparer.Comparer<Tms_Info> comparer = new ObjectsComparer.Comparer<Tms_Info>();
                         Tms_Info original = JsonConvert.DeserializeObject<Tms_Info>(strOriginal[x, 1]);
                         Tms_Info compare = JsonConvert.DeserializeObject<Tms_Info>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1205,7 +1255,7 @@ namespace Office365Checker
                 case "Tms_MsgRules":
                     {
                         writeLog("Tms_MsgRules");
-                        Comparer<Tms_MsgRules> comparer = new Comparer<Tms_MsgRules>();
+                        ObjectsComparer.Comparer<Tms_MsgRules> comparer = new ObjectsComparer.Comparer<Tms_MsgRules>();
                         Tms_MsgRules original = JsonConvert.DeserializeObject<Tms_MsgRules>(strOriginal[x, 1]);
                         Tms_MsgRules compare = JsonConvert.DeserializeObject<Tms_MsgRules>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1235,7 +1285,7 @@ namespace Office365Checker
                 case "Tms_MeetingRules":
                     {
                         writeLog("Tms_MeetingRules");
-                        Comparer<Tms_MeetingRules> comparer = new Comparer<Tms_MeetingRules>();
+                        ObjectsComparer.Comparer<Tms_MeetingRules> comparer = new ObjectsComparer.Comparer<Tms_MeetingRules>();
                         Tms_MeetingRules original = JsonConvert.DeserializeObject<Tms_MeetingRules>(strOriginal[x, 1]);
                         Tms_MeetingRules compare = JsonConvert.DeserializeObject<Tms_MeetingRules>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1266,7 +1316,7 @@ namespace Office365Checker
                 case "Tms_EventRules":
                     {
                         writeLog("Tms_EventRules");
-                        Comparer<Tms_EventRules> comparer = new Comparer<Tms_EventRules>();
+                        ObjectsComparer.Comparer<Tms_EventRules> comparer = new ObjectsComparer.Comparer<Tms_EventRules>();
                         Tms_EventRules original = JsonConvert.DeserializeObject<Tms_EventRules>(strOriginal[x, 1]);
                         Tms_EventRules compare = JsonConvert.DeserializeObject<Tms_EventRules>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);
@@ -1296,7 +1346,7 @@ namespace Office365Checker
                 case "Tms_AppPermissions":
                     {
                         writeLog("Tms_AppPermissions");
-                        Comparer<Tms_AppPermissions> comparer = new Comparer<Tms_AppPermissions>();
+                        ObjectsComparer.Comparer<Tms_AppPermissions> comparer = new ObjectsComparer.Comparer<Tms_AppPermissions>();
                         Tms_AppPermissions original = JsonConvert.DeserializeObject<Tms_AppPermissions>(strOriginal[x, 1]);
                         Tms_AppPermissions compare = JsonConvert.DeserializeObject<Tms_AppPermissions>(strCompare[x, 1]);
                         comparer.Compare(original, compare, out differences);

@@ -659,6 +659,7 @@ namespace Office365Checker
                     proc.FileName = @"C:\Windows\SysWOW64\WindowsPowerShell\v1.0\powershell.exe";
                     // "runas" requests elevation. If the prompt is declined, Process.Start throws,
                     // and the outer catch logs that error.
+                    proc.UseShellExecute = true;
                     proc.Verb = "runas";
                     proc.Arguments = "-ExecutionPolicy unrestricted";
 
