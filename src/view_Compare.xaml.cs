@@ -283,19 +283,9 @@ namespace Office365Checker
             Cursor = Cursors.Wait;
             try
             {
-                if (App.WordApp == null)
-                {
-                    App.WordApp = new Microsoft.Office.Interop.Word.Application();
-                }
-                Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
-                object missing = System.Reflection.Missing.Value;
-                word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
-                Microsoft.Office.Interop.Word.Selection selection = word.Selection;
+                Microsoft.Office.Interop.Word.Selection selection = view_ReportDetails.newWordDocument();
                 Object styleHeading1 = Microsoft.Office.Interop.Word.WdBuiltinStyle.wdStyleHeading1;
 
-                selection.Font.Size = 32;
-                selection.TypeText("Microsoft 365 Checker\n");
-                selection.TypeParagraph();
                 selection.TypeText(Office365Checker.Properties.Language.str_comparison + "\n");
                 selection.Font.Size = 12;
                 selection.TypeText("Original\n" + strOriginalDate);
@@ -313,7 +303,6 @@ namespace Office365Checker
                     selection.TypeText(area.lbl_Changed.Content + ": " + area.lbl_ChangedNo.Content + "\n");
                     selection.TypeParagraph();
                 }
-                word.Visible = true;
             }
             catch (Exception ex)
             {

@@ -192,19 +192,9 @@ namespace Office365Checker
             this.Cursor = System.Windows.Input.Cursors.Wait;
             try
             {
-                if (App.WordApp == null)
-                {
-                    App.WordApp = new Microsoft.Office.Interop.Word.Application();
-                }
-                Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
-                object missing = System.Reflection.Missing.Value;
-                word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
-                Microsoft.Office.Interop.Word.Selection selection = word.Selection;
+                Microsoft.Office.Interop.Word.Selection selection = newWordDocument();
                 Object styleHeading1 = Microsoft.Office.Interop.Word.WdBuiltinStyle.wdStyleHeading1;
 
-                selection.Font.Size = 32;
-                selection.TypeText("Microsoft 365 Checker\n");
-                selection.TypeParagraph();
                 selection.Font.Size = 12;
                 selection.TypeText(this.textBlock1.Text + ": " + this.txt_runDate.Text + "\n");
                 selection.TypeText(this.textBlock2.Text + ": " + this.txt_result.Text + "\n");
@@ -229,7 +219,6 @@ namespace Office365Checker
                     }
                     selection.TypeParagraph();
                 }
-                word.Visible = true;
             }
             catch (Exception ex)
             {
@@ -244,6 +233,27 @@ namespace Office365Checker
                 }
             }
             this.Cursor = System.Windows.Input.Cursors.Arrow;
+        }
+
+        /// <summary>
+        /// A new document in the Word of App.WordApp, which is started when there is none, with the
+        /// program's title typed in. Word is shown and stays open for the user.
+        /// </summary>
+        internal static Microsoft.Office.Interop.Word.Selection newWordDocument()
+        {
+            if (App.WordApp == null)
+            {
+                App.WordApp = new Microsoft.Office.Interop.Word.Application();
+            }
+            Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
+            object missing = System.Reflection.Missing.Value;
+            word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+            word.Visible = true;
+            Microsoft.Office.Interop.Word.Selection selection = word.Selection;
+            selection.Font.Size = 32;
+            selection.TypeText("Microsoft 365 Checker\n");
+            selection.TypeParagraph();
+            return selection;
         }
 
         /// <summary>
