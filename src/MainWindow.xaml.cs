@@ -319,10 +319,6 @@ namespace Office365Checker
 
     public class AAD_AppRoles : ObservableCollection<AAD_AppRole> { }
 
-    /// <summary>
-    /// The same member list type is reused for role members and for privileged assignment members,
-    /// so one user template can render both.
-    /// </summary>
     public class AAD_User
     {
         public string displayName { get; set; }
@@ -331,6 +327,10 @@ namespace Office365Checker
         public string email { get; set; }
     }
 
+    /// <summary>
+    /// The same member list type is reused for role members and for privileged assignment members,
+    /// so one user template can render both.
+    /// </summary>
     public class AAD_RoleMembers : ObservableCollection<AAD_User> { }
 
     public class AAD_Role
