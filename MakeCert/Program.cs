@@ -28,7 +28,7 @@ namespace MakeCert
                     using (X509Certificate2 cert = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2)))
                     {
                         // The friendly name is kept in the PFX on Windows only.
-                        if (OperatingSystem.IsWindows()) cert.FriendlyName = args[0];
+                        if (Environment.OSVersion.Platform == PlatformID.Win32NT) cert.FriendlyName = args[0];
                         File.WriteAllBytes(args[1], cert.Export(X509ContentType.Pfx, args[2]));
                     }
                 }

@@ -16,17 +16,20 @@ namespace Office365Checker
 
         public static string EncryptString(string plainText, string key)
         {
-            byte[] salt = RandomNumberGenerator.GetBytes(SaltSize);
+            byte[] salt = new byte[SaltSize];
+            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(salt);
             using (Aes aes = Aes.Create())
             {
-                aes.Key = Rfc2898DeriveBytes.Pbkdf2(key, salt, Iterations, HashAlgorithmName.SHA256, 32);
+                aes.Key = DeriveKey(key, salt);
                 aes.GenerateIV();
-                byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), aes.IV);
+                byte[] plain = Encoding.UTF8.GetBytes(plainText);
+                byte[] cipher;
+                using (ICryptoTransform enc = aes.CreateEncryptor()) cipher = enc.TransformFinalBlock(plain, 0, plain.Length);
                 using (var ms = new MemoryStream())
                 {
-                    ms.Write(salt);
-                    ms.Write(aes.IV);
-                    ms.Write(cipher);
+                    ms.Write(salt, 0, salt.Length);
+                    ms.Write(aes.IV, 0, aes.IV.Length);
+                    ms.Write(cipher, 0, cipher.Length);
                     return Convert.ToBase64String(ms.ToArray());
                 }
             }
@@ -41,12 +44,15 @@ namespace Office365Checker
             try
             {
                 byte[] data = Convert.FromBase64String(cipherText);
-                byte[] salt = data.AsSpan(0, SaltSize).ToArray();
+                byte[] salt = new byte[SaltSize];
+                Array.Copy(data, salt, SaltSize);
                 using (Aes aes = Aes.Create())
                 {
-                    aes.Key = Rfc2898DeriveBytes.Pbkdf2(key, salt, Iterations, HashAlgorithmName.SHA256, 32);
-                    byte[] iv = data.AsSpan(SaltSize, 16).ToArray();
-                    return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(SaltSize + 16).ToArray(), iv));
+                    aes.Key = DeriveKey(key, salt);
+                    byte[] iv = new byte[16];
+                    Array.Copy(data, SaltSize, iv, 0, 16);
+                    using (ICryptoTransform dec = aes.CreateDecryptor(aes.Key, iv))
+                        return Encoding.UTF8.GetString(dec.TransformFinalBlock(data, SaltSize + 16, data.Length - SaltSize - 16));
                 }
             }
             catch
@@ -55,9 +61,16 @@ namespace Office365Checker
             }
         }
 
+        private static byte[] DeriveKey(string key, byte[] salt)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(key, salt, Iterations, HashAlgorithmName.SHA256))
+                return pbkdf2.GetBytes(32);
+        }
+
         public static string Hash(string text)
         {
-            return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLower();
+            using (SHA256 sha = SHA256.Create())
+                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLower();
         }
     }
 }
