@@ -7,8 +7,11 @@ namespace MakeCert
 {
     /// <summary>
     /// MakeCert "domain" "file" "password": writes a self-signed certificate for CN=domain (RSA 2048,
-    /// server authentication, valid two years) as a PFX protected by the password. view_SettingsCert
-    /// starts it; windows_AccessFile reads the domain back from the friendly name.
+    /// server authentication, valid two years) as a PFX protected by the password, and beside it the
+    /// public certificate as .cer (DER) for the app registration. A file name with no folder goes
+    /// into C:\Data\office365checker\certs, where windows_AccessFile and the new-report window look,
+    /// and gets .pfx when it has no extension. view_SettingsCert starts it; windows_AccessFile reads
+    /// the domain back from the friendly name.
     /// </summary>
     public static class Program
     {
@@ -21,6 +24,9 @@ namespace MakeCert
             }
             try
             {
+                string file = args[1];
+                if (Path.GetDirectoryName(file).Length == 0) file = Path.Combine(@"C:\Data\office365checker\certs", file);
+                if (!Path.HasExtension(file)) file += ".pfx";
                 using (RSA rsa = RSA.Create(2048))
                 {
                     var request = new CertificateRequest("CN=" + args[0], rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
@@ -29,7 +35,8 @@ namespace MakeCert
                     {
                         // The friendly name is kept in the PFX on Windows only.
                         if (Environment.OSVersion.Platform == PlatformID.Win32NT) cert.FriendlyName = args[0];
-                        File.WriteAllBytes(args[1], cert.Export(X509ContentType.Pfx, args[2]));
+                        File.WriteAllBytes(file, cert.Export(X509ContentType.Pfx, args[2]));
+                        File.WriteAllBytes(Path.ChangeExtension(file, ".cer"), cert.Export(X509ContentType.Cert));
                     }
                 }
                 return 0;

@@ -41,10 +41,14 @@ namespace Office365Checker
 
         /// <summary>
         /// True when one of the tenant's verified domains passes the licence rule of window_newReport.
+        /// A sign-in by account with no Graph app registration gets no app-only token, so there the
+        /// domain of the login name is checked, as window_newReport does.
         /// </summary>
         public static async Task<bool> checkLicense()
         {
             if (App.license.Domain.Length == 0) return true;
+            if (!App.useCertificate && App.Settings["ClientId"].Length == 0)
+                return isLicensedDomain(App.userName.Substring(App.userName.LastIndexOf('@') + 1), App.license.Domain);
             if (App.bearerToken.Length == 0)
             {
                 App.bearerToken = await GetAccessToken(App.Settings["TenantId"], App.Settings["ClientId"], App.Settings["ClientSecret"]);

@@ -22,8 +22,8 @@ namespace Office365Checker
     public partial class view_Settings_DB
     {
         /// <summary>
-        /// Holds the connection App.DBconn had when this page was built; after a move or switch,
-        /// App.DBconn is replaced but this field keeps the old one until the page is rebuilt.
+        /// Holds the connection App.DBconn had when this page was built. A move or switch replaces
+        /// App.DBconn, so the backup date is read and written through App.DBconn itself.
         /// </summary>
         private SqliteConnection conn = App.DBconn;
         public view_Settings_DB()
@@ -63,13 +63,11 @@ namespace Office365Checker
                 txt_lastBackup.Text = DateTime.Now.ToString();
                 // Only updates an existing lastBackup row; if the row is missing, nothing is
                 // written and no error is raised.
-                var q1 = new SqliteCommand("UPDATE Settings SET Value = @value WHERE Type= 'lastBackup'", conn);
+                var q1 = new SqliteCommand("UPDATE Settings SET Value = @value WHERE Type= 'lastBackup'", App.DBconn);
                 q1.Parameters.AddWithValue("@value", txt_lastBackup.Text);
-                // Opens App.DBconn, while the command runs on the conn field; these are the same
-                // object only until the database is moved or switched.
                 if (App.DBconn.State != ConnectionState.Open) App.DBconn.Open();
                 q1.ExecuteNonQuery();
-                conn.Close();
+                App.DBconn.Close();
             }
         }
 
@@ -83,7 +81,7 @@ namespace Office365Checker
             {
                 txt_DBPath.Text = Settings.Default.DBPath;
 
-                var q1 = new SqliteCommand("SELECT Value FROM Settings WHERE Type= 'lastBackup'", conn);
+                var q1 = new SqliteCommand("SELECT Value FROM Settings WHERE Type= 'lastBackup'", App.DBconn);
                 if (App.DBconn.State != ConnectionState.Open) App.DBconn.Open();
                 var sdr = q1.ExecuteReader();
                 // The result of Read is ignored; with no row, GetString throws and the catch
