@@ -59,11 +59,11 @@ namespace Office365Checker
             strOriginal[z, 1] = strOriginal[z, 1].Replace('€', '"');
             strCompare[z, 1] = strCompare[z, 1].Replace('§', '\'');
             strCompare[z, 1] = strCompare[z, 1].Replace('€', '"');
-            // These four areas hold one JSON object, not an array. Wrapping it in brackets lets
+            // These five areas hold one JSON object, not an array. Wrapping it in brackets lets
             // the array code below parse it. Unlike the replacements above, the wrap is not
             // idempotent: a second call on the same row wraps it again, e.g. "{..}" becomes
             // "[[{..}]]".
-            if (strOriginal[z, 0] == "AAD_Info" || strOriginal[z, 0] == "Ex_Info" || strOriginal[z, 0] == "Org_Info" || strOriginal[z, 0] == "Org_Location")
+            if (strOriginal[z, 0] == "AAD_Info" || strOriginal[z, 0] == "Ex_Info" || strOriginal[z, 0] == "Org_Info" || strOriginal[z, 0] == "Org_Location" || strOriginal[z, 0] == "SC_Adminlogging")
             {
                 strOriginal[z, 1] = "[" + strOriginal[z, 1] + "]";
                 strCompare[z, 1] = "[" + strCompare[z, 1] + "]";
@@ -135,9 +135,9 @@ namespace Office365Checker
                 List<Newtonsoft.Json.Linq.JToken> previous = new List<Newtonsoft.Json.Linq.JToken>();
                 List<Newtonsoft.Json.Linq.JToken> next = new List<Newtonsoft.Json.Linq.JToken>();
 
-                // List areas go through keyed matching; the four single-object areas use the
+                // List areas go through keyed matching; the five single-object areas use the
                 // field-by-field branch below.
-                if (strOriginal[z, 0] != "AAD_Info" && strOriginal[z, 0] != "Ex_Info" && strOriginal[z, 0] != "Org_Info" && strOriginal[z, 0] != "Org_Location")
+                if (strOriginal[z, 0] != "AAD_Info" && strOriginal[z, 0] != "Ex_Info" && strOriginal[z, 0] != "Org_Info" && strOriginal[z, 0] != "Org_Location" && strOriginal[z, 0] != "SC_Adminlogging")
                 {
 
                     // Pairs up the items left over after the exact-match pass, using the first
@@ -493,7 +493,7 @@ namespace Office365Checker
         /// changed is the number of change entries, not of items. Example: one item removed, two
         /// added and three fields changed on paired items gives "1#2#3". The caller splits on '#',
         /// so a result with fewer than three parts is read as an error. Unlike getDifference, the
-        /// four single-object areas run through keyed matching here too.
+        /// five single-object areas run through keyed matching here too.
         /// </summary>
         private string getDifferenceCount(int z, int order)
         {
@@ -508,7 +508,7 @@ namespace Office365Checker
 
             // Changes the shared row in place. If getDifference later runs on the same row, it
             // wraps the value a second time and parses it as an array that holds an array.
-            if (strOriginal[z, 0] == "AAD_Info" || strOriginal[z, 0] == "Ex_Info" || strOriginal[z, 0] == "Org_Info" || strOriginal[z, 0] == "Org_Location")
+            if (strOriginal[z, 0] == "AAD_Info" || strOriginal[z, 0] == "Ex_Info" || strOriginal[z, 0] == "Org_Info" || strOriginal[z, 0] == "Org_Location" || strOriginal[z, 0] == "SC_Adminlogging")
             {
                 strOriginal[z, 1] = "[" + strOriginal[z, 1] + "]";
                 strCompare[z, 1] = "[" + strCompare[z, 1] + "]";
@@ -701,6 +701,10 @@ namespace Office365Checker
                         else if (item["exoDisplayName"] != null)
                         {
                             results = temp1.Where(obj => obj.Value<string>("exoDisplayName") == item["exoDisplayName"].ToString());
+                        }
+                        else if (item["product"] != null)
+                        {
+                            results = temp1.Where(obj => obj.Value<string>("product") == item["product"].ToString());
                         }
                         else if (item["Name"] != null)
                         {

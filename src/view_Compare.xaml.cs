@@ -213,7 +213,7 @@ namespace Office365Checker
 
 
                             // This changes the JSON in strOriginal and strCompare in place. Making
-                            // a second Details report after a comparison can wrap the four
+                            // a second Details report after a comparison can wrap the five
                             // single-object areas again, and their sections then show an error
                             // line.
                             List<String> test = getDifference(i, order);
@@ -240,16 +240,7 @@ namespace Office365Checker
                 object missingValue = System.Type.Missing;
                 object fileFormat = Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatPDF;
 
-                // The file name is built from the current time in the "G" format, with characters
-                // that are not allowed in file names or that read badly replaced. For example
-                // "31/12/2024 14:05:09" becomes "31-12-2024_14-05-09". Two exports within the same
-                // second produce the same name.
-                string file = Office365Checker.Properties.Language.str_comparison + "_" + DateTime.Now.ToString("G");
-                file = file.Replace('.', '-');
-                file = file.Replace(':', '-');
-                file = file.Replace(' ', '_');
-                file = file.Replace('/', '-');
-                file = file + ".pdf";
+                string file = view_ReportDetails.docFileName(Office365Checker.Properties.Language.str_comparison) + ".pdf";
 
                 doc.SaveAs2(App.Settings["docPath"] + "\\" + file, fileFormat);
 
@@ -275,8 +266,8 @@ namespace Office365Checker
         }
         /// <summary>
         /// Schreibt den Vergleich, wie ihn die Kacheln zeigen, in ein Word-Dokument: the two report
-        /// dates, then each area that differs with its deleted, added and changed counts. Word stays
-        /// open with the document for the user.
+        /// dates, then each area that differs with its deleted, added and changed counts. The
+        /// document is saved into the docPath folder, and Word stays open with it for the user.
         /// </summary>
         private void cmd3_click(object sender, RoutedEventArgs e)
         {
@@ -303,6 +294,7 @@ namespace Office365Checker
                     selection.TypeText(area.lbl_Changed.Content + ": " + area.lbl_ChangedNo.Content + "\n");
                     selection.TypeParagraph();
                 }
+                view_ReportDetails.saveWordDocument(Office365Checker.Properties.Language.str_comparison);
             }
             catch (Exception ex)
             {

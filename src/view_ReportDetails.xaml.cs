@@ -184,8 +184,8 @@ namespace Office365Checker
         }
         /// <summary>
         /// Schreibt den Bericht, wie er angezeigt wird, in ein Word-Dokument: title, date, result and
-        /// comment, then each area's header and the texts of its entries. Word stays open with the
-        /// document for the user.
+        /// comment, then each area's header and the texts of its entries. The document is saved into
+        /// the docPath folder under the title shown above the report, and Word stays open with it.
         /// </summary>
         void printTemplate(Object sender, RoutedEventArgs e)
         {
@@ -219,6 +219,7 @@ namespace Office365Checker
                     }
                     selection.TypeParagraph();
                 }
+                saveWordDocument((Application.Current.MainWindow as MainWindow).areaTitle.Text);
             }
             catch (Exception ex)
             {
@@ -254,6 +255,31 @@ namespace Office365Checker
             selection.TypeText("Microsoft 365 Checker\n");
             selection.TypeParagraph();
             return selection;
+        }
+
+        /// <summary>
+        /// Saves the document of newWordDocument into the docPath folder as .docx.
+        /// </summary>
+        internal static void saveWordDocument(string name)
+        {
+            Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
+            word.ActiveDocument.SaveAs2(App.Settings["docPath"] + "\\" + docFileName(name) + ".docx", Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatXMLDocument);
+        }
+
+        /// <summary>
+        /// The file name is built from the name and the current time in the "G" format, with characters
+        /// that are not allowed in file names or that read badly replaced. For example
+        /// "31/12/2024 14:05:09" becomes "31-12-2024_14-05-09". Two exports within the same
+        /// second produce the same name.
+        /// </summary>
+        internal static string docFileName(string name)
+        {
+            string file = name + "_" + DateTime.Now.ToString("G");
+            file = file.Replace('.', '-');
+            file = file.Replace(':', '-');
+            file = file.Replace(' ', '_');
+            file = file.Replace('/', '-');
+            return file;
         }
 
         /// <summary>

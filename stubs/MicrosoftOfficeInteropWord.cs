@@ -19,6 +19,7 @@ namespace Microsoft.Office.Interop.Word
         public bool Visible { get; set; }
         /// <summary>The selection of the document added last.</summary>
         public Selection Selection { get { return Documents.active.selection; } }
+        public Document ActiveDocument { get { return Documents.active; } }
 
         public void Quit(ref object saveChanges, ref object format, ref object routeDocument)
         {
@@ -137,5 +138,5 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdBuiltinStyle { wdStyleHeading1 }
     public enum WdBreakType { wdPageBreak }
-    public enum WdSaveFormat { wdFormatPDF }
+    public enum WdSaveFormat { wdFormatXMLDocument, wdFormatPDF }
 }
