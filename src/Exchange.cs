@@ -195,8 +195,8 @@ public class Exchange
         {
             //Bearer Token holen für Graph Befehle bei Zertifikat connection
             string? bearerToken = await GraphHelper.GetAccessToken(App.Settings["TenantId"], App.Settings["ClientId"], App.Settings["ClientSecret"]);
-            // An empty token ends the run before the try block, so the finally-block disconnect is
-            // not reached on this path.
+            // An empty token ends the run before the try block, so this path disconnects and
+            // releases the session itself.
             if (bearerToken.Length > 0) App.bearerToken = bearerToken;
             else
             {
@@ -207,6 +207,11 @@ public class Exchange
                     sw.WriteLine("-------------------------------------------------------");
                     sw.Close();
                 }
+                S.Commands.Clear();
+                S.AddScript("Disconnect-ExchangeOnline");
+                S.Invoke();
+                S.Dispose();
+                runspace.Dispose();
                 return false;
             }
         }
@@ -393,6 +398,11 @@ public class Exchange
                                                 num++;
                                                 add = false;
                                             }
+                                        }
+                                        else
+                                        {
+                                            num++;
+                                            add = false;
                                         }
                                     }
 
@@ -685,6 +695,7 @@ public class Exchange
         }
         finally
         {
+            S.Commands.Clear();
             if (App.Settings["EXOV2"] == "1")
             {
                 S.AddScript("Disconnect-ExchangeOnline");

@@ -138,6 +138,7 @@ namespace Office365Checker
                     cmdPS.AddCommand("New-PSSession");
                     cmdPS.AddParameter("ConfigurationName", "Microsoft.Exchange");
                     cmdPS.AddParameter("Credential", credential);
+                    cmdPS.AddParameter("ConnectionUri", new Uri("https://ps.compliance.protection.outlook.com/powershell-liveid/"));
                     cmdPS.AddParameter("Authentication", "Basic");
                     cmdPS.AddParameter("AllowRedirection", true);
                     // In the V1 path the command list is replaced by New-PSSession. Its first
@@ -579,7 +580,8 @@ namespace Office365Checker
                                     {
                                         cmdPS = new PSCommand();
                                         cmdPS.AddCommand("Invoke-Command");
-                                        cmdPS.AddParameter("ScriptBlock", ScriptBlock.Create("Get-ComplianceTag -Identity " + rule.Properties["ApplyComplianceTag"].Value?.ToString()));
+                                        cmdPS.AddParameter("ScriptBlock", ScriptBlock.Create("param($id) Get-ComplianceTag -Identity $id"));
+                                        cmdPS.AddParameter("ArgumentList", new object[] { rule.Properties["ApplyComplianceTag"].Value?.ToString() });
                                         if (App.Settings["EXOV2"] != "1")
                                         {
                                             cmdPS.AddParameter("Session", PSOutput[0]);
@@ -611,7 +613,8 @@ namespace Office365Checker
                                         {
                                             cmdPS = new PSCommand();
                                             cmdPS.AddCommand("Invoke-Command");
-                                            cmdPS.AddParameter("ScriptBlock", ScriptBlock.Create("Get-ComplianceTag -Identity " + subTag[0]));
+                                            cmdPS.AddParameter("ScriptBlock", ScriptBlock.Create("param($id) Get-ComplianceTag -Identity $id"));
+                                            cmdPS.AddParameter("ArgumentList", new object[] { subTag[0] });
                                             if (App.Settings["EXOV2"] != "1")
                                             {
                                                 cmdPS.AddParameter("Session", PSOutput[0]);
@@ -774,9 +777,9 @@ namespace Office365Checker
                                     scirmpolicy.createdBy = irmPolicy.Properties["createdBy"].Value != null ? irmPolicy.Properties["createdBy"].Value.ToString() : "";
                                     scirmpolicy.modification = irmPolicy.Properties["ModificationTimeUtc"].Value != null ? irmPolicy.Properties["ModificationTimeUtc"].Value.ToString() : "";
                                     scirmpolicy.Id = irmPolicy.Properties["ExchangeObjectId"].Value != null ? irmPolicy.Properties["ExchangeObjectId"].Value.ToString() : "";
-                                    // Only the exact text "false" counts as disabled. Any other
-                                    // value, including "False", gives true.
-                                    scirmpolicy.enabled = ((irmPolicy.Properties["Enabled"].Value).ToString() == "false") ? false : true;
+                                    // Only the text "False" counts as disabled. Any other value
+                                    // gives true.
+                                    scirmpolicy.enabled = ((irmPolicy.Properties["Enabled"].Value).ToString() == "False") ? false : true;
 
                                     scirmPolicies.Add(scirmpolicy);
                                 }
@@ -1058,7 +1061,9 @@ namespace Office365Checker
                                     // to the same runspace. Because of that binding the remote
                                     // connection and session variables stay available. The 'shell'
                                     // variable keeps this new instance for the remaining subKeys
-                                    // and for the cleanup in finally.
+                                    // and for the cleanup in finally. The replaced instance does
+                                    // not own the runspace, so disposing it leaves that open.
+                                    shell.Dispose();
                                     shell = PowerShell.Create();
                                     
                                     cmdPS = new PSCommand();
@@ -1131,10 +1136,10 @@ namespace Office365Checker
                                     scDSR.name = psObject.Properties["Name"].Value.ToString();
                                     scDSR.status = psObject.Properties["Status"].Value.ToString();
                                     scDSR.created = psObject.Properties["CreatedDateTime"].Value.ToString();
-                                    scDSR.description = psObject.Properties["Description"].Value.ToString();
-                                    scDSR.lastModified = psObject.Properties["LastModifiedBy"].Value.ToString();
-                                    scDSR.closingStatus = psObject.Properties["ClosingStatus"].Value.ToString();
-                                    scDSR.closedBy = psObject.Properties["ClosedBy"].Value.ToString();
+                                    scDSR.description = Convert.ToString(psObject.Properties["Description"].Value);
+                                    scDSR.lastModified = Convert.ToString(psObject.Properties["LastModifiedBy"].Value);
+                                    scDSR.closingStatus = Convert.ToString(psObject.Properties["ClosingStatus"].Value);
+                                    scDSR.closedBy = Convert.ToString(psObject.Properties["ClosedBy"].Value);
 
                                     cmdPS = new PSCommand();
                                     cmdPS.AddCommand("Invoke-Command");
@@ -1203,14 +1208,13 @@ namespace Office365Checker
                                 foreach (PSObject psObject1 in compBoundaries)
                                 {
                                     SC_ComplianceBoundary scCBound = new SC_ComplianceBoundary();
-                                    // These fields are read without null checks, so a filter
-                                    // missing any of them throws and ends the run.
-                                    scCBound.name = psObject1.Properties["FilterName"].Value.ToString();
-                                    scCBound.description = psObject1.Properties["Description"].Value.ToString();
-                                    scCBound.action = psObject1.Properties["Action"].Value.ToString();
-                                    scCBound.userlist = psObject1.Properties["Users"].Value.ToString();
-                                    scCBound.filters = psObject1.Properties["Filters"].Value.ToString();
-                                    scCBound.regiom = psObject1.Properties["Region"].Value.ToString();
+                                    // A field that a filter leaves empty is stored as "".
+                                    scCBound.name = Convert.ToString(psObject1.Properties["FilterName"].Value);
+                                    scCBound.description = Convert.ToString(psObject1.Properties["Description"].Value);
+                                    scCBound.action = Convert.ToString(psObject1.Properties["Action"].Value);
+                                    scCBound.userlist = Convert.ToString(psObject1.Properties["Users"].Value);
+                                    scCBound.filters = Convert.ToString(psObject1.Properties["Filters"].Value);
+                                    scCBound.regiom = Convert.ToString(psObject1.Properties["Region"].Value);
                                     scCB.Add(scCBound);
                                 }
                             }
@@ -1440,7 +1444,8 @@ namespace Office365Checker
                                             // lands on the first character after that marker. For
                                             // example, "x.onmicrosoft.com/Org ManagementFFO…"
                                             // yields start just before "Org".
-                                            start = split.IndexOf("onmicrosoft.com/") + 16 + start;
+                                            int marker = split.IndexOf("onmicrosoft.com/", start);
+                                            start = marker == -1 ? split.Length : marker + 16;
                                             // The role name ends where the next "FFO" begins. The
                                             // substring below stops one character earlier, to drop
                                             // the separator that precedes "FFO".

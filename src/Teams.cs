@@ -190,12 +190,11 @@ namespace Office365Checker
                                 // ps.HadErrors reflects the most recent Invoke, so a failed
                                 // Get-Team gives 0.
                                 if (!ps.HadErrors)  
-                                    groupContent.userCount = Convert.ToInt32(results.Count);
+                                    groupContent.userCount = Convert.ToInt32(results.FirstOrDefault()?.BaseObject);
                                 else
                                     groupContent.userCount = 0;
 
                                 groupContent.name = "Teams";
-                                groupContent.userCount = 0;
 
                                 dataObject = "Tms_Info";
                                 data = JsonConvert.SerializeObject(groupContent);
@@ -354,7 +353,7 @@ namespace Office365Checker
                                             if (cnt != null)
                                             {
                                                 if (cnt.FirstOrDefault() != null)
-                                                    tms_MeetingRule.userCount = Convert.ToInt32(cnt.Count);
+                                                    tms_MeetingRule.userCount = Convert.ToInt32(cnt.FirstOrDefault().BaseObject);
                                                 else
                                                     tms_MeetingRule.userCount = 0;
                                             }
@@ -507,7 +506,7 @@ namespace Office365Checker
                                         if (cnt != null)
                                         {
                                             if (cnt.FirstOrDefault() != null)
-                                                tms_EventRule.userCount = Convert.ToInt32(cnt.Count);
+                                                tms_EventRule.userCount = Convert.ToInt32(cnt.FirstOrDefault().BaseObject);
                                             else
                                                 tms_EventRule.userCount = 0;
                                         }
@@ -712,10 +711,11 @@ namespace Office365Checker
                                 tms_CompRecording.description = res.Properties["Description"].Value == null ? "" : res.Properties["Description"].Value.ToString();
                                 tms_CompRecording.enabled = res.Properties["Enabled"].Value.ToString() == "False" ? false : true;
                                 tms_CompRecording.warnUser = res.Properties["WarnUserOnRemoval"].Value.ToString() == "False" ? false : true;
-                                // Any non-empty text in ComplianceRecordingApplications is shown
+                                // Any application in ComplianceRecordingApplications is shown
                                 // as "recording apps configured". The individual apps are not
                                 // stored.
-                                if (res.Properties["ComplianceRecordingApplications"].Value.ToString() != "")
+                                object apps = res.Properties["ComplianceRecordingApplications"].Value;
+                                if (LanguagePrimitives.GetEnumerable(apps)?.Cast<object>().Any() ?? apps.ToString() != "")
                                     tms_CompRecording.applications = Office365Checker.Properties.Language.str_AppRecording;
                                 else
                                     tms_CompRecording.applications = Office365Checker.Properties.Language.str_AppRecordingOff;
