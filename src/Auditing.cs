@@ -253,7 +253,8 @@ namespace Office365Checker
                             }
                             AuditLogNew auditLog = new AuditLogNew();
                             // The error stream is not cleared before the retry, so this log entry
-                            // can hold the errors of both attempts.
+                            // can hold the errors of both attempts. When the retry fails as well,
+                            // the run ends as failed instead of storing "none found".
                             if (ps.HadErrors)
                             {
                                 string result = "";
@@ -268,6 +269,7 @@ namespace Office365Checker
                                     writer.WriteLine("-------------------------------------------------------");
                                     writer.Close();
                                 }
+                                return false;
                             }
                             // An empty result still yields a record holding one "none found"
                             // operation with count 0, so each category appears in the stored
@@ -418,12 +420,11 @@ namespace Office365Checker
                                     auditOperation.Count = 1;
                                     string AuditData = result.Properties["AuditData"].Value.ToString();
                                     // Only the text between the first '[' and the first ']' is
-                                    // kept. The length p2 - p1 also takes in the closing bracket:
-                                    // for "[ab]", p1 = 0 and p2 = 3 give Substring(1, 3) = "ab]".
+                                    // kept: for "[ab]", p1 = 0 and p2 = 3 give Substring(1, 2) = "ab".
                                     // Quotes and backslashes are then removed.
                                     int p1 = AuditData.IndexOf('[');
                                     int p2 = AuditData.IndexOf(']');
-                                    AuditData = AuditData.Substring(p1 + 1, p2 - p1);
+                                    AuditData = AuditData.Substring(p1 + 1, p2 - p1 - 1);
                                     AuditData = AuditData.Replace("\"", "");
                                     AuditData = AuditData.Replace("\\", "");
                                     // UserIds may be null. The ?. turns it into an empty part of
@@ -691,7 +692,7 @@ namespace Office365Checker
                         // The values go in as parameters. The JSON itself, not only the
                         // parameters, relies on the character replacement above.
                         string sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID, @key, @subkey, @objectType, @json)";
-                        Microsoft.Data.Sqlite.SqliteCommand command = new Microsoft.Data.Sqlite.SqliteCommand(sql, App.DBconn);
+                        using Microsoft.Data.Sqlite.SqliteCommand command = new Microsoft.Data.Sqlite.SqliteCommand(sql, App.DBconn);
                         command.Parameters.AddWithValue("@reportUID", reportGUID);
                         command.Parameters.AddWithValue("@key", service.key);
                         command.Parameters.AddWithValue("@subkey", service.subKey);

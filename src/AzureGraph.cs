@@ -782,8 +782,8 @@ namespace Office365Checker
 
                             members.roles = memberRoles;
                             AAD_AppPermissions perms = new AAD_AppPermissions();
-                            // adminUnit.list is created only when the member count succeeds. The
-                            // admin entry below adds to that same list.
+                            // adminUnit.list is created here, or empty when the member count fails.
+                            // The admin entry below adds to that same list.
                             adminUnit.list = perms;
                             adminUnit.list.Add(members);
                         }
@@ -792,10 +792,11 @@ namespace Office365Checker
                             using (StreamWriter log = new StreamWriter("C:\\Data\\office365checker\\log.txt", true))
                             {
                                 log.WriteLine("-------------------------------------------------------");
-                                log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " Could not read memberlist for Admin Unit" + response.Content.ToString() + Environment.NewLine);
+                                log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " Could not read memberlist for Admin Unit" + await response.Content.ReadAsStringAsync() + Environment.NewLine);
                                 log.WriteLine("-------------------------------------------------------");
                                 log.Close();
                             }
+                            adminUnit.list = new AAD_AppPermissions();
                         }
 
                         AAD_AppPermission admins = new AAD_AppPermission();
@@ -847,7 +848,7 @@ namespace Office365Checker
                                     using (StreamWriter log = new StreamWriter("C:\\Data\\office365checker\\log.txt", true))
                                     {
                                         log.WriteLine("-------------------------------------------------------");
-                                        log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " Could not read AdminRole for Admin Unit" + response.Content.ToString() + Environment.NewLine);
+                                        log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " Could not read AdminRole for Admin Unit" + await response.Content.ReadAsStringAsync() + Environment.NewLine);
                                         log.WriteLine("-------------------------------------------------------");
                                         log.Close();
                                     }
@@ -870,7 +871,7 @@ namespace Office365Checker
                             using (StreamWriter log = new StreamWriter("C:\\Data\\office365checker\\log.txt", true))
                             {
                                 log.WriteLine("-------------------------------------------------------");
-                                log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " Could not read Adminlist for Admin Unit" + response.Content.ToString() + Environment.NewLine);
+                                log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " Could not read Adminlist for Admin Unit" + await response.Content.ReadAsStringAsync() + Environment.NewLine);
                                 log.WriteLine("-------------------------------------------------------");
                                 log.Close();
                             }
@@ -1000,13 +1001,13 @@ namespace Office365Checker
                                             JObject grpmebers = JObject.Parse(await response.Content.ReadAsStringAsync());
                                             if (!App.adminCountOnly)
                                             {
-                                                foreach (KeyValuePair<string, JToken> a1 in grpmebers)
+                                                foreach (JToken a1 in grpmebers["value"])
                                                 {
                                                     AAD_User m = new AAD_User();
-                                                    m.displayName = "";
-                                                    m.givenName = "";
-                                                    m.surname = "";
-                                                    m.email = "";
+                                                    m.displayName = a1["displayName"]?.ToString() ?? "";
+                                                    m.givenName = a1["givenName"]?.ToString() ?? "";
+                                                    m.surname = a1["surname"]?.ToString() ?? "";
+                                                    m.email = a1["mail"]?.ToString() ?? "";
                                                     a.members.Add(m);
                                                 }
                                             }
@@ -1023,7 +1024,7 @@ namespace Office365Checker
                                         }
                                         else
                                         {
-                                            reportError(response.Content.ToString());
+                                            reportError(await response.Content.ReadAsStringAsync());
                                         }
                                         break;
                                     default:
@@ -1032,7 +1033,7 @@ namespace Office365Checker
                             }
                             else
                             {
-                                reportError(response.Content.ToString());
+                                reportError(await response.Content.ReadAsStringAsync());
                             }
                             // First() throws when no role definition has the assignment's
                             // roleDefinitionId. That exception ends getInfo through its catch.
@@ -1050,6 +1051,12 @@ namespace Office365Checker
                         notLicensed.assignmentState = "PIM seems to be not licensed in this tenant";
                         notLicensed.memberType = "X";
                         notLicensed.members = new AAD_RoleMembers();
+                        // The marker is kept in a role of its own, so the filter below leaves it.
+                        AAD_PIMRole notLicensedRole = new AAD_PIMRole();
+                        notLicensedRole.id = "X";
+                        notLicensedRole.displayName = "Privileged Identity Management";
+                        notLicensedRole.assignments = new AAD_PIMAssignments { notLicensed };
+                        pimRoles.Add(notLicensedRole);
                         reportError("Not licensed for PIM");
                     }
                     // Roles without assignments are removed, so only assigned roles are stored.
@@ -1063,7 +1070,7 @@ namespace Office365Checker
                 }
                 else
                 {
-                    reportError(response.Content.ToString());
+                    reportError(await response.Content.ReadAsStringAsync());
                     return false;
                 }
             }

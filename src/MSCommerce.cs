@@ -43,7 +43,7 @@ namespace Office365Checker
                 String sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) " +
                          "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
-                SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
+                using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
                 insertCommand.CommandText = sql;
                 // A null report id is stored as an empty string, so the reportUID column never
                 // gets a NULL from this method.
@@ -203,6 +203,7 @@ namespace Office365Checker
                         {
                             if (srv.key == 30)
                             {
+                                policies = new SSP_Policies();
                                 if (srv.subKey == 0)
                                 {
                                     App.runningInfo.Component = "Self-Service Purchase";
@@ -264,7 +265,7 @@ namespace Office365Checker
                                          + srv.subKey + ",'"
                                          + objectType + "', $json)";
 
-                                SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
+                                using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
                                 insertCommand.CommandText = sql;
                                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                                 insertCommand.Parameters.AddWithValue("$json", json);
@@ -324,7 +325,7 @@ namespace Office365Checker
                     String sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) " +
                              "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
-                    SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
+                    using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
                     insertCommand.CommandText = sql;
                     insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                     insertCommand.Parameters.AddWithValue("$json", json);

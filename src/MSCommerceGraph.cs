@@ -15,8 +15,8 @@ namespace Office365Checker
     {
         /// <summary>
         /// Does the same as the PowerShell version but reads the policies over HTTPS with an
-        /// interactively acquired token. The method returns true on success, and also when an
-        /// exception is only logged.
+        /// interactively acquired token. The method returns true on success, and false when an
+        /// exception is logged.
         /// </summary>
         public async Task<bool> getInfo(String reportGUID, Services services)
         {
@@ -40,7 +40,7 @@ namespace Office365Checker
                 String sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) " +
                          "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
-                SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
+                using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
                 insertCommand.CommandText = sql;
                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                 insertCommand.Parameters.AddWithValue("$json", json);
@@ -183,7 +183,7 @@ namespace Office365Checker
                                          + srv.subKey + ",'"
                                          + objectType + "', $json)";
 
-                                SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
+                                using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
                                 insertCommand.CommandText = sql;
                                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                                 insertCommand.Parameters.AddWithValue("$json", json);
@@ -199,8 +199,7 @@ namespace Office365Checker
                     }
                     catch (Exception e)
                     {
-                        // Exceptions are logged under (30G)b but are not returned as failure;
-                        // execution falls through to return true.
+                        // Exceptions are logged under (30G)b and returned as failure.
                         String exceptionText = e.Message + ((e.InnerException != null) ? "\n" + e.InnerException.Message : " -Keine zusätzlichen Infos-");
                         using (StreamWriter w = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
                         {
@@ -210,6 +209,7 @@ namespace Office365Checker
                             w.WriteLine("-------------------------------------------------------");
                             w.Close();
                         }
+                        return false;
                     }
                 }
                 else
@@ -230,7 +230,7 @@ namespace Office365Checker
                     String sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) " +
                              "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
-                    SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
+                    using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
                     insertCommand.CommandText = sql;
                     insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                     insertCommand.Parameters.AddWithValue("$json", json);

@@ -305,7 +305,7 @@ namespace Office365Checker
                                         // Each result object yields exactly one pair. An entry
                                         // without '=' makes tmp[1] throw. That exception goes to
                                         // the outer catch and skips all remaining sub-keys.
-                                        string[] tmp = strEntry.Substring(2, strEntry.Length - 3).Split('=');
+                                        string[] tmp = strEntry.Substring(2, strEntry.Length - 3).Split(new[] { '=' }, 2);
                                         Param.name = tmp[0];
                                         Param.value = tmp[1];
                                         JSON.Add(Param);
@@ -344,10 +344,10 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            // Only the text between the first and the second '='
-                                            // is kept as the value. An item without '=' throws and
-                                            // ends processing of all remaining sub-keys.
-                                            string[] tmp = item.Split('=');
+                                            // The text after the first '=' is kept as the value. An
+                                            // item without '=' throws and ends processing of all
+                                            // remaining sub-keys.
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -380,7 +380,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -413,7 +413,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -446,7 +446,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -479,7 +479,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -512,7 +512,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -545,7 +545,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -581,7 +581,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -616,7 +616,7 @@ namespace Office365Checker
                                         foreach (var item in tmpPar)
                                         {
                                             var Param = new KeyValue();
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             Param.name = tmp[0];
                                             Param.value = tmp[1];
                                             JSON.Add(Param);
@@ -654,7 +654,7 @@ namespace Office365Checker
                                         // name=; accountSkuId=; totalUnits=2; consumedUnits=0; availableUnits=0}
                                         foreach (var item in tmpPar)
                                         {
-                                            string[] tmp = item.Split('=');
+                                            string[] tmp = item.Split(new[] { '=' }, 2);
                                             // The first property has no leading space after the
                                             // '@{' is cut off. All later ones do, which is why the
                                             // names compared below start with a space. If the
@@ -699,7 +699,7 @@ namespace Office365Checker
                             // Sub-key 0 is stored as 0, matching the placeholder and error rows
                             // above.
                             string Cmd = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID," + service.key + "," + service.subKey + ",@objectType, @json)";
-                            Microsoft.Data.Sqlite.SqliteCommand cmd = new Microsoft.Data.Sqlite.SqliteCommand(Cmd, App.DBconn);
+                            using Microsoft.Data.Sqlite.SqliteCommand cmd = new Microsoft.Data.Sqlite.SqliteCommand(Cmd, App.DBconn);
                             cmd.CommandText = Cmd;
                             cmd.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                             cmd.Parameters.AddWithValue("@objectType", objectType);

@@ -200,7 +200,7 @@ namespace Office365Checker
 
                                 command = new PSCommand();
                                 command.AddCommand("Invoke-Command");
-                                command.AddParameter("ScriptBlock", ScriptBlock.Create("param($id) Get-AzureADServiceAppRoleAssignment -ObjectId $id"));
+                                command.AddParameter("ScriptBlock", ScriptBlock.Create("param($id) Get-AzureADServiceAppRoleAssignment -ObjectId $id -All $true"));
                                 command.AddParameter("ArgumentList", new object[] { objId });
                                 pS.Commands = command;
                                 // The script returns all role assignments of the principal. Each
@@ -283,7 +283,7 @@ namespace Office365Checker
                         // key and subkey come from the service entry, so the row can be matched to
                         // its service later.
                         string sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID,@key,@subkey,@objectType, @JSON)";
-                        SqliteCommand sqlCmd = new SqliteCommand(sql, App.DBconn);
+                        using SqliteCommand sqlCmd = new SqliteCommand(sql, App.DBconn);
                         sqlCmd.CommandText = sql;
                         sqlCmd.Parameters.AddWithValue("@reportUID", (object)reportGUID ?? DBNull.Value);
                         sqlCmd.Parameters.AddWithValue("@key", item.key);

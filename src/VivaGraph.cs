@@ -31,11 +31,12 @@ namespace Office365Checker
                 //
                 foreach (Service srv in services)
                 {
-                    // objectType and infoBlob are declared outside the loop, so a key-500 service
-                    // with an unhandled subKey inserts whatever the previous service left behind,
-                    // or empty strings for the first one.
+                    // objectType and blnReturn start anew for each key-500 service, so one with an
+                    // unhandled subKey or a failed role lookup is skipped alone.
                     if (srv.key == 500)
                     {
+                        objectType = "";
+                        blnReturn = true;
                         App.debugKey = "500-0";
                         App.runningInfo.Component = "Viva_Insights";
                         App.runningInfo.Elapsed = App.runningInfo.Elapsed +1;
@@ -56,14 +57,13 @@ namespace Office365Checker
                             App.debugKey = "500-10";
                             AAD_Roles viva_Roles = new AAD_Roles();
 
-                            // A false result leaves blnReturn false for every later service in
-                            // this call, so their rows are skipped too.
+                            // A false result skips this service's row.
                             blnReturn = await getAdmins(viva_Roles);
 
                             infoBlob = Newtonsoft.Json.JsonConvert.SerializeObject(viva_Roles);
                             objectType = "Viva_InsightsRoles";
                         }
-                        if (blnReturn)
+                        if (blnReturn && objectType != "")
                         {
                             // Every double quote becomes € and every single quote becomes §;
                             // whatever reads the JSON column back has to reverse both replacements
@@ -75,7 +75,7 @@ namespace Office365Checker
                             "reportUID,[key], subkey,  objectType, JSON) VALUES(" +
                             "@reportUID, @key, @subkey, @objectType, @json)";
 
-                            var cmd = new Microsoft.Data.Sqlite.SqliteCommand(strSQL, App.DBconn);
+                            using var cmd = new Microsoft.Data.Sqlite.SqliteCommand(strSQL, App.DBconn);
                             cmd.CommandText = strSQL;
                             cmd.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                             cmd.Parameters.AddWithValue("@key", srv.key);

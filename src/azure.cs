@@ -404,13 +404,13 @@ namespace Office365Checker
                                                 cmd.AddCommand("Invoke-Command");
                                                 // Resolves the assignment's subject to find out its
                                                 // object type. Only ServicePrincipal, User and Group
-                                                // are handled. Any other type leaves the members
-                                                // list empty.
+                                                // are handled. Any other type, or a deleted subject,
+                                                // leaves the members list empty.
                                                 cmd.AddParameter("ScriptBlock", ScriptBlock.Create("Get-AzureADObjectByObjectId -ObjectIds " + psQuote(assignment.subjectId)));
                                                 ps.Commands = cmd;
                                                 Collection<PSObject> psObjectDetails = ps.Invoke();
 
-                                                switch (psObjectDetails[0].Properties["ObjectType"].Value.ToString())
+                                                switch (psObjectDetails.FirstOrDefault()?.Properties["ObjectType"].Value.ToString())
                                                 {
                                                     case "ServicePrincipal":
                                                         AAD_User SPuser = new AAD_User();
