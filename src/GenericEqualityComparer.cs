@@ -17,6 +17,7 @@ namespace Office365Checker
     {
         public bool Equals(T x, T y)
         {
+            if (x == null || y == null) return x == y;
             var properties = typeof(T).GetProperties();
 
             var idProperty = properties.SingleOrDefault(p => p.Name == "id");

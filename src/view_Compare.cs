@@ -81,7 +81,7 @@ namespace Office365Checker
                     temp1 = (Newtonsoft.Json.Linq.JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(strCompare[z, 1]);
                     temp2 = (Newtonsoft.Json.Linq.JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(strOriginal[z, 1]);
                 }
-                // Starting sizes. The loop below decrements them each time a match is removed, so
+                // Starting sizes. The loop below resets them each time a match is removed, so
                 // a drop in Count() shows that the current item found an equal item on the other
                 // side.
                 int t1 = temp1.Count();
@@ -97,13 +97,12 @@ namespace Office365Checker
                         // while enumerating it would break the enumeration.
                         temp2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
                         // A shrink shows that at least one equal item was found on the other side,
-                        // so the current item is removed as well. t2 is lowered by one only, so
-                        // when several duplicates are removed at once, Count() stays below t2 and
-                        // the next item is removed as well even if it has no match.
+                        // so the current item is removed as well. t2 then takes the new count, so
+                        // the next item is removed only when it finds a match of its own.
                         if (temp2.Count() < t2)
                         {
                             temp1.Remove(jt);
-                            t2--;
+                            t2 = temp2.Count();
                             i--;
                         }
                     }
@@ -121,7 +120,7 @@ namespace Office365Checker
                         if (temp1.Count() < t1)
                         {
                             temp2.Remove(jt);
-                            t1--;
+                            t1 = temp1.Count();
                             i--;
                         }
                     }
@@ -188,14 +187,13 @@ namespace Office365Checker
                             if (results != null)
                             {
                                 // Properties are compared by position, not by key. This assumes
-                                // both objects list their properties in the same order, and the
-                                // partner needs at least as many properties as the item, or
-                                // temp2Item[k] throws.
+                                // both objects list their properties in the same order; only the
+                                // positions that both items have are compared.
                                 List<Newtonsoft.Json.Linq.JToken> temp1Item = item.ToList();
                                 // Only the first item with a matching key is used, so duplicate
                                 // keys on the other side are never compared.
                                 List<Newtonsoft.Json.Linq.JToken> temp2Item = results.FirstOrDefault().ToList();
-                                for (int k = 0; k < temp1Item.Count(); k++)
+                                for (int k = 0; k < Math.Min(temp1Item.Count(), temp2Item.Count()); k++)
                                 {
                                     // A property whose text contains members" is treated as an
                                     // array of member values and diffed item by item below, so a
@@ -225,7 +223,7 @@ namespace Office365Checker
                                                 if (tempArray2.Count() < t22)
                                                 {
                                                     tempArray1.Remove(jt);
-                                                    t22--;
+                                                    t22 = tempArray2.Count();
                                                     i--;
                                                 }
                                             }
@@ -241,7 +239,7 @@ namespace Office365Checker
                                                 if (tempArray1.Count() < t11)
                                                 {
                                                     tempArray2.Remove(jt);
-                                                    t11--;
+                                                    t11 = tempArray1.Count();
                                                     i--;
                                                 }
                                             }
@@ -325,10 +323,9 @@ namespace Office365Checker
                             {
                                 List<Newtonsoft.Json.Linq.JToken> temp1Item = item.ToList();
                                 List<Newtonsoft.Json.Linq.JToken> temp2Item = results.FirstOrDefault().ToList();
-                                // The loop bound is the older item's property count but temp1Item
-                                // (the newer item) is also indexed with k, so both objects need
-                                // the same number of properties.
-                                for (int k = 0; k < temp2Item.Count(); k++)
+                                // temp1Item is the newer item and temp2Item the older one; only
+                                // the positions that both have are compared.
+                                for (int k = 0; k < Math.Min(temp1Item.Count(), temp2Item.Count()); k++)
                                 {
 
                                     if (temp1Item[k].ToString().Contains("members\""))
@@ -338,8 +335,8 @@ namespace Office365Checker
                                         // tempArray1 holds the newer members and tempArray2 the
                                         // older ones, the reverse of the block above; the labels
                                         // further down follow this.
-                                        var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
-                                        var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
+                                        var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
+                                        var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
 
                                         int t11 = tempArray1.Count();
                                         int t22 = tempArray2.Count();
@@ -356,7 +353,7 @@ namespace Office365Checker
                                                 if (tempArray2.Count() < t22)
                                                 {
                                                     tempArray1.Remove(jt);
-                                                    t22--;
+                                                    t22 = tempArray2.Count();
                                                     i--;
                                                 }
                                             }
@@ -372,7 +369,7 @@ namespace Office365Checker
                                                 if (tempArray1.Count() < t11)
                                                 {
                                                     tempArray2.Remove(jt);
-                                                    t11--;
+                                                    t11 = tempArray1.Count();
                                                     i--;
                                                 }
                                             }
@@ -440,18 +437,18 @@ namespace Office365Checker
                     foreach (var kvp in original)
                     {
                         // Compares only the keys present in the older object, so a key that exists
-                        // only in the newer one is never listed.
-                        if (original.Value<string>(kvp.Key) != compare.Value<string>(kvp.Key))
+                        // only in the newer one is never listed. The JSON text is compared, so an
+                        // array or object value is compared too.
+                        if (original[kvp.Key]?.ToString() != compare[kvp.Key]?.ToString())
                         {
                             try
                             {
                                 // The "country" key is skipped on purpose and never reported.
                                 if (kvp.Key != "country")
                                 {
-                                    // If one side lacks the key, or holds null for it,
-                                    // Value<string>() returns null and ToString() throws; the
+                                    // If the newer side lacks the key, ToString() throws; the
                                     // catch then adds a German "comparison error" line instead.
-                                    deepDifference.Add(strOriginal[z, 0] + " " + kvp.Key + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_old + ": " + Environment.NewLine + original.Value<string>(kvp.Key).ToString() + Environment.NewLine + Office365Checker.Properties.Language.str_new + ": " + Environment.NewLine + compare.Value<string>(kvp.Key).ToString() + Environment.NewLine);
+                                    deepDifference.Add(strOriginal[z, 0] + " " + kvp.Key + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_old + ": " + Environment.NewLine + original[kvp.Key].ToString() + Environment.NewLine + Office365Checker.Properties.Language.str_new + ": " + Environment.NewLine + compare[kvp.Key].ToString() + Environment.NewLine);
                                 }
                             }
                             catch
@@ -538,7 +535,7 @@ namespace Office365Checker
                         if (temp2.Count() < t2)
                         {
                             temp1.Remove(jt);
-                            t2--;
+                            t2 = temp2.Count();
                             i--;
                         }
                     }
@@ -554,7 +551,7 @@ namespace Office365Checker
                         if (temp1.Count() < t1)
                         {
                             temp2.Remove(jt);
-                            t1--;
+                            t1 = temp1.Count();
                             i--;
                         }
                     }
@@ -610,7 +607,7 @@ namespace Office365Checker
                         {
                             List<Newtonsoft.Json.Linq.JToken> temp1Item = item.ToList();
                             List<Newtonsoft.Json.Linq.JToken> temp2Item = results.FirstOrDefault().ToList();
-                            for (int k = 0; k < temp1Item.Count(); k++)
+                            for (int k = 0; k < Math.Min(temp1Item.Count(), temp2Item.Count()); k++)
                             {
                                 if (temp1Item[k].ToString().Contains("members\""))
                                 {
@@ -630,7 +627,7 @@ namespace Office365Checker
                                             if (tempArray2.Count() < t22)
                                             {
                                                 tempArray1.Remove(jt);
-                                                t22--;
+                                                t22 = tempArray2.Count();
                                                 i--;
                                             }
                                         }
@@ -646,7 +643,7 @@ namespace Office365Checker
                                             if (tempArray1.Count() < t11)
                                             {
                                                 tempArray2.Remove(jt);
-                                                t11--;
+                                                t11 = tempArray1.Count();
                                                 i--;
                                             }
                                         }
@@ -720,15 +717,15 @@ namespace Office365Checker
                         {
                             List<Newtonsoft.Json.Linq.JToken> temp1Item = item.ToList();
                             List<Newtonsoft.Json.Linq.JToken> temp2Item = results.FirstOrDefault().ToList();
-                            for (int k = 0; k < temp2Item.Count(); k++)
+                            for (int k = 0; k < Math.Min(temp1Item.Count(), temp2Item.Count()); k++)
                             {
 
                                 if (temp1Item[k].ToString().Contains("members\""))
                                 {
 
 
-                                    var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
-                                    var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
+                                    var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
+                                    var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
 
                                     int t11 = tempArray1.Count();
                                     int t22 = tempArray2.Count();
@@ -744,7 +741,7 @@ namespace Office365Checker
                                             if (tempArray2.Count() < t22)
                                             {
                                                 tempArray1.Remove(jt);
-                                                t22--;
+                                                t22 = tempArray2.Count();
                                                 i--;
                                             }
                                         }
@@ -760,7 +757,7 @@ namespace Office365Checker
                                             if (tempArray1.Count() < t11)
                                             {
                                                 tempArray2.Remove(jt);
-                                                t11--;
+                                                t11 = tempArray1.Count();
                                                 i--;
                                             }
                                         }
@@ -833,11 +830,12 @@ namespace Office365Checker
         }
 
         /// <summary>
-        /// Appends the entry between dashed lines to a log file at a fixed path. If the folder does
-        /// not exist, StreamWriter throws, and the caller gets that exception too.
+        /// Appends the entry between dashed lines to a log file at a fixed path, creating the
+        /// folder if it does not exist.
         /// </summary>
         private void writeLog(string temp)
         {
+            Directory.CreateDirectory(@"C:\Data\office365checker");
             using (StreamWriter sw = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
             {
                 sw.WriteLine("-------------------------------------------------------");

@@ -36,12 +36,12 @@ namespace Office365Checker
             // then the newest, together with its template name. Column order matters, as values
             // are read by index: 0 GUID, 1 TemplateId, 2 RunDate, 4 Comment, 5 Baseline, 6
             // template name.
-            SqliteCommand cmd = new SqliteCommand("select a.GUID, a.TemplateId, a.RunDate, a.Result, a.Comment, a.Baseline,b.Name  from Reports as a, Templates as b  Where (a.TemplateID=b.ID  AND a.Result !='Fehlgeschlagen') ORDER By Baseline desc, datetime(RunDate) DESC", App.DBconn);
+            using SqliteCommand cmd = new SqliteCommand("select a.GUID, a.TemplateId, a.RunDate, a.Result, a.Comment, a.Baseline,b.Name  from Reports as a, Templates as b  Where (a.TemplateID=b.ID  AND a.Result !='Fehlgeschlagen') ORDER By Baseline desc, datetime(RunDate) DESC", App.DBconn);
             if (App.DBconn.State != ConnectionState.Open)
             {
                 App.DBconn.Open();
             }
-            SqliteDataReader reader = cmd.ExecuteReader();
+            using SqliteDataReader reader = cmd.ExecuteReader();
             if (reader.HasRows)
             {
                 while (reader.Read())
@@ -118,25 +118,24 @@ namespace Office365Checker
 
         /// <summary>
         /// Builds the detailed report in Word through COM and saves it as a PDF in the folder from
-        /// the docPath setting. Any exception, including Word not being installed, is swallowed and
-        /// only the cursor is reset. If a failure comes after Word has started, Quit is never
-        /// called and the Word process keeps running.
+        /// the docPath setting. Any exception, including Word not being installed, is shown in a
+        /// message, and a Word that has already started is quit.
         /// </summary>
         private void details_click(object sender, RoutedEventArgs e)
         {
             Cursor = Cursors.Wait;
+            Object docss = null;
             try
             {
                 int order = 0;
                 Microsoft.Office.Interop.Word.Documents docs;
-                Object docss = null;
 
                 // Format order of dates
                 try
                 {
                     // The dates are first parsed with the current culture and then, on a
                     // FormatException, as German dates. A date that fails both throws from inside
-                    // the catch and ends in the outer empty catch, so no report is made.
+                    // the catch and ends in the outer catch, so no report is made.
                     if (DateTime.Parse(strOriginalDate) > DateTime.Parse(strCompareDate))
                     {
                         // order 1 means the report on the left is the newer one, so getDifference
@@ -251,15 +250,18 @@ namespace Office365Checker
                 Cursor = Cursors.Arrow;
 
                 ((Microsoft.Office.Interop.Word._Application)docss).Quit(ref missingValue, ref missingValue, ref missingValue);
+                docss = null;
 
                 if (System.Windows.MessageBox.Show(Office365Checker.Properties.Language.str_PDFtext, Office365Checker.Properties.Language.str_SavePDF, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = App.Settings["docPath"] + "\\" + file, UseShellExecute = true });
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                object missingValue = System.Type.Missing;
+                if (docss != null) ((Microsoft.Office.Interop.Word._Application)docss).Quit(ref missingValue, ref missingValue, ref missingValue);
+                System.Windows.MessageBox.Show(ex.Message, Office365Checker.Properties.Language.str_error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             Cursor = Cursors.Arrow;
 
@@ -338,9 +340,7 @@ namespace Office365Checker
                 {
                     strOriginal[i, 0] = !reader.IsDBNull(0) ? reader.GetString(0) : "";
                     strOriginal[i, 1] = !reader.IsDBNull(1) ? reader.GetString(1) : "";
-                    // Only column 2 is checked for null, even when column 4 is the one being read;
-                    // a null English name throws in GetString.
-                    strOriginal[i, 2] = !reader.IsDBNull(2) ? reader.GetString(2 + language) : "";
+                    strOriginal[i, 2] = !reader.IsDBNull(2 + language) ? reader.GetString(2 + language) : "";
                     strOriginal[i, 3] = !reader.IsDBNull(3) ? reader.GetString(3) : "";
                     i++;
                 }
@@ -361,7 +361,7 @@ namespace Office365Checker
                 {
                     strCompare[i, 0] = !reader.IsDBNull(0) ? reader.GetString(0) : "";
                     strCompare[i, 1] = !reader.IsDBNull(1) ? reader.GetString(1) : "";
-                    strCompare[i, 2] = !reader.IsDBNull(2) ? reader.GetString(2 + language) : "";
+                    strCompare[i, 2] = !reader.IsDBNull(2 + language) ? reader.GetString(2 + language) : "";
                     strCompare[i, 3] = !reader.IsDBNull(3) ? reader.GetString(3) : "";
                     i++;
                 }
@@ -512,7 +512,7 @@ namespace Office365Checker
                 // and RunDate come first, the comment is column 4 and Baseline is column 7 of the
                 // Reports table.
                 string query = "SELECT * FROM Reports WHERE TemplateId=@templateId AND GUID !=@guid AND Result !='Fehlgeschlagen' ORDER By  RunDate desc";
-                SqliteCommand cmd = new SqliteCommand(query, App.DBconn);
+                using SqliteCommand cmd = new SqliteCommand(query, App.DBconn);
                 cmd.Parameters.AddWithValue("@templateId", selected.templateID);
                 cmd.Parameters.AddWithValue("@guid", selected.reportGUID ?? "");
                 // With left Shift held down, every report is listed: other templates, failed runs
@@ -526,7 +526,7 @@ namespace Office365Checker
                 {
                     App.DBconn.Open();
                 }
-                SqliteDataReader reader = cmd.ExecuteReader();
+                using SqliteDataReader reader = cmd.ExecuteReader();
                 if (reader.HasRows)
                 {
                     while (reader.Read())
