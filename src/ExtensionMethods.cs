@@ -10,9 +10,9 @@ namespace Office365Checker {
 		private static Action EmptyDelegate = delegate () { };
 
 		public static void Refresh(this UIElement uiElement) {
-			// The synchronous Invoke at Send priority returns only after the dispatcher has run
-			// the no-op delegate.
-			uiElement.Dispatcher.Invoke(DispatcherPriority.Send, EmptyDelegate);
+			// The synchronous Invoke at Render priority returns only after the dispatcher has run
+			// the pending layout and render work and then the no-op delegate.
+			uiElement.Dispatcher.Invoke(DispatcherPriority.Render, EmptyDelegate);
 		}
 	}
 }

@@ -53,6 +53,8 @@ namespace Office365Checker {
 		}
 
 		private void btn_save_Click(object sender, RoutedEventArgs e) {
+			// Without a chosen template the dialog stays open.
+			if(drp_Template.SelectedItem == null) return;
 			Boolean licensed = false;
 
 			if(rd_Certificate.IsChecked == true) {
@@ -257,7 +259,7 @@ namespace Office365Checker {
 		}
 
 		private void clearUserNameAndPassword() {
-			txt_password.SecurePassword.Clear();
+			txt_password.Clear();
 			txt_pw.Text = String.Empty;
 			txt_pw_1.Text = String.Empty;
 			txt_userName.Text = String.Empty;

@@ -19,7 +19,7 @@ namespace Office365Checker
         public bool getServices(int id)
         {
 
-            string strSQL = "SELECT Templates.Id, Services.[key], Services.subkey, Services.name, Services.picture " +
+            string strSQL = "SELECT Services.Id, Services.[key], Services.subkey, Services.name, Services.picture " +
                 "FROM Templates INNER JOIN " +
                 "Template_config ON Templates.Id = Template_config.TemplateId INNER JOIN " +
                 "Services ON Template_config.ServiceId = Services.Id " +
@@ -28,29 +28,27 @@ namespace Office365Checker
             // name_en.
             if (System.Threading.Thread.CurrentThread.CurrentUICulture.IetfLanguageTag != "de-DE")
             {
-                strSQL = "SELECT Templates.Id, Services.[key], Services.subkey, Services.name_en, Services.picture " +
+                strSQL = "SELECT Services.Id, Services.[key], Services.subkey, Services.name_en, Services.picture " +
                 "FROM Templates INNER JOIN " +
                 "Template_config ON Templates.Id = Template_config.TemplateId INNER JOIN " +
                 "Services ON Template_config.ServiceId = Services.Id " +
                 "WHERE(Templates.Id = " + id.ToString() + ")";
             }
 
-            Microsoft.Data.Sqlite.SqliteDataReader rdr;
-            var dbCmd = new Microsoft.Data.Sqlite.SqliteCommand(strSQL, App.DBconn);
+            using var dbCmd = new Microsoft.Data.Sqlite.SqliteCommand(strSQL, App.DBconn);
             try
             {
                 if (App.DBconn.State != System.Data.ConnectionState.Open)
                 {
                     App.DBconn.Open();
                 }
-                rdr = dbCmd.ExecuteReader();
+                using var rdr = dbCmd.ExecuteReader();
 
                 services = new Services();
                 while (rdr.Read())
                 {
                     Service srv = new Service();
-                    // Column 0 is Templates.Id, so every loaded service gets the template id as
-                    // its id, not the service's own row id.
+                    // Column 0 is the service's own row id.
                     srv.id = rdr.IsDBNull(0) ? 0 : rdr.GetInt32(0);
                     srv.key = rdr.IsDBNull(1) ? 0 : rdr.GetInt32(1);
                     srv.subKey = rdr.IsDBNull(2) ? 0 : rdr.GetInt32(2);

@@ -30,7 +30,7 @@ namespace Office365Checker
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            var q1 = new SqliteCommand("SELECT Count(GUID) FROM Reports", App.DBconn);
+            using var q1 = new SqliteCommand("SELECT Count(GUID) FROM Reports", App.DBconn);
             if (App.DBconn.State != ConnectionState.Open) App.DBconn.Open();
             var sdr = q1.ExecuteReader();
             // An aggregate COUNT always returns one row, 0 for an empty table, so this branch runs
@@ -41,16 +41,17 @@ namespace Office365Checker
                 txt_User.Text = sdr.GetInt32(0).ToString();
             }
 
-            var q2 = new SqliteCommand("SELECT Count(Id) FROM Templates", App.DBconn);
+            using var q2 = new SqliteCommand("SELECT Count(Id) FROM Templates", App.DBconn);
             if (App.DBconn.State != ConnectionState.Open) App.DBconn.Open();
-            // The first reader is not disposed before the second query runs on the same
-            // connection.
+            // The first reader is closed before the second query runs on the same connection.
+            sdr.Close();
             sdr = q2.ExecuteReader();
             if (sdr.HasRows)
             {
                 sdr.Read();
                 txt_Zusatz.Text = sdr.GetInt32(0).ToString();
             }
+            sdr.Close();
         }
     }
 }

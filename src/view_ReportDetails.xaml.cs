@@ -109,6 +109,7 @@ namespace Office365Checker
                 App.DBconn.Open();
             }
             rd = cmd.ExecuteReader();
+            this.exportReport.datasets.Clear();
             if (rd.HasRows)
             {
                 while (rd.Read())
@@ -754,7 +755,7 @@ namespace Office365Checker
                 {
                     // With filtering on, a role whose first member has the given name "0" is
                     // hidden.
-                    if (item.members[0].givenName == "0")
+                    if (item.members?.FirstOrDefault()?.givenName == "0")
                     {
                         addRecord = false;
                     }

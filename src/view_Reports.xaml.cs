@@ -417,6 +417,7 @@ namespace Office365Checker
                     w.WriteLine(DateTime.Now.ToString() + ": (saveReport) " + e.Message + Environment.NewLine);
                     w.Close();
                 }
+                MessageBox.Show(e.Message, Properties.Language.str_error, MessageBoxButton.OK, MessageBoxImage.Error);
 
             }
 
@@ -649,6 +650,7 @@ namespace Office365Checker
                             }
                             else //Füge Template als Import Template ein
                             {
+                                dmq.Close();
                                 SqliteCommand cmd2 = new SqliteCommand("INSERT INTO Templates(Name, Description,Active,ImportGUID, ImportID) Values(@name, 'Import',1,@dbid,@importId)", App.DBconn); //Template erstellen
                                 cmd2.Parameters.AddWithValue("@name", "[IMPORT] " + inReport.templateName);
                                 cmd2.Parameters.AddWithValue("@dbid", inReport.DBID ?? "");
@@ -667,7 +669,7 @@ namespace Office365Checker
                                 dmq.Close();
 
                             
-                            foreach (Dataset data in inReport.datasets)
+                            foreach (Dataset data in inReport.datasets.GroupBy(d => new { d.key, d.subkey }).Select(g => g.First()))
                                 {
                                     sqlCommand = "SELECT ID FROM Services WHERE [key]=@key AND subkey=@subkey";
                                     cmd.CommandText = sqlCommand;

@@ -82,6 +82,7 @@ namespace Office365Checker
                     SqliteDataReader rdr2 = cmd2.ExecuteReader();
                     rdr2.Read();
                     int Id = rdr2.GetInt32(0);
+                    rdr2.Close();
                     // Every ticked service box anywhere in the tree becomes one Template_config
                     // row, whether it is a main service or a sub service.
                     List<System.Windows.Controls.CheckBox> selectedCheckBoxes = new List<System.Windows.Controls.CheckBox>();
@@ -143,7 +144,7 @@ namespace Office365Checker
                 if (App.DBconn.State != System.Data.ConnectionState.Open)
                     App.DBconn.Open();
 
-                SqliteDataReader rdrS = cmdS.ExecuteReader();
+                using SqliteDataReader rdrS = cmdS.ExecuteReader();
                 if (rdrS.HasRows)
                 {
                     while (rdrS.Read())
@@ -313,7 +314,7 @@ namespace Office365Checker
                 // change from SystemColors.HighlightBrushKey when the treeview
                 // loses focus.  This is not the norm, so we manually Deselect
                 // this item to get the typical appearance.
-                ImageTreeViewItem twi = treeView.ItemContainerGenerator.ContainerFromItem(e.NewValue) as ImageTreeViewItem;
+                ImageTreeViewItem twi = newSelectedItem;
                 if (twi != null)
                     twi.IsSelected = false;
 

@@ -129,8 +129,7 @@ namespace Office365Checker
                 SqliteCommand cmd = new SqliteCommand("SELECT * FROM Reports Where TemplateId=" + ID.ToString(), App.DBconn);
                 if (App.DBconn.State != System.Data.ConnectionState.Open)
                     App.DBconn.Open();
-                // This reader is never closed, including on the early return.
-                SqliteDataReader rdr = cmd.ExecuteReader();
+                using SqliteDataReader rdr = cmd.ExecuteReader();
                 rdr.Read();
                 if (rdr.HasRows)
                 {

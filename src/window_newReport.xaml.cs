@@ -48,11 +48,11 @@ namespace Office365Checker
         /// </summary>
         public void getTemplates()
         {
-            var cmd = new SqliteCommand(
+            using var cmd = new SqliteCommand(
                 "SELECT Name, Id FROM Templates WHERE Active=1 ORDER  By Name", App.DBconn);
 
             if (App.DBconn.State != System.Data.ConnectionState.Open) App.DBconn.Open();
-            var r = cmd.ExecuteReader();
+            using var r = cmd.ExecuteReader();
             if (r.HasRows)
             {
                 while (r.Read())
