@@ -126,7 +126,7 @@ namespace Office365Checker
             App.Settings["ClientId"] = txt_clientId.Text;
             // The connection is opened only when it is not already open and is never closed here,
             // so it stays shared with the rest of the app.
-            var DBcommand = new SqliteCommand("", App.DBconn);
+            using var DBcommand = new SqliteCommand("", App.DBconn);
 
             if (App.DBconn.State != System.Data.ConnectionState.Open) App.DBconn.Open();
 
@@ -157,9 +157,7 @@ namespace Office365Checker
                     // every request sent through this HttpClient instance.
                     httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     httpClient.DefaultRequestHeaders.Accept.Clear();
-                    // This call blocks the UI thread until the response arrives, unlike the
-                    // awaited calls around it.
-                    var response = httpClient.GetAsync("https://graph.microsoft.com/v1.0/organization?$select=displayName,city").GetAwaiter().GetResult();
+                    var response = await httpClient.GetAsync("https://graph.microsoft.com/v1.0/organization?$select=displayName,city");
                     if (response.IsSuccessStatusCode)
                     {
                         var responseJSON = await response.Content.ReadAsStringAsync();
@@ -173,8 +171,9 @@ namespace Office365Checker
                     else
                     {
                         txt_block.Text = Office365Checker.Properties.Language.str_GraphLoginError;
-                        // The log path is absolute and fixed. If C:\Data\Office365Checker does not
-                        // exist, the StreamWriter constructor throws.
+                        // The log path is absolute and fixed; its folder is created if it does not
+                        // exist.
+                        Directory.CreateDirectory("C:\\Data\\Office365Checker");
                         using (StreamWriter writer = new StreamWriter("C:\\Data\\Office365Checker\\log.txt", true))
                         {
                             writer.WriteLine(DateTime.Now.ToString() + ": (Graph-GetToken) " + response.StatusCode.ToString() + ":  " + response.ReasonPhrase + Environment.NewLine);
@@ -215,7 +214,7 @@ namespace Office365Checker
         /// </summary>
         private void chk_useGraph_Checked(object sender, RoutedEventArgs e)
         {
-            var DBcommand = new SqliteCommand("", App.DBconn);
+            using var DBcommand = new SqliteCommand("", App.DBconn);
 
             if (App.DBconn.State != System.Data.ConnectionState.Open) App.DBconn.Open();
 
@@ -235,7 +234,7 @@ namespace Office365Checker
         /// </summary>
         private void chk_useGraph_Unchecked(object sender, RoutedEventArgs e)
         {
-            var DBcommand = new SqliteCommand("", App.DBconn);
+            using var DBcommand = new SqliteCommand("", App.DBconn);
 
             if (App.DBconn.State != System.Data.ConnectionState.Open) App.DBconn.Open();
 

@@ -392,10 +392,10 @@ namespace Office365Checker
                 if (mods.Length > 0)
                 {
 
-                    // Sorting is ordinal on the full path, not numeric. Version folders therefore
-                    // order as text, and "10.0.0" sorts before "9.0.0". The last entry is the one
-                    // shown as the installed version.
+                    // Version folders are sorted by their version number, so "10.0.0" comes after
+                    // "9.0.0". The last entry is the one shown as the installed version.
                     Array.Sort(mods);
+                    mods = mods.OrderBy(m => Version.TryParse(Path.GetFileName(m), out Version v) ? v : new Version()).ToArray();
                     string lastItem = mods.Last();
                     string version = lastItem.Substring(lastItem.LastIndexOf("\\") + 1, lastItem.Length - (lastItem.LastIndexOf("\\") + 1));
 
@@ -624,10 +624,10 @@ namespace Office365Checker
         {
             bool exists = false;
 
-            Runspace _runspace = RunspaceFactory.CreateRunspace();
+            using Runspace _runspace = RunspaceFactory.CreateRunspace();
             _runspace.Open();
 
-            PowerShell ps = PowerShell.Create();
+            using PowerShell ps = PowerShell.Create();
             ps.Runspace = _runspace;
 
             PSCommand psCommand = new PSCommand();
@@ -731,10 +731,10 @@ namespace Office365Checker
         {
             try
             {
-                Runspace _runspace = RunspaceFactory.CreateRunspace();
+                using Runspace _runspace = RunspaceFactory.CreateRunspace();
                 _runspace.Open();
 
-                PowerShell ps = PowerShell.Create();
+                using PowerShell ps = PowerShell.Create();
                 ps.Runspace = _runspace;
 
                 PSCommand psCommand = new PSCommand();

@@ -63,7 +63,7 @@ namespace Office365Checker
                 txt_lastBackup.Text = DateTime.Now.ToString();
                 // Only updates an existing lastBackup row; if the row is missing, nothing is
                 // written and no error is raised.
-                var q1 = new SqliteCommand("UPDATE Settings SET Value = @value WHERE Type= 'lastBackup'", App.DBconn);
+                using var q1 = new SqliteCommand("UPDATE Settings SET Value = @value WHERE Type= 'lastBackup'", App.DBconn);
                 q1.Parameters.AddWithValue("@value", txt_lastBackup.Text);
                 if (App.DBconn.State != ConnectionState.Open) App.DBconn.Open();
                 q1.ExecuteNonQuery();
@@ -81,9 +81,9 @@ namespace Office365Checker
             {
                 txt_DBPath.Text = Settings.Default.DBPath;
 
-                var q1 = new SqliteCommand("SELECT Value FROM Settings WHERE Type= 'lastBackup'", App.DBconn);
+                using var q1 = new SqliteCommand("SELECT Value FROM Settings WHERE Type= 'lastBackup'", App.DBconn);
                 if (App.DBconn.State != ConnectionState.Open) App.DBconn.Open();
-                var sdr = q1.ExecuteReader();
+                using var sdr = q1.ExecuteReader();
                 // The result of Read is ignored; with no row, GetString throws and the catch
                 // supplies the fallback text.
                 sdr.Read();
@@ -216,6 +216,7 @@ namespace Office365Checker
                 }
 
                 txt_DBPath.Text = filepath;
+                App.DBconn.Dispose();
                 App.DBconn = new SqliteConnection(@"Data Source=" + filepath);
                 // Saved last, so the setting changes only after the file was moved.
                 Settings.Default.DBPath = filepath;
@@ -236,6 +237,7 @@ namespace Office365Checker
             {
                 var filepath = dlgsave.FileName;
                 txt_DBPath.Text = filepath;
+                App.DBconn.Dispose();
                 App.DBconn = new SqliteConnection(@"Data Source=" + filepath);
                 Settings.Default.DBPath = filepath;
                 Settings.Default.Save();

@@ -152,6 +152,7 @@ namespace Office365Checker
         private void showSettings()
         {
             txt_User.Text = App.Settings["AuditUser"];
+            cb_Drucker.Text = App.Settings["Printer"];
 
             // Any stored value other than "0", including an empty one, shows the proxy box as
             // checked.
