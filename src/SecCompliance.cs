@@ -954,8 +954,8 @@ namespace Office365Checker
                                     scED.status = psObject.Properties["Status"].Value.ToString();
                                     scED.created = psObject.Properties["CreatedDateTime"].Value.ToString();
                                     scED.advanced = "basic";
-                                    scED.description = psObject.Properties["Description"].Value.ToString();
-                                    scED.lastModified = psObject.Properties["LastModifiedBy"].Value.ToString();
+                                    scED.description = Convert.ToString(psObject.Properties["Description"].Value);
+                                    scED.lastModified = Convert.ToString(psObject.Properties["LastModifiedBy"].Value);
 
                                     cmdPS = new PSCommand();
                                     cmdPS.AddCommand("Invoke-Command");
@@ -1054,8 +1054,8 @@ namespace Office365Checker
                                     scED.status = psObject.Properties["Status"].Value.ToString();
                                     scED.created = psObject.Properties["CreatedDateTime"].Value.ToString();
                                     scED.advanced = "advanced";
-                                    scED.description = psObject.Properties["Description"].Value.ToString();
-                                    scED.lastModified = psObject.Properties["LastModifiedBy"].Value.ToString();
+                                    scED.description = Convert.ToString(psObject.Properties["Description"].Value);
+                                    scED.lastModified = Convert.ToString(psObject.Properties["LastModifiedBy"].Value);
 
                                     // From here on a new PowerShell instance is used, bound below
                                     // to the same runspace. Because of that binding the remote
@@ -1423,7 +1423,7 @@ namespace Office365Checker
                                 {
                                     scR.name = psObject.Properties["id"].Value.ToString();
                                 }
-                                scR.description = psObject.Properties["Description"].Value.ToString();
+                                scR.description = Convert.ToString(psObject.Properties["Description"].Value);
                                 if (psObject.Properties["Roles"].Value != null) {
                                     // Split values   .....Management_WRK464QIG6BJ22217E,.....Management_FSOJG25KI3T9HQUIOTVA,.....Management_F5JIAQ0HSQ2N8RBJRP84,
                                     string split = psObject.Properties["Roles"].Value.ToString();
