@@ -42,19 +42,19 @@ public class Exchange
         Runspace runspace = RunspaceFactory.CreateRunspace();
         runspace.Open();
 
-        PowerShell S = PowerShell.Create();
-        S.Runspace = runspace;
+        PowerShell shell = PowerShell.Create();
+        shell.Runspace = runspace;
 
         PSCommand command = new PSCommand();
-        S.AddScript("Set-ExecutionPolicy -ExecutionPolicy RemoteSigned -Scope Process");
-        S.Invoke();
+        shell.AddScript("Set-ExecutionPolicy -ExecutionPolicy RemoteSigned -Scope Process");
+        shell.Invoke();
 
         // Publishes $Credential for the credential-based Connect-ExchangeOnline and New-PSSession
         // scripts queued further down.
-        if (App.Settings["useMFA"] == "0") S.Runspace.SessionStateProxy.SetVariable("Credential", new PSCredential(App.userName, App.password));
+        if (App.Settings["useMFA"] == "0") shell.Runspace.SessionStateProxy.SetVariable("Credential", new PSCredential(App.userName, App.password));
         // Presets $Session so the legacy Remove-PSSession in the finally block refers to a defined
         // variable.
-        S.Runspace.SessionStateProxy.SetVariable("Session", "");
+        shell.Runspace.SessionStateProxy.SetVariable("Session", "");
 
         //Proxy Coinfig
         Collection<PSObject> psResults = new Collection<PSObject>();
@@ -62,18 +62,18 @@ public class Exchange
         // object is exposed as $PSSessionOption for the proxy variants of the connect script.
         if (App.Settings["useProxy"] == "1")
         {
-            S.AddScript("New-PSSessionOption -ProxyAccessType IEConfig ");
-            psResults = S.Invoke();
+            shell.AddScript("New-PSSessionOption -ProxyAccessType IEConfig ");
+            psResults = shell.Invoke();
             // On failure $PSSessionOption stays unset. The errors are logged and the run
             // continues.
-            if (!S.HadErrors)
+            if (!shell.HadErrors)
             {
-                S.Runspace.SessionStateProxy.SetVariable("PSSessionOption", psResults[0]);
+                shell.Runspace.SessionStateProxy.SetVariable("PSSessionOption", psResults[0]);
             }
             else
             {
                 string errors = "Fehler bei Proxy Einstellungen:" + Environment.NewLine;
-                foreach (ErrorRecord err in S.Streams.Error)
+                foreach (ErrorRecord err in shell.Streams.Error)
                 {
                     errors += err.ToString() + Environment.NewLine;
                 }
@@ -90,10 +90,10 @@ public class Exchange
 
         // These three scripts are only queued here. They run on the next Invoke, ahead of the
         // connect script, so that modules in the local PS folder can be resolved.
-        S.Runspace.SessionStateProxy.SetVariable("p", "");
-        S.AddScript("$p = [Environment]::GetEnvironmentVariable('PSModulePath')");
-        S.AddScript("$p += '; C:\\Data\\Office365Checker\\PS\\'");
-        S.AddScript("[Environment]::SetEnvironmentVariable('PSModulePath',$p)");
+        shell.Runspace.SessionStateProxy.SetVariable("p", "");
+        shell.AddScript("$p = [Environment]::GetEnvironmentVariable('PSModulePath')");
+        shell.AddScript("$p += '; C:\\Data\\Office365Checker\\PS\\'");
+        shell.AddScript("[Environment]::SetEnvironmentVariable('PSModulePath',$p)");
 
         // The connect script is chosen from the settings. EXOV2 picks the module cmdlet over the
         // legacy remote session, useMFA picks an interactive sign-in by user principal name over
@@ -104,30 +104,30 @@ public class Exchange
             {
                 if (App.Settings["useMFA"] == "0")
                 {
-                    if (App.Settings["useProxy"] == "0") S.AddScript("Connect-Exchangeonline -Credential $Credential");
-                    else S.AddScript("Connect-Exchangeonline -Credential $Credential -PSSessionOption $PSSessionOption");
+                    if (App.Settings["useProxy"] == "0") shell.AddScript("Connect-Exchangeonline -Credential $Credential");
+                    else shell.AddScript("Connect-Exchangeonline -Credential $Credential -PSSessionOption $PSSessionOption");
                 }
                 else
                 {
-                    if (App.Settings["useProxy"] == "0") S.AddScript("Connect-Exchangeonline -UserPrincipalName " + quote(App.userName));
-                    else S.AddScript("Connect-Exchangeonline -UserPrincipalName " + quote(App.userName) + " -PSSessionOption $PSSessionOption");
+                    if (App.Settings["useProxy"] == "0") shell.AddScript("Connect-Exchangeonline -UserPrincipalName " + quote(App.userName));
+                    else shell.AddScript("Connect-Exchangeonline -UserPrincipalName " + quote(App.userName) + " -PSSessionOption $PSSessionOption");
                 }
             }
             else
             {
                 // old connection
-                S.AddScript("$Session = New-PSSession –ConfigurationName Microsoft.Exchange -ConnectionUri https://outlook.office365.com/powershell-liveid/ -Credential $Credential -Authentication Basic -AllowRedirection");
-                S.AddScript("Import-PSSession $Session");
+                shell.AddScript("$Session = New-PSSession –ConfigurationName Microsoft.Exchange -ConnectionUri https://outlook.office365.com/powershell-liveid/ -Credential $Credential -Authentication Basic -AllowRedirection");
+                shell.AddScript("Import-PSSession $Session");
             }
         }
         else
         {
             //Certificate connection if exov2
-            S.Invoke();
-            S.Commands.Clear();
+            shell.Invoke();
+            shell.Commands.Clear();
             // The certificate password, app id and organization go through quote so that special
             // characters cannot alter the command.
-            S.AddScript("Connect-ExchangeOnline -CertificateFilePath " + quote(App.certPath) + " -CertificatePassword (ConvertTo-SecureString " + quote(App.certPassword) + " -AsPlainText -Force) -AppID " + quote(App.Settings["ClientId"]) + " -Organization " + quote(App.certDomain));
+            shell.AddScript("Connect-ExchangeOnline -CertificateFilePath " + quote(App.certPath) + " -CertificatePassword (ConvertTo-SecureString " + quote(App.certPassword) + " -AsPlainText -Force) -AppID " + quote(App.Settings["ClientId"]) + " -Organization " + quote(App.certDomain));
         }
         App.runningInfo.Component = "Exchange: Connecting";
 
@@ -136,7 +136,7 @@ public class Exchange
         {
             // The connect script throwing is fatal. Errors written to the error stream are not,
             // and are handled after this block.
-            psObjects = S.Invoke();
+            psObjects = shell.Invoke();
 
 
         }
@@ -151,16 +151,16 @@ public class Exchange
                 sw.Close();
             }
             runspace.Close();
-            S.Dispose();
+            shell.Dispose();
             runspace.Dispose();
             return false;
         }
 
         // Login errors reported on the stream are logged, but collection still proceeds.
-        if (S.Streams.Error.Count > 0)
+        if (shell.Streams.Error.Count > 0)
         {
             string errors = "Fehler bei der Anmeldung mit PowerShell:" + Environment.NewLine;
-            foreach (ErrorRecord err in S.Streams.Error)
+            foreach (ErrorRecord err in shell.Streams.Error)
             {
                 errors += err.ToString() + Environment.NewLine;
             }
@@ -182,14 +182,14 @@ public class Exchange
             command.AddParameter("Name", "AzureAD");
             command.AddParameter("Force", true);
             command.AddParameter("Scope", "Global");
-            S.Commands = command;
-            S.Invoke();
+            shell.Commands = command;
+            shell.Invoke();
             command = new PSCommand();
             command.AddCommand("Connect-AzureAD");
             if (App.Settings["useMFA"] == "0") command.AddParameter("Credential", Credential);
             else command.AddParameter("AccountID", App.userName);
-            S.Commands = command;
-            S.Invoke();
+            shell.Commands = command;
+            shell.Invoke();
         }
         else if (App.useCertificate)
         {
@@ -207,10 +207,10 @@ public class Exchange
                     sw.WriteLine("-------------------------------------------------------");
                     sw.Close();
                 }
-                S.Commands.Clear();
-                S.AddScript("Disconnect-ExchangeOnline");
-                S.Invoke();
-                S.Dispose();
+                shell.Commands.Clear();
+                shell.AddScript("Disconnect-ExchangeOnline");
+                shell.Invoke();
+                shell.Dispose();
                 runspace.Dispose();
                 return false;
             }
@@ -236,12 +236,12 @@ public class Exchange
                         command = new PSCommand();
                         command.AddCommand("Invoke-Command");
                         command.AddParameter("ScriptBlock", ScriptBlock.Create("Get-OrganizationConfig |Select-Object Displayname, DefaultMailboxRegion, ReadTrackingEnabled, SharePointUrl, CustomerLockboxEnabled, AuditDisabled"));
-                        S.Commands = command;
+                        shell.Commands = command;
                         App.runningInfo.Component = "Exchange: Organization";
                         // Elapsed is a progress counter, incremented once for each collection
                         // step.
                         App.runningInfo.Elapsed += 1;
-                        Collection<PSObject> psObjectsO = S.Invoke();
+                        Collection<PSObject> psObjectsO = shell.Invoke();
 
                         try
                         {
@@ -282,20 +282,20 @@ public class Exchange
                         command.AddParameter("ScriptBlock", ScriptBlock.Create(
                             "Get-TransportRule"
                         ));
-                        S.Commands = command;
+                        shell.Commands = command;
                         App.runningInfo.Component = "Exchange: Transport Rules";
                         App.runningInfo.Elapsed += 1;
-                        Collection<PSObject> psObjectsTR = S.Invoke();
+                        Collection<PSObject> psObjectsTR = shell.Invoke();
                         // Identity, WhenChanged and State are read without null checks. A missing
                         // one throws to the outer catch and aborts the whole run.
                         foreach (PSObject tr in psObjectsTR)
                         {
-                            EX_TrpRule T = new EX_TrpRule();
-                            T.identity = tr.Properties["Identity"].Value.ToString();
-                            T.description = (tr.Properties["Description"].Value != null ? tr.Properties["Description"].Value.ToString() : "no Description");
-                            T.whenChanged = tr.Properties["WhenChanged"].Value.ToString();
-                            T.state = tr.Properties["State"].Value.ToString();
-                            transportRules.Add(T);
+                            EX_TrpRule transportRule = new EX_TrpRule();
+                            transportRule.identity = tr.Properties["Identity"].Value.ToString();
+                            transportRule.description = (tr.Properties["Description"].Value != null ? tr.Properties["Description"].Value.ToString() : "no Description");
+                            transportRule.whenChanged = tr.Properties["WhenChanged"].Value.ToString();
+                            transportRule.state = tr.Properties["State"].Value.ToString();
+                            transportRules.Add(transportRule);
                         }
 
                         objType = "Ex_TrpRules";
@@ -308,17 +308,17 @@ public class Exchange
                         command = new PSCommand();
                         command.AddCommand("Invoke-Command");
                         command.AddParameter("ScriptBlock", ScriptBlock.Create("Get-Mailbox -filter {LitigationHoldEnabled -eq $true}"));
-                        S.Commands = command;
+                        shell.Commands = command;
                         App.runningInfo.Component = "Exchange: Litigation Hold";
                         App.runningInfo.Elapsed += 1;
-                        Collection<PSObject> psObjectsLit = S.Invoke();
+                        Collection<PSObject> psObjectsLit = shell.Invoke();
                         // No mailbox on hold still produces a single "None found" row, so the
                         // report always has an entry for this check.
                         if (psObjectsLit.Count > 0)
                         {
-                            int num = 0;
+                            int excludedCount = 0;
                             // add marks whether the current mailbox is in scope. It is reset after
-                            // every mailbox. num counts the excluded mailboxes for the summary
+                            // every mailbox. excludedCount counts the excluded mailboxes for the summary
                             // row.
                             bool add = true;
                             foreach (PSObject lit in psObjectsLit)
@@ -335,8 +335,8 @@ public class Exchange
                                         command.AddCommand("Invoke-Command");
                                         string text = "Get-AzureADUser -ObjectID " + quote(lit.Properties["UserPrincipalName"].Value.ToString()) + " |Select-Object " + quote(App.restrictionField);
                                         command.AddParameter("ScriptBlock", ScriptBlock.Create(text));
-                                        S.Commands = command;
-                                        Collection<PSObject> psObjects2 = S.Invoke();
+                                        shell.Commands = command;
+                                        Collection<PSObject> psObjects2 = shell.Invoke();
                                         // In this check, a lookup that does not return exactly one
                                         // user with the attribute set counts the mailbox as out of
                                         // scope.
@@ -348,13 +348,13 @@ public class Exchange
                                             }
                                             else
                                             {
-                                                num++;
+                                                excludedCount++;
                                                 add = false;
                                             }
                                         }
                                         else
                                         {
-                                            num++;
+                                            excludedCount++;
                                             add = false;
                                         }
                                     }
@@ -395,13 +395,13 @@ public class Exchange
                                             }
                                             else
                                             {
-                                                num++;
+                                                excludedCount++;
                                                 add = false;
                                             }
                                         }
                                         else
                                         {
-                                            num++;
+                                            excludedCount++;
                                             add = false;
                                         }
                                     }
@@ -420,14 +420,14 @@ public class Exchange
                             // Excluded mailboxes are not listed one by one. They are folded into
                             // one summary row, for example "3" followed by the localized user
                             // text.
-                            if (num>0)
+                            if (excludedCount>0)
                             {
                                 Ex_Litigation litigation = new Ex_Litigation();
                                 litigation.displayName = Properties.Language.str_outOfScope;
                                 litigation.litigationOwner = "Out of scope";
                                 litigation.retentionPolicy = "Out of scope";
                                 litigation.retentionComment = "Out of scope";
-                                litigation.userPrincipal = num.ToString()+" "+Properties.Language.str_user1;
+                                litigation.userPrincipal = excludedCount.ToString()+" "+Properties.Language.str_user1;
                                 litigations.Add(litigation);
                             }
                             objType = "Ex_Litigation";
@@ -462,32 +462,32 @@ public class Exchange
                     if (srv.subKey == 40)
                     {
                         App.debugKey = "200-40";
-                        Ex_Journals dlps = new Ex_Journals();
+                        Ex_Journals journals = new Ex_Journals();
                         command = new PSCommand();
                         command.AddCommand("Invoke-Command");
                         command.AddParameter("ScriptBlock", ScriptBlock.Create("get-JournalRule  |Select-Object Name, Recipient, JournalEmailAddress, Scope, Enabled, WhenChanged "));
-                        S.Commands = command;
+                        shell.Commands = command;
                         App.runningInfo.Component = "Exchange: Journal";
                         App.runningInfo.Elapsed += 1;
                         // The count of excluded recipients feeds the out-of-scope summary row
                         // after the loop.
-                        int num = 0;
+                        int excludedCount = 0;
                         string recipient = "";
-                        Collection<PSObject> psObjectsS = S.Invoke();
-                        foreach (PSObject lit in psObjectsS)
+                        Collection<PSObject> psObjectsJournal = shell.Invoke();
+                        foreach (PSObject journalRule in psObjectsJournal)
                         {
                             Ex_Journal journal = new Ex_Journal();
-                            journal.name = lit.Properties["Name"].Value.ToString();
+                            journal.name = journalRule.Properties["Name"].Value.ToString();
                             bool add = true;
                             // A journal rule without a recipient covers all external mail, so it
                             // gets a fixed label rather than a user to check.
-                            if (lit.Properties["Recipient"].Value == null)
+                            if (journalRule.Properties["Recipient"].Value == null)
                             {
                                 recipient = "All External";
                             }
                             else
                             {
-                                recipient = lit.Properties["Recipient"].Value.ToString();
+                                recipient = journalRule.Properties["Recipient"].Value.ToString();
                             }
                             if (App.isRestricted && App.restrictionField != "")
                             {
@@ -497,8 +497,8 @@ public class Exchange
                                     command.AddCommand("Invoke-Command");
                                     string text = "Get-AzureADUser -ObjectID "+ quote(recipient)+ " |Select-Object "+quote(App.restrictionField);
                                     command.AddParameter("ScriptBlock", ScriptBlock.Create(text));
-                                    S.Commands = command;
-                                    Collection<PSObject> psObjects2 = S.Invoke();
+                                    shell.Commands = command;
+                                    Collection<PSObject> psObjects2 = shell.Invoke();
                                     // Unlike the litigation check, a lookup that does not return
                                     // exactly one user with the attribute set keeps the rule in
                                     // scope. This includes "All External".
@@ -510,7 +510,7 @@ public class Exchange
                                         }
                                         else
                                         {
-                                            num++;
+                                            excludedCount++;
                                             add = false;
                                         }
                                     }
@@ -548,7 +548,7 @@ public class Exchange
                                         }
                                         else
                                         {
-                                            num++;
+                                            excludedCount++;
                                             add = false;
                                         }
                                     }
@@ -561,29 +561,29 @@ public class Exchange
                             }
                             // JournalEmailAddress, Scope, Enabled and WhenChanged are read without
                             // null checks. A missing one throws to the outer catch.
-                            journal.email = lit.Properties["JournalEmailAddress"].Value.ToString();
-                            journal.scope = lit.Properties["Scope"].Value.ToString();
-                            journal.enabled = ((lit.Properties["Enabled"].Value.ToString() == "False") ? false : true);
-                            journal.WhenChanged = lit.Properties["WhenChanged"].Value.ToString();
+                            journal.email = journalRule.Properties["JournalEmailAddress"].Value.ToString();
+                            journal.scope = journalRule.Properties["Scope"].Value.ToString();
+                            journal.enabled = ((journalRule.Properties["Enabled"].Value.ToString() == "False") ? false : true);
+                            journal.WhenChanged = journalRule.Properties["WhenChanged"].Value.ToString();
 
-                            if (add) dlps.Add(journal);
+                            if (add) journals.Add(journal);
                             add = true;
   
                             
                         }
-                        if (num > 0)
+                        if (excludedCount > 0)
                         {
                             Ex_Journal journal = new Ex_Journal();
                             journal.name = Properties.Language.str_outOfScope;
                             journal.email = "Out of scope";
                             journal.enabled = false;
                             journal.WhenChanged = "Out of scope";
-                            journal.recipient = num.ToString() + " " + Properties.Language.str_user1;
-                            dlps.Add(journal);
+                            journal.recipient = excludedCount.ToString() + " " + Properties.Language.str_user1;
+                            journals.Add(journal);
                         }
                         // "None found" is added only when the tenant returned no rules at all. If
                         // every rule was filtered out, only the summary row appears.
-                        if (psObjectsS.Count == 0)
+                        if (psObjectsJournal.Count == 0)
                         {
                             Ex_Journal journal = new Ex_Journal();
                             journal.name = "None found";
@@ -591,11 +591,11 @@ public class Exchange
                             journal.enabled = false;
                             journal.WhenChanged = "";
                             journal.recipient = "";
-                            dlps.Add(journal);
+                            journals.Add(journal);
 
                         }
                         objType = "Ex_Journal";
-                        jsonString = JsonConvert.SerializeObject(dlps);
+                        jsonString = JsonConvert.SerializeObject(journals);
                     }
                     if (srv.subKey == 50)
                     {
@@ -618,8 +618,8 @@ public class Exchange
                         command = new PSCommand();
                         command.AddCommand("Invoke-Command");
                         command.AddParameter("ScriptBlock", ScriptBlock.Create("Get-SupervisoryReviewPolicyV2 |Select-Object Name, Enabled, Mode"));
-                        S.Commands = command;
-                        Collection<PSObject> psObjectsAudit = S.Invoke();
+                        shell.Commands = command;
+                        Collection<PSObject> psObjectsAudit = shell.Invoke();
                         foreach (PSObject policy in psObjectsAudit)
                         {
                             SC_Audit pol = new SC_Audit();
@@ -632,8 +632,8 @@ public class Exchange
                             // Rules are fetched separately for each policy, and the policy name is
                             // passed as a quoted literal.
                             command.AddParameter("ScriptBlock", ScriptBlock.Create("Get-SupervisoryReviewRule -Policy " + quote(pol.name) + " |Select-Object RuleXML"));
-                            S.Commands = command;
-                            Collection<PSObject> psObjectsRules = S.Invoke();
+                            shell.Commands = command;
+                            Collection<PSObject> psObjectsRules = shell.Invoke();
                             foreach (PSObject rule in psObjectsRules)
                             {
                                 SC_AuditRule auditRule = new SC_AuditRule();
@@ -695,19 +695,19 @@ public class Exchange
         }
         finally
         {
-            S.Commands.Clear();
+            shell.Commands.Clear();
             if (App.Settings["EXOV2"] == "1")
             {
-                S.AddScript("Disconnect-ExchangeOnline");
+                shell.AddScript("Disconnect-ExchangeOnline");
             }
             else
             {
-                S.AddScript("Remove-PSSession $Session");
+                shell.AddScript("Remove-PSSession $Session");
             }
-            S.Invoke();
+            shell.Invoke();
             runspace.Close();
-            S.Runspace.Close();
-            S.Dispose();
+            shell.Runspace.Close();
+            shell.Dispose();
             runspace.Dispose();
         }
         return true;

@@ -174,12 +174,12 @@ namespace Office365Checker
             }
             catch (Exception ex)
             {
-                var logon120 = ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : " -Keine zusätzlichen Infos-");
+                var errorLog = ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : " -Keine zusätzlichen Infos-");
                 // Handling der Nachricht
                 using (StreamWriter sw = new StreamWriter(logPath, true))
                 {
                     sw.WriteLine("-------------------------------------------------------");
-                    sw.WriteLine(DateTime.Now.ToString() + ": (Logon120) "  + logon120 + Environment.NewLine);
+                    sw.WriteLine(DateTime.Now.ToString() + ": (Logon120) "  + errorLog + Environment.NewLine);
                     sw.WriteLine("-------------------------------------------------------");
                     sw.Close();
                 }
@@ -455,12 +455,12 @@ namespace Office365Checker
 
                             App.runningInfo.Component = "SecComp: Audit Config";
                             App.runningInfo.Elapsed += 1;
-                            Collection<PSObject> PSOutput4 = shell.Invoke();
+                            Collection<PSObject> auditConfig = shell.Invoke();
                             try
                             {
                                 // An empty result or a missing property lands in the catch, so the
                                 // setting is then reported as disabled instead of failing the run.
-                                scAdmin.enabled = PSOutput4[0].Properties["AdminAuditLogEnabled"].Value.ToString() == "True" ? true : false;
+                                scAdmin.enabled = auditConfig[0].Properties["AdminAuditLogEnabled"].Value.ToString() == "True" ? true : false;
                             }
                             catch
                             {
@@ -488,7 +488,7 @@ namespace Office365Checker
 
                             App.runningInfo.Component = "SecComp: AuditLog Retention";
                             App.runningInfo.Elapsed += 1;
-                            Collection<PSObject> PSOutput5 = shell.Invoke();
+                            Collection<PSObject> retentionPolicies = shell.Invoke();
 
                             // Any error, for example when retention policies cannot be read, is
                             // replaced by one localized explanatory entry instead of a partial
@@ -503,7 +503,7 @@ namespace Office365Checker
                             }
                             else
                             {
-                                foreach (PSObject psObject in PSOutput5)
+                                foreach (PSObject psObject in retentionPolicies)
                                 {
                                     // fill Collection
                                     SC_AuditLogRetention scAu = new SC_AuditLogRetention();
@@ -539,28 +539,28 @@ namespace Office365Checker
                             
                             App.runningInfo.Component = "SecComp: Retention Policies";
                             App.runningInfo.Elapsed += 1;
-                            foreach (PSObject rentPol in shell.Invoke())
+                            foreach (PSObject retPol in shell.Invoke())
                             {
                                 // fill Collection
                                 SC_RetentionPolicy scrPol = new SC_RetentionPolicy();
-                                scrPol.name = rentPol.Properties["Name"].Value != null ? rentPol.Properties["Name"].Value.ToString() : "";
-                                scrPol.type = rentPol.Properties["RetentionRuleTypes"].Value != null ? rentPol.Properties["RetentionRuleTypes"].Value.ToString() : "";
-                                scrPol.comment = rentPol.Properties["Comment"].Value != null ? rentPol.Properties["Comment"].Value.ToString() : "";
+                                scrPol.name = retPol.Properties["Name"].Value != null ? retPol.Properties["Name"].Value.ToString() : "";
+                                scrPol.type = retPol.Properties["RetentionRuleTypes"].Value != null ? retPol.Properties["RetentionRuleTypes"].Value.ToString() : "";
+                                scrPol.comment = retPol.Properties["Comment"].Value != null ? retPol.Properties["Comment"].Value.ToString() : "";
                                 // For hold, teams and enabled a missing value is stored as
                                 // "False", not as an empty string.
-                                scrPol.hold = rentPol.Properties["Type"].Value != null ? rentPol.Properties["Type"].Value.ToString() : "False";
-                                scrPol.teams = rentPol.Properties["TeamsPolicy"].Value != null ? rentPol.Properties["TeamsPolicy"].Value.ToString() : "False";
-                                scrPol.workload = rentPol.Properties["Workload"].Value != null ? rentPol.Properties["Workload"].Value.ToString() : "";
-                                scrPol.created = rentPol.Properties["WhenChanged"].Value != null ? rentPol.Properties["WhenChanged"].Value.ToString() : "";
-                                scrPol.creator = rentPol.Properties["CreatedBy"].Value != null ? rentPol.Properties["CreatedBy"].Value.ToString() : "";
-                                scrPol.enabled = rentPol.Properties["Enabled"].Value != null ? rentPol.Properties["Enabled"].Value.ToString() : "False";
-                                scrPol.mode = rentPol.Properties["Mode"].Value != null ? rentPol.Properties["Mode"].Value.ToString() : "";
+                                scrPol.hold = retPol.Properties["Type"].Value != null ? retPol.Properties["Type"].Value.ToString() : "False";
+                                scrPol.teams = retPol.Properties["TeamsPolicy"].Value != null ? retPol.Properties["TeamsPolicy"].Value.ToString() : "False";
+                                scrPol.workload = retPol.Properties["Workload"].Value != null ? retPol.Properties["Workload"].Value.ToString() : "";
+                                scrPol.created = retPol.Properties["WhenChanged"].Value != null ? retPol.Properties["WhenChanged"].Value.ToString() : "";
+                                scrPol.creator = retPol.Properties["CreatedBy"].Value != null ? retPol.Properties["CreatedBy"].Value.ToString() : "";
+                                scrPol.enabled = retPol.Properties["Enabled"].Value != null ? retPol.Properties["Enabled"].Value.ToString() : "False";
+                                scrPol.mode = retPol.Properties["Mode"].Value != null ? retPol.Properties["Mode"].Value.ToString() : "";
                                 // Rules
                                 cmdPS = new PSCommand();
                                 cmdPS.AddCommand("Invoke-Command");
                                 // Rules are looked up by the policy Guid. It is inserted unquoted,
                                 // which is fine for a GUID's characters.
-                                cmdPS.AddParameter("ScriptBlock", ScriptBlock.Create("Get-RetentionComplianceRule -Policy " + rentPol.Properties["Guid"].Value?.ToString()));
+                                cmdPS.AddParameter("ScriptBlock", ScriptBlock.Create("Get-RetentionComplianceRule -Policy " + retPol.Properties["Guid"].Value?.ToString()));
                                 if (App.Settings["EXOV2"] != "1")
                                 {
                                     cmdPS.AddParameter("Session", PSOutput[0]);
@@ -576,7 +576,7 @@ namespace Office365Checker
                                     // ComplianceTagProperty is used. If that item is empty, the
                                     // rule's own name, action, duration and expiration option are
                                     // stored instead.
-                                    if (rentPol.Properties["RetentionRuleTypes"].Value.ToString() == "Apply")
+                                    if (retPol.Properties["RetentionRuleTypes"].Value.ToString() == "Apply")
                                     {
                                         cmdPS = new PSCommand();
                                         cmdPS.AddCommand("Invoke-Command");
@@ -821,7 +821,7 @@ namespace Office365Checker
                             App.runningInfo.Component = "SecComp: Search";
                             App.runningInfo.Elapsed += 1;
                             shell.Streams.Error.Clear();
-                            Collection<PSObject> PSOutput6 = shell.Invoke();
+                            Collection<PSObject> searches = shell.Invoke();
                             if (shell.Streams.Error.Count() > 0)
                             {
                                 // Only this "not recognized" message, which appears when the
@@ -838,7 +838,7 @@ namespace Office365Checker
                             else
                             {
 
-                                foreach (PSObject psObject in PSOutput6)
+                                foreach (PSObject psObject in searches)
                                 {
                                     // The same command object is cleared and reused for each
                                     // search. Each search is queried again by name to select its
@@ -889,9 +889,9 @@ namespace Office365Checker
                             // The case admins are read first. If that fails with the "not
                             // recognized" message, the case list is skipped and one permissions
                             // note is stored.
-                            SC_eDiscoveries scËDs = new SC_eDiscoveries();
+                            SC_eDiscoveries scEDs = new SC_eDiscoveries();
                             SC_eDiscoveryAdmins scEDAs = new SC_eDiscoveryAdmins();
-                            scËDs.admins = scEDAs;
+                            scEDs.admins = scEDAs;
 
                             //eDiscovery-Admins
                             cmdPS = new PSCommand();
@@ -906,7 +906,7 @@ namespace Office365Checker
                             App.runningInfo.Component = "SecComp: eDiscovery";
                             App.runningInfo.Elapsed += 1;
                             shell.Streams.Error.Clear();
-                            Collection<PSObject> PSOutput7 = shell.Invoke();
+                            Collection<PSObject> caseAdmins = shell.Invoke();
 
                             if (shell.Streams.Error.Count() > 0)
                             {
@@ -916,12 +916,12 @@ namespace Office365Checker
                                     scED.name = "-- Fehlende Berechtigung --";
                                     scED.description = "Sie haben scheinbar keine Berechtigung um eDiscoveries auszuführen. Sie müssten Mitglied der Rollengruppe 'Discovery Management' sein. ";
                                     scED.advanced = "basic";
-                                    scËDs.Add(scED);
+                                    scEDs.Add(scED);
                                 }
                             }
                             else
                             {
-                                foreach (PSObject psObject in PSOutput7)
+                                foreach (PSObject psObject in caseAdmins)
                                 {
                                     // fill Collection
                                     AAD_User scEDu = new AAD_User();
@@ -980,19 +980,19 @@ namespace Office365Checker
                                         scED.members.Add(scEDu);
                                     }
 
-                                    scËDs.Add(scED);
+                                    scEDs.Add(scED);
                                 }
                             }
                             objektType = "SC_eDiscoveries";
-                            sc_value = Newtonsoft.Json.JsonConvert.SerializeObject(scËDs);
+                            sc_value = Newtonsoft.Json.JsonConvert.SerializeObject(scEDs);
                         }
                         if (service.subKey == 80)
                         {
                             // advanced eDiscoveries
                             App.debugKey = "120-80";
-                            SC_eDiscoveries scËDs = new SC_eDiscoveries();
+                            SC_eDiscoveries scEDs = new SC_eDiscoveries();
                             SC_eDiscoveryAdmins scEDAs = new SC_eDiscoveryAdmins();
-                            scËDs.admins = scEDAs;
+                            scEDs.admins = scEDAs;
 
                             //eDiscovery-Admins
                             cmdPS = new PSCommand();
@@ -1007,7 +1007,7 @@ namespace Office365Checker
                             App.runningInfo.Component = "SecComp: Advanced eDiscovery";
                             App.runningInfo.Elapsed += 1;
                             shell.Streams.Error.Clear();
-                            Collection<PSObject> PSOutput8 = shell.Invoke();
+                            Collection<PSObject> caseAdmins = shell.Invoke();
 
                             if (shell.Streams.Error.Count() > 0)
                             {
@@ -1019,12 +1019,12 @@ namespace Office365Checker
                                     // The same object type is used for basic and advanced cases;
                                     // the 'advanced' field tells them apart.
                                     scED.advanced = "advanced";
-                                    scËDs.Add(scED);
+                                    scEDs.Add(scED);
                                 }
                             }
                             else
                             {
-                                foreach (PSObject psObject in PSOutput8)
+                                foreach (PSObject psObject in caseAdmins)
                                 {
                                     // fill Collection
                                     AAD_User scEDu = new AAD_User();
@@ -1089,11 +1089,11 @@ namespace Office365Checker
                                         scEDu.email = psObject1.Properties["PrimarySmtpAddress"].Value.ToString();
                                         scED.members.Add(scEDu);
                                     }
-                                    scËDs.Add(scED);
+                                    scEDs.Add(scED);
                                 }
                             }
                             objektType = "SC_eDiscoveriesAdvanced";
-                            sc_value = Newtonsoft.Json.JsonConvert.SerializeObject(scËDs);
+                            sc_value = Newtonsoft.Json.JsonConvert.SerializeObject(scEDs);
                         }
 
                         if (service.subKey == 90)
@@ -1114,12 +1114,12 @@ namespace Office365Checker
                             App.runningInfo.Component = "SecComp: DSRs";
                             shell.Streams.Error.Clear();
                             App.runningInfo.Elapsed += 1;
-                            Collection<PSObject> PSOutput10 = shell.Invoke();
+                            Collection<PSObject> dsrCases = shell.Invoke();
 
                             // An empty result is treated like an error and reported as missing
                             // permissions. A tenant without DSR cases therefore shows the
                             // permissions note.
-                            if (shell.Streams.Error.Count() > 0 || PSOutput10.Count == 0)
+                            if (shell.Streams.Error.Count() > 0 || dsrCases.Count == 0)
                             {
                                 SC_DSR scEDu = new SC_DSR();
                                 scEDu.name = "-- Fehlende Berechtigung --";
@@ -1129,7 +1129,7 @@ namespace Office365Checker
                             }
                             else
                             {
-                                foreach (PSObject psObject in PSOutput10)
+                                foreach (PSObject psObject in dsrCases)
                                 {
                                     SC_DSR scDSR = new SC_DSR();
                                     scDSR.members = new SC_DSRmembers();
@@ -1391,7 +1391,7 @@ namespace Office365Checker
 
                             App.runningInfo.Component = "SecComp: Roles";
                             App.runningInfo.Elapsed += 1;
-                            Collection<PSObject> PSOutput9 = shell.Invoke();
+                            Collection<PSObject> roleGroups = shell.Invoke();
 
                             if (shell.HadErrors)
                             {
@@ -1409,7 +1409,7 @@ namespace Office365Checker
                                 }
                             }
 
-                            foreach (PSObject psObject in PSOutput9)
+                            foreach (PSObject psObject in roleGroups)
                             {
                                 // fill Collection
                                 SC_Role scR = new SC_Role();
@@ -1426,43 +1426,43 @@ namespace Office365Checker
                                 scR.description = Convert.ToString(psObject.Properties["Description"].Value);
                                 if (psObject.Properties["Roles"].Value != null) {
                                     // Split values   .....Management_WRK464QIG6BJ22217E,.....Management_FSOJG25KI3T9HQUIOTVA,.....Management_F5JIAQ0HSQ2N8RBJRP84,
-                                    string split = psObject.Properties["Roles"].Value.ToString();
+                                    string roleText = psObject.Properties["Roles"].Value.ToString();
                                     
                                     // With certificate logon, the Roles value is kept exactly as
                                     // returned, without extracting names.
                                     if (App.useCertificate == true)
                                     {
-                                        scR.roles = scR.roles + split;
+                                        scR.roles = scR.roles + roleText;
                                     }
                                     else
                                     {
                                         int start = 0;
                                         int ende = 0;
-                                        while (start < split.Length)
+                                        while (start < roleText.Length)
                                         {
                                             // The 16 is the length of "onmicrosoft.com/", so start
                                             // lands on the first character after that marker. For
                                             // example, "x.onmicrosoft.com/Org ManagementFFO…"
                                             // yields start just before "Org".
-                                            int marker = split.IndexOf("onmicrosoft.com/", start);
-                                            start = marker == -1 ? split.Length : marker + 16;
+                                            int marker = roleText.IndexOf("onmicrosoft.com/", start);
+                                            start = marker == -1 ? roleText.Length : marker + 16;
                                             // The role name ends where the next "FFO" begins. The
                                             // substring below stops one character earlier, to drop
                                             // the separator that precedes "FFO".
-                                            ende = split.IndexOf("FFO", start);
+                                            ende = roleText.IndexOf("FFO", start);
                                             // When no further "FFO" exists, the rest of the string
                                             // is taken as the last role name, and start is moved
                                             // to the end so the loop stops.
                                             if (ende == -1)
                                             {
-                                                scR.roles = scR.roles + split.Substring(start, split.Length - start);
-                                                start = split.Length;
+                                                scR.roles = scR.roles + roleText.Substring(start, roleText.Length - start);
+                                                start = roleText.Length;
                                             }
                                             else
                                             {
                                                 // Each role except the last is followed by ", ". The
                                                 // next search continues from the "FFO" just found.
-                                                scR.roles = scR.roles + split.Substring(start, ende - 1 - start) + ", ";
+                                                scR.roles = scR.roles + roleText.Substring(start, ende - 1 - start) + ", ";
                                                 start = ende;
                                             }
                                         }
@@ -1485,13 +1485,13 @@ namespace Office365Checker
                                 }
                                 shell.Commands = cmdPS;
 
-                                Collection<PSObject> psk = shell.Invoke();
+                                Collection<PSObject> roleMembers = shell.Invoke();
                                 // In count-only mode no member details are kept. A single
                                 // placeholder entry carries the label in displayName and the
                                 // number of members, as text, in givenName.
                                 if (!App.adminCountOnly)
                                 {
-                                    foreach (PSObject psObject1 in psk)
+                                    foreach (PSObject psObject1 in roleMembers)
                                     {
                                         // fill Collection
                                         AAD_User scRu = new AAD_User();
@@ -1506,7 +1506,7 @@ namespace Office365Checker
                                 {
                                     AAD_User scRu = new AAD_User();
                                     scRu.displayName = Properties.Language.str_count;
-                                    scRu.givenName = psk.Count.ToString();
+                                    scRu.givenName = roleMembers.Count.ToString();
 
                                     scR.members.Add(scRu);
                                 }
@@ -1549,18 +1549,18 @@ namespace Office365Checker
                             command.ExecuteNonQuery();
                         }
                     }
-                };
+                }
             }
             catch (Exception ex)
             {
                 // Any exception inside the loop ends the whole run. Rows already inserted for
                 // earlier subKeys remain in the database.
-                var simple120 = ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : " -Keine zusätzlichen Infos-");
+                var errorLog = ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : " -Keine zusätzlichen Infos-");
                 // Handling der Nachricht
                 using (StreamWriter sw = new StreamWriter(logPath, true))
                 {
                     sw.WriteLine("-------------------------------------------------------");
-                    sw.WriteLine(DateTime.Now.ToString() +": " +App.debugKey+" "+ simple120 + Environment.NewLine);
+                    sw.WriteLine(DateTime.Now.ToString() +": " +App.debugKey+" "+ errorLog + Environment.NewLine);
                     sw.WriteLine("-------------------------------------------------------");
                     sw.Close();
                 }

@@ -183,21 +183,21 @@ namespace Office365Checker
 
                                 ps.Commands = command;
 
-                                Tms_Info groupContent = new Tms_Info();
+                                Tms_Info teamsInfo = new Tms_Info();
 
                                 Collection<PSObject> results = ps.Invoke();
 
                                 // ps.HadErrors reflects the most recent Invoke, so a failed
                                 // Get-Team gives 0.
                                 if (!ps.HadErrors)  
-                                    groupContent.userCount = Convert.ToInt32(results.FirstOrDefault()?.BaseObject);
+                                    teamsInfo.userCount = Convert.ToInt32(results.FirstOrDefault()?.BaseObject);
                                 else
-                                    groupContent.userCount = 0;
+                                    teamsInfo.userCount = 0;
 
-                                groupContent.name = "Teams";
+                                teamsInfo.name = "Teams";
 
                                 dataObject = "Tms_Info";
-                                data = JsonConvert.SerializeObject(groupContent);
+                                data = JsonConvert.SerializeObject(teamsInfo);
 
                                 break;
 
@@ -540,14 +540,14 @@ namespace Office365Checker
                                 App.runningInfo.Component = "Teams: App Policies";
                                 App.runningInfo.Elapsed++;
 
-                                Collection<PSObject> resPolicy2 = ps.Invoke();
+                                Collection<PSObject> appPolicies = ps.Invoke();
 
-                                // res2 collects every "Id=…, " fragment from all three catalogs of
+                                // appIds collects every "Id=…, " fragment from all three catalogs of
                                 // all policies. It is later used to look up app names once per
                                 // distinct Id.
-                                var res2 = "";
+                                var appIds = "";
 
-                                foreach (PSObject res in resPolicy2)
+                                foreach (PSObject res in appPolicies)
                                 {
                                     Tms_AppPermission tms_AppPermission = new Tms_AppPermission();
 
@@ -565,18 +565,18 @@ namespace Office365Checker
                                         // "Id=<id>, ". Example: two apps become "Id=a1, Id=b2, ".
                                         if (tms_AppPermission.DefaultCatalogApps.StartsWith(@"System.Collections.Generic.List"))
                                         {
-                                            var _res2 = JArray.FromObject(res.Properties["DefaultCatalogApps"].Value);
+                                            var catalogApps = JArray.FromObject(res.Properties["DefaultCatalogApps"].Value);
 
                                             tms_AppPermission.DefaultCatalogApps = "";
 
-                                            foreach (var r in _res2)
+                                            foreach (var catalogApp in catalogApps)
                                             {
-                                                tms_AppPermission.DefaultCatalogApps += "Id=" + r["Id"] + ", ";
+                                                tms_AppPermission.DefaultCatalogApps += "Id=" + catalogApp["Id"] + ", ";
                                             }
-                                            res2 += tms_AppPermission.DefaultCatalogApps;
+                                            appIds += tms_AppPermission.DefaultCatalogApps;
                                         }
                                         else
-                                            res2 += tms_AppPermission.DefaultCatalogApps;
+                                            appIds += tms_AppPermission.DefaultCatalogApps;
                                     }
 
                                     tms_AppPermission.DefaultCatalogAppsType = res.Properties["DefaultCatalogAppsType"].Value == null ? "" : res.Properties["DefaultCatalogAppsType"].Value.ToString();
@@ -587,18 +587,18 @@ namespace Office365Checker
                                     {
                                         if (tms_AppPermission.GlobalCatalogApps.StartsWith(@"System.Collections.Generic.List"))
                                         {
-                                            var _res2 = JArray.FromObject(res.Properties["GlobalCatalogApps"].Value);
+                                            var catalogApps = JArray.FromObject(res.Properties["GlobalCatalogApps"].Value);
 
                                             tms_AppPermission.GlobalCatalogApps = "";
 
-                                            foreach (var r in _res2)
+                                            foreach (var catalogApp in catalogApps)
                                             {
-                                                tms_AppPermission.GlobalCatalogApps += "Id=" + r["Id"] + ", ";
+                                                tms_AppPermission.GlobalCatalogApps += "Id=" + catalogApp["Id"] + ", ";
                                             }
-                                            res2 += tms_AppPermission.GlobalCatalogApps;
+                                            appIds += tms_AppPermission.GlobalCatalogApps;
                                         }
                                         else
-                                            res2 += tms_AppPermission.GlobalCatalogApps;
+                                            appIds += tms_AppPermission.GlobalCatalogApps;
                                     }
 
                                     tms_AppPermission.GlobalCatalogAppsType = res.Properties["GlobalCatalogAppsType"].Value == null ? "" : res.Properties["GlobalCatalogAppsType"].Value.ToString();
@@ -609,18 +609,18 @@ namespace Office365Checker
                                     {
                                         if (tms_AppPermission.PrivateCatalogApps.StartsWith(@"System.Collections.Generic.List"))
                                         {
-                                            var _res2 = JArray.FromObject(res.Properties["PrivateCatalogApps"].Value);
+                                            var catalogApps = JArray.FromObject(res.Properties["PrivateCatalogApps"].Value);
 
                                             tms_AppPermission.PrivateCatalogApps = "";
 
-                                            foreach (var r in _res2)
+                                            foreach (var catalogApp in catalogApps)
                                             {
-                                                tms_AppPermission.PrivateCatalogApps += "Id=" + r["Id"] + ", ";
+                                                tms_AppPermission.PrivateCatalogApps += "Id=" + catalogApp["Id"] + ", ";
                                             }
-                                            res2 += tms_AppPermission.PrivateCatalogApps;
+                                            appIds += tms_AppPermission.PrivateCatalogApps;
                                         }
                                         else
-                                            res2 += tms_AppPermission.PrivateCatalogApps;
+                                            appIds += tms_AppPermission.PrivateCatalogApps;
                                     }
 
                                     tms_AppPermission.PrivateCatalogAppsType = res.Properties["PrivateCatalogAppsType"].Value == null ? "" : res.Properties["PrivateCatalogAppsType"].Value.ToString();
@@ -634,24 +634,24 @@ namespace Office365Checker
                                 // Turning "Id=" into "#" and splitting gives one token per app
                                 // with its trailing ", ". Example: "Id=a1, Id=b2, " becomes "",
                                 // "a1, ", "b2, ".
-                                res2 = res2.Replace("Id=", "#");
+                                appIds = appIds.Replace("Id=", "#");
 
-                                var resArr = res2.Split('#');
+                                var idTokens = appIds.Split('#');
                                 var list = new List<string>();
-                                list.AddRange(resArr);
+                                list.AddRange(idTokens);
                                 // Sorting puts equal Ids next to each other, so comparing with the
-                                // previous token (_b) skips repeats.
+                                // previous token (lastId) skips repeats.
                                 list.Sort();
 
-                                var _b = "";
+                                var lastId = "";
 
-                                foreach (var _a in list)
+                                foreach (var idToken in list)
                                 {
                                     // Length > 4 drops empty and very short fragments, such as the
                                     // leading empty token and a lone ", ".
-                                    if (_a.Length > 4 & _a != _b)
+                                    if (idToken.Length > 4 & idToken != lastId)
                                     {
-                                        _b = _a;
+                                        lastId = idToken;
                                         // The same PSCommand object is cleared and reused.
                                         // Otherwise its earlier command would run in the same
                                         // pipeline.
@@ -660,8 +660,8 @@ namespace Office365Checker
                                         command.AddCommand("Invoke-Command");
                                         // The trailing comma and spaces are removed before the Id
                                         // is passed to get-teamsapp.
-                                        var _cmd = _a.Replace(@",", "");
-                                        command.AddParameter("ScriptBlock", ScriptBlock.Create("get-teamsapp -id " + _cmd));
+                                        var appId = idToken.Replace(@",", "");
+                                        command.AddParameter("ScriptBlock", ScriptBlock.Create("get-teamsapp -id " + appId));
                                         ps.Commands = command;
 
                                         try
@@ -676,7 +676,7 @@ namespace Office365Checker
                                                 // adds one back. The text is replaced in the already
                                                 // serialized JSON, so every policy that lists this
                                                 // Id gets the display name.
-                                                var key = "Id=" + _a;
+                                                var key = "Id=" + idToken;
                                                 var value = cRes[0].Properties["DisplayName"].Value + ", ";
                                                 data = data.Replace(key, value);
                                             }
@@ -737,20 +737,19 @@ namespace Office365Checker
                         data = data.Replace("'", "§");
 
                         cmd = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID, @key, @subKey, @objectType, @json)";
-                        DbCommand command1;
-                        command1 = new SqliteCommand(cmd, App.DBconn);
-                        command1.CommandText = cmd;
+                        DbCommand insertCommand;
+                        insertCommand = new SqliteCommand(cmd, App.DBconn);
                         // A null report ID is stored as an empty string rather than as NULL.
-                        command1.Parameters.Add(new SqliteParameter("@reportUID", reportGUID ?? ""));
-                        command1.Parameters.Add(new SqliteParameter("@key", service.key));
-                        command1.Parameters.Add(new SqliteParameter("@subKey", service.subKey));
-                        command1.Parameters.Add(new SqliteParameter("@objectType", dataObject));
-                        command1.Parameters.Add(new SqliteParameter("@json", data));
+                        insertCommand.Parameters.Add(new SqliteParameter("@reportUID", reportGUID ?? ""));
+                        insertCommand.Parameters.Add(new SqliteParameter("@key", service.key));
+                        insertCommand.Parameters.Add(new SqliteParameter("@subKey", service.subKey));
+                        insertCommand.Parameters.Add(new SqliteParameter("@objectType", dataObject));
+                        insertCommand.Parameters.Add(new SqliteParameter("@json", data));
                         // The shared connection is opened here only if it is not already open. It
                         // is never closed by this method.
                         if (App.DBconn.State != System.Data.ConnectionState.Open)
                             App.DBconn.Open();
-                        command1.ExecuteNonQuery();
+                        insertCommand.ExecuteNonQuery();
                     }
                 }
             }
