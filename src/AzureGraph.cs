@@ -124,7 +124,6 @@ namespace Office365Checker
                     json = json.Replace('\'', '§'); // Apostroph
                     string strCmd = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID, @key, @subkey, @objectType, @json)";
                     var Cmd = new Microsoft.Data.Sqlite.SqliteCommand(strCmd, App.DBconn);
-                    Cmd.CommandText = strCmd;
                     // A null report GUID is stored as an empty string so the row still inserts.
                     Cmd.Parameters.AddWithValue("@reportUID", reportGUID ?? string.Empty);
                     Cmd.Parameters.AddWithValue("@key", srv.key);
@@ -153,11 +152,11 @@ namespace Office365Checker
             {
                 // When there is no inner exception, the German placeholder text is appended so the
                 // log line still shows that nothing more was available.
-                string ie = ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : " -Keine zusätzlichen Infos-");
+                string errorLog = ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : " -Keine zusätzlichen Infos-");
                 using (StreamWriter log = new StreamWriter("C:\\Data\\office365checker\\log.txt", true))
                 {
                     log.WriteLine("-------------------------------------------------------");
-                    log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " " + ie + Environment.NewLine);
+                    log.WriteLine(System.DateTime.Now.ToString() + ": " + App.debugKey + " " + errorLog + Environment.NewLine);
                     log.WriteLine("-------------------------------------------------------");
                     log.Close();
                 }
@@ -267,7 +266,6 @@ namespace Office365Checker
         //Fills the values for CustomObject AAD_Roles -> returns true if succeeds
         public static async Task<bool> getAdmins(AAD_Roles aadAdmins)
         {
-            DateTime n = System.DateTime.Now;
             using (var client = new HttpClient())
             {
 
@@ -305,27 +303,27 @@ namespace Office365Checker
                         response = await client.GetAsync("https://graph.microsoft.com/beta/directoryRoles/" + role.objectId + "/members?$select=type,displayName,givenName,surname,mail,id");
                         if (response.IsSuccessStatusCode)
                         {
-                            Newtonsoft.Json.Linq.JObject members1 = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
-                            if (members1["value"].Children().Count() > 0)
+                            Newtonsoft.Json.Linq.JObject roleMembers = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+                            if (roleMembers["value"].Children().Count() > 0)
                             {
-                                foreach (Newtonsoft.Json.Linq.JToken object0 in members1["value"])
+                                foreach (Newtonsoft.Json.Linq.JToken roleMember in roleMembers["value"])
                                 {
                                     // Users and service principals are recorded directly. Any
                                     // other member type is treated as a group and expanded one
                                     // level through its members.
-                                    if (object0["@odata.type"].ToString() == "#microsoft.graph.user" || object0["@odata.type"].ToString() == "#microsoft.graph.servicePrincipal") // AAD_User (not Group)
+                                    if (roleMember["@odata.type"].ToString() == "#microsoft.graph.user" || roleMember["@odata.type"].ToString() == "#microsoft.graph.servicePrincipal") // AAD_User (not Group)
                                     {
                                         // In admin-count-only mode no names are kept. Users and
                                         // service principals only increase userCount.
                                         if (!App.adminCountOnly)
                                         {
                                             AAD_User member = new AAD_User();
-                                            member.displayName = object0["displayName"].ToString();
-                                            if (object0["@odata.type"].ToString() == "#microsoft.graph.user")
+                                            member.displayName = roleMember["displayName"].ToString();
+                                            if (roleMember["@odata.type"].ToString() == "#microsoft.graph.user")
                                             {
-                                                member.givenName = object0["givenName"].ToString();
-                                                member.surname = object0["surname"].ToString();
-                                                member.email = object0["mail"].ToString();
+                                                member.givenName = roleMember["givenName"].ToString();
+                                                member.surname = roleMember["surname"].ToString();
+                                                member.email = roleMember["mail"].ToString();
                                             }
                                             else
                                             {
@@ -333,7 +331,7 @@ namespace Office365Checker
                                                 // "ServicePrincipal" and surname holds the object
                                                 // id, since they have no person name fields.
                                                 member.givenName = "ServicePrincipal";
-                                                member.surname = object0["id"].ToString();
+                                                member.surname = roleMember["id"].ToString();
                                             }
                                             members.Add(member);
                                         }
@@ -346,19 +344,19 @@ namespace Office365Checker
                                     {
                                         // A failed group member request is skipped silently, and
                                         // that group contributes nothing to the role.
-                                        response = await client.GetAsync("https://graph.microsoft.com/v1.0/groups/" + object0["id"]?.ToString() + "/members?$select=type,displayName,givenName,surname,mail");
+                                        response = await client.GetAsync("https://graph.microsoft.com/v1.0/groups/" + roleMember["id"]?.ToString() + "/members?$select=type,displayName,givenName,surname,mail");
                                         if (response.IsSuccessStatusCode)
                                         {
                                             Newtonsoft.Json.Linq.JObject grpmembers = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
                                             if (!App.adminCountOnly)
                                             {
-                                                foreach (Newtonsoft.Json.Linq.JToken object1 in grpmembers["value"])
+                                                foreach (Newtonsoft.Json.Linq.JToken groupMember in grpmembers["value"])
                                                 {
                                                     AAD_User member = new AAD_User();
-                                                    member.displayName = object1["displayName"] == null ? "" : object1["displayName"].ToString();
-                                                    member.givenName = object1["givenName"] == null ? "" : object1["givenName"].ToString();
-                                                    member.surname = object1["surname"] == null ? "" : object1["surname"].ToString();
-                                                    member.email = object1["mail"] == null ? "" : object1["mail"].ToString();
+                                                    member.displayName = groupMember["displayName"] == null ? "" : groupMember["displayName"].ToString();
+                                                    member.givenName = groupMember["givenName"] == null ? "" : groupMember["givenName"].ToString();
+                                                    member.surname = groupMember["surname"] == null ? "" : groupMember["surname"].ToString();
+                                                    member.email = groupMember["mail"] == null ? "" : groupMember["mail"].ToString();
                                                     members.Add(member);
                                                 }
                                             }
@@ -403,8 +401,6 @@ namespace Office365Checker
                         role = null;
                         members = null;
                     }
-                    DateTime e = System.DateTime.Now;
-                    (e - n).TotalSeconds.ToString();
                 }
                 else
                 {
@@ -417,8 +413,6 @@ namespace Office365Checker
         //Fills the values for CustomObject AAD_Apps -> returns true if succeeds
         public static async Task<bool> getAADApps(AAD_Apps aadApps)
         {
-            DateTime n, e;
-            n = System.DateTime.Now;
             using (var client = new HttpClient())
             {
                 if (App.bearerToken.Length == 0)
@@ -446,7 +440,7 @@ namespace Office365Checker
 
                 int appCount = 0;
 
-                int j = 0;
+                int appNumber = 0;
                 // skipToken holds the full URL of the next page, starting with the first query.
                 // The loop ends when a page carries no @odata.nextLink.
                 string skipToken = "https://graph.microsoft.com/v1.0/applications?$select=id,appId,createdDateTime,displayName,description,requiredResourceAccess&$count=true";
@@ -478,22 +472,22 @@ namespace Office365Checker
                             appCount = appsList["value"].Count();
                         }
 
-                        foreach (JToken appa in appsList["value"])
+                        foreach (JToken app in appsList["value"])
                         {
-                            // j keeps counting across pages, giving progress text such as
+                            // appNumber keeps counting across pages, giving progress text such as
                             // "AAD_Apps (12 / 340)".
-                            j++;
-                            App.runningInfo.Component = "AAD_Apps (" + j.ToString() + " / " + appCount.ToString() + ")";
+                            appNumber++;
+                            App.runningInfo.Component = "AAD_Apps (" + appNumber.ToString() + " / " + appCount.ToString() + ")";
                             AAD_App application = new AAD_App();
                             // The application is added to the collection before it is filled, so
                             // an early return leaves a partly filled entry in the result.
                             aadApps.Add(application);
                             AAD_AppPermissions permissions = new AAD_AppPermissions();
                             application.permissions = permissions;
-                            application.name = appa["displayName"] != null ? appa["displayName"].ToString() : "";
+                            application.name = app["displayName"] != null ? app["displayName"].ToString() : "";
                             // id holds the appId, not the object id, because the owners and
                             // service principal lookups below address applications by appId.
-                            application.id = appa["id"] != null ? appa["appId"].ToString() : "";
+                            application.id = app["id"] != null ? app["appId"].ToString() : "";
                             application.owner = "";
 
                             if (!App.adminCountOnly)
@@ -532,7 +526,7 @@ namespace Office365Checker
                             // Each requiredResourceAccess entry names one resource API. That API's
                             // service principal is fetched to turn permission ids into readable
                             // names.
-                            foreach (JToken perm in appa["requiredResourceAccess"])
+                            foreach (JToken perm in app["requiredResourceAccess"])
                             {
                                 AAD_AppPermission permission = new AAD_AppPermission();
                                 permissions.Add(permission);
@@ -548,8 +542,6 @@ namespace Office365Checker
                                     foreach (JToken access in perm["resourceAccess"])
                                     {
                                         AAD_AppRole appR = new AAD_AppRole();
-                                        var id = access["id"].ToString();
-                                        var atype = access["type"].ToString(); //Role or Scope
 
                                         // "Role" entries are application permissions, found in
                                         // appRoles. Every other type is treated as a delegated
@@ -630,16 +622,12 @@ namespace Office365Checker
                     }
                 } while (skipToken != string.Empty);
             }
-            e = System.DateTime.Now;
-            (e - n).TotalSeconds.ToString();
             return true;
         }
 
         //Fills the values for CustomObject AAD_Licenses -> returns true if succeeds
         public static async Task<bool> getLicenses(AAD_Licenses aadLics)
         {
-            DateTime n, e;
-            n = System.DateTime.Now;
             using (var client = new HttpClient())
             {
                 if (App.bearerToken.Length == 0)
@@ -668,16 +656,14 @@ namespace Office365Checker
                 {
                     //Parse string to list
                     JObject lics = JObject.Parse(await response.Content.ReadAsStringAsync());
-                    // total is the number of subscribed SKUs in the response.
-                    int total = lics["value"].Count();
-                    foreach (JToken o in lics["value"])
+                    foreach (JToken sku in lics["value"])
                     {
                         AAD_License aadLic = new AAD_License();
-                        aadLic.name = o["skuPartNumber"] != null ? o["skuPartNumber"].ToString() : "";
+                        aadLic.name = sku["skuPartNumber"] != null ? sku["skuPartNumber"].ToString() : "";
                         // The licensed count is prepaidUnits.enabled, and the used count is
                         // consumedUnits. "-" is stored when a value is absent.
-                        aadLic.count = o["prepaidUnits"]["enabled"] != null ? o["prepaidUnits"]["enabled"].ToString() : "-";
-                        aadLic.used = o["consumedUnits"] != null ? o["consumedUnits"].ToString() : "-";
+                        aadLic.count = sku["prepaidUnits"]["enabled"] != null ? sku["prepaidUnits"]["enabled"].ToString() : "-";
+                        aadLic.used = sku["consumedUnits"] != null ? sku["consumedUnits"].ToString() : "-";
                         aadLics.Add(aadLic);
                     }
                 }
@@ -693,7 +679,6 @@ namespace Office365Checker
                     return false;
                 }
             }
-            e = System.DateTime.Now;
             return true;
 
         }
@@ -701,8 +686,6 @@ namespace Office365Checker
         //Fills the values for CustomObject AAD_AdminUnits -> returns true if succeeds
         public static async Task<bool> getAdminUnits(AAD_AdminUnits adminUnits)
         {
-            DateTime n, e;
-            n = System.DateTime.Now;
             using (var client = new HttpClient())
             {
                 if (App.bearerToken.Length == 0)
@@ -765,7 +748,7 @@ namespace Office365Checker
                             AAD_AppRole memberRole = new AAD_AppRole();
                             AAD_AppRoles memberRoles = new AAD_AppRoles();
                             memberRole.name = Office365Checker.Properties.Language.str_usercount;
-                            memberRole.description = rs.ToString();
+                            memberRole.description = rs;
                             memberRoles.Add(memberRole);
 
                             AAD_AppRole memberRole1 = new AAD_AppRole();
@@ -806,20 +789,20 @@ namespace Office365Checker
                         if (response.IsSuccessStatusCode)
                         {
                             rs = await response.Content.ReadAsStringAsync();
-                            Newtonsoft.Json.Linq.JObject rh = Newtonsoft.Json.Linq.JObject.Parse(rs);
-                            foreach (Newtonsoft.Json.Linq.JToken t in rh["value"])
+                            Newtonsoft.Json.Linq.JObject scopedMembers = Newtonsoft.Json.Linq.JObject.Parse(rs);
+                            foreach (Newtonsoft.Json.Linq.JToken scopedMember in scopedMembers["value"])
                             {
                                 // roleId is the directory role's object id, which is looked up
                                 // through directoryRoles filtered by id to get the role's display
                                 // name.
-                                string uTemplateId = t["roleId"].ToString();
+                                string roleId = scopedMember["roleId"].ToString();
 
                                 string RoleMember = "";
                                 if (!App.adminCountOnly) // skip reading AdminUnitMembers in AdminCount Only Mode
                                 {
                                     // In the full mode, each scoped admin is shown by
                                     // userPrincipalName, with the role name in description.
-                                    RoleMember = t["roleMemberInfo"]["userPrincipalName"].ToString();
+                                    RoleMember = scopedMember["roleMemberInfo"]["userPrincipalName"].ToString();
                                 }
                                 else
                                 {
@@ -828,7 +811,7 @@ namespace Office365Checker
                                     RoleMember = "1";
                                 }
 
-                                response = await client.GetAsync("https://graph.microsoft.com/v1.0/directoryRoles?$filter=id%20eq%20'" + uTemplateId + "'");
+                                response = await client.GetAsync("https://graph.microsoft.com/v1.0/directoryRoles?$filter=id%20eq%20'" + roleId + "'");
                                 AAD_AppRole role = new AAD_AppRole();
                                 if (response.IsSuccessStatusCode)
                                 {
@@ -892,7 +875,6 @@ namespace Office365Checker
                     return false;
                 }
             }
-            e = System.DateTime.Now;
             return true;
         }
 
@@ -965,49 +947,49 @@ namespace Office365Checker
                             response = await client.GetAsync("https://graph.microsoft.com/v1.0/directoryObjects/" + a.subjectId);
                             if (response.IsSuccessStatusCode)
                             {
-                                JObject principalType = JObject.Parse(await response.Content.ReadAsStringAsync());
-                                switch (principalType["@odata.type"].ToString())
+                                JObject principal = JObject.Parse(await response.Content.ReadAsStringAsync());
+                                switch (principal["@odata.type"].ToString())
                                 {
                                     case "#microsoft.graph.servicePrincipal":
                                         AAD_User servicePrincipal = new AAD_User();
-                                        servicePrincipal.displayName = principalType["displayName"].ToString();
+                                        servicePrincipal.displayName = principal["displayName"].ToString();
                                         // For service principals, surname carries the marker
                                         // "ServicePrincipal".
                                         servicePrincipal.surname = "ServicePrincipal";
                                         a.members.Add(servicePrincipal);
                                         break;
                                     case "#microsoft.graph.user":
-                                        AAD_User User = new AAD_User();
+                                        AAD_User user = new AAD_User();
                                         if (!App.adminCountOnly)
                                         {
-                                            User.displayName = principalType["displayName"].ToString();
-                                            User.givenName = principalType["givenName"].ToString();
-                                            User.surname = principalType["surname"].ToString();
-                                            User.email = principalType["mail"].ToString();
+                                            user.displayName = principal["displayName"].ToString();
+                                            user.givenName = principal["givenName"].ToString();
+                                            user.surname = principal["surname"].ToString();
+                                            user.email = principal["mail"].ToString();
                                         }
                                         else
                                         {
                                             // In count-only mode a user becomes one count row with
                                             // surname "1".
-                                            User.displayName = Office365Checker.Properties.Language.str_count;
-                                            User.surname = "1";
+                                            user.displayName = Office365Checker.Properties.Language.str_count;
+                                            user.surname = "1";
                                         }
-                                        a.members.Add(User);
+                                        a.members.Add(user);
                                         break;
                                     case "#microsoft.graph.group":
-                                        response = await client.GetAsync("https://graph.microsoft.com/v1.0/groups/" + principalType["id"]?.ToString() + "/members");
+                                        response = await client.GetAsync("https://graph.microsoft.com/v1.0/groups/" + principal["id"]?.ToString() + "/members");
                                         if (response.IsSuccessStatusCode)
                                         {
-                                            JObject grpmebers = JObject.Parse(await response.Content.ReadAsStringAsync());
+                                            JObject groupMembers = JObject.Parse(await response.Content.ReadAsStringAsync());
                                             if (!App.adminCountOnly)
                                             {
-                                                foreach (JToken a1 in grpmebers["value"])
+                                                foreach (JToken groupMember in groupMembers["value"])
                                                 {
                                                     AAD_User m = new AAD_User();
-                                                    m.displayName = a1["displayName"]?.ToString() ?? "";
-                                                    m.givenName = a1["givenName"]?.ToString() ?? "";
-                                                    m.surname = a1["surname"]?.ToString() ?? "";
-                                                    m.email = a1["mail"]?.ToString() ?? "";
+                                                    m.displayName = groupMember["displayName"]?.ToString() ?? "";
+                                                    m.givenName = groupMember["givenName"]?.ToString() ?? "";
+                                                    m.surname = groupMember["surname"]?.ToString() ?? "";
+                                                    m.email = groupMember["mail"]?.ToString() ?? "";
                                                     a.members.Add(m);
                                                 }
                                             }
@@ -1017,7 +999,7 @@ namespace Office365Checker
                                                 grpUser.displayName = Office365Checker.Properties.Language.str_count + "Group";
                                                 // The group count is the size of the returned value
                                                 // array, or -1 when the response has no such array.
-                                                int totalCount = (grpmebers["value"] as JArray)?.Count ?? -1;
+                                                int totalCount = (groupMembers["value"] as JArray)?.Count ?? -1;
                                                 grpUser.surname = totalCount.ToString();
                                                 a.members.Add(grpUser);
                                             }

@@ -669,7 +669,6 @@ public class Exchange
                     // keyed by report, key and subkey.
                     string data = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID, @key, @subkey, @objectType, @json)";
                     SqliteCommand sqlCommand = new SqliteCommand(data, App.DBconn as SqliteConnection);
-                    sqlCommand.CommandText = data;
                     sqlCommand.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                     sqlCommand.Parameters.AddWithValue("@key", srv.key);
                     sqlCommand.Parameters.AddWithValue("@subkey", srv.subKey);

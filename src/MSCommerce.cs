@@ -44,7 +44,6 @@ namespace Office365Checker
                          "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
                 using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
-                insertCommand.CommandText = sql;
                 // A null report id is stored as an empty string, so the reportUID column never
                 // gets a NULL from this method.
                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
@@ -266,7 +265,6 @@ namespace Office365Checker
                                          + objectType + "', $json)";
 
                                 using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
-                                insertCommand.CommandText = sql;
                                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                                 insertCommand.Parameters.AddWithValue("$json", json);
                                 if (App.DBconn.State != ConnectionState.Open)
@@ -326,7 +324,6 @@ namespace Office365Checker
                              "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
                     using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
-                    insertCommand.CommandText = sql;
                     insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                     insertCommand.Parameters.AddWithValue("$json", json);
                     if (App.DBconn.State != ConnectionState.Open)

@@ -41,7 +41,6 @@ namespace Office365Checker
                          "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
                 using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
-                insertCommand.CommandText = sql;
                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                 insertCommand.Parameters.AddWithValue("$json", json);
                 if (App.DBconn.State != ConnectionState.Open)
@@ -184,7 +183,6 @@ namespace Office365Checker
                                          + objectType + "', $json)";
 
                                 using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
-                                insertCommand.CommandText = sql;
                                 insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                                 insertCommand.Parameters.AddWithValue("$json", json);
                                 if (App.DBconn.State != ConnectionState.Open)
@@ -231,7 +229,6 @@ namespace Office365Checker
                              "VALUES($reportUID,30,0,'MSCommerce', $json)";
 
                     using SqliteCommand insertCommand = new SqliteCommand(sql, App.DBconn);
-                    insertCommand.CommandText = sql;
                     insertCommand.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                     insertCommand.Parameters.AddWithValue("$json", json);
                     if (App.DBconn.State != ConnectionState.Open)

@@ -49,7 +49,6 @@ namespace Office365Checker
                 // same as the error row below and the regular sub-key 00 row.
                 string Cmd = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID,50,00,@objectType, @json)";
                 Microsoft.Data.Sqlite.SqliteCommand cmd = new Microsoft.Data.Sqlite.SqliteCommand(Cmd, App.DBconn);
-                cmd.CommandText = Cmd;
                 cmd.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                 cmd.Parameters.AddWithValue("@objectType", objectType);
                 cmd.Parameters.AddWithValue("@json", serializedParameters);
@@ -152,7 +151,6 @@ namespace Office365Checker
                             serializedDataLoader = serializedDataLoader.Replace('\'', '§');
                             string dLoaderCmd = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID,50,0,@objectType, @json)";
                             Microsoft.Data.Sqlite.SqliteCommand cmdDataLoader = new Microsoft.Data.Sqlite.SqliteCommand(dLoaderCmd, App.DBconn);
-                            cmdDataLoader.CommandText = dLoaderCmd;
                             cmdDataLoader.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                             cmdDataLoader.Parameters.AddWithValue("@objectType", objectType);
                             cmdDataLoader.Parameters.AddWithValue("@json", serializedDataLoader);
@@ -700,7 +698,6 @@ namespace Office365Checker
                             // above.
                             string Cmd = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID," + service.key + "," + service.subKey + ",@objectType, @json)";
                             using Microsoft.Data.Sqlite.SqliteCommand cmd = new Microsoft.Data.Sqlite.SqliteCommand(Cmd, App.DBconn);
-                            cmd.CommandText = Cmd;
                             cmd.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                             cmd.Parameters.AddWithValue("@objectType", objectType);
                             cmd.Parameters.AddWithValue("@json", serializedParameters);

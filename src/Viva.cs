@@ -29,23 +29,23 @@ namespace Office365Checker
             // below, so the Connect-AzureAD session stays valid for the later cmdlets. The finally
             // block releases both on every exit path, including the early return for certificate
             // sign-in.
-            Runspace rS = RunspaceFactory.CreateRunspace();
-            rS.Open();
-            PowerShell pS = PowerShell.Create();
-            pS.Runspace = rS;
+            Runspace runspace = RunspaceFactory.CreateRunspace();
+            runspace.Open();
+            PowerShell shell = PowerShell.Create();
+            shell.Runspace = runspace;
 
             App.runningInfo.Component = "Viva_Login";
 
             //add AzureAD modules path
-            pS.Runspace.SessionStateProxy.SetVariable("p", "");
+            shell.Runspace.SessionStateProxy.SetVariable("p", "");
             // The local module folder is put first in PSModulePath so that Import-Module finds the
             // AzureAD module stored there before any installed copy. The change applies to this
             // process only, because no target scope is passed.
-            pS.AddScript("$p = [Environment]::GetEnvironmentVariable('PSModulePath')");
-            pS.AddScript("$p = 'C:\\Data\\Office365Checker\\PS\\; ' + $p");
-            pS.AddScript("[Environment]::SetEnvironmentVariable('PSModulePath',$p)");
+            shell.AddScript("$p = [Environment]::GetEnvironmentVariable('PSModulePath')");
+            shell.AddScript("$p = 'C:\\Data\\Office365Checker\\PS\\; ' + $p");
+            shell.AddScript("[Environment]::SetEnvironmentVariable('PSModulePath',$p)");
             // This must run before Import-Module, or the module path is not yet in effect.
-            pS.Invoke();
+            shell.Invoke();
 
             //login
             try
@@ -58,8 +58,8 @@ namespace Office365Checker
                 // Global scope makes the module's cmdlets visible to the script blocks passed to
                 // Invoke-Command later on.
                 command.AddParameter("Scope", "Global");
-                pS.Commands = command;
-                pS.Invoke();
+                shell.Commands = command;
+                shell.Invoke();
 
                 command = new PSCommand();
                 command.AddCommand("Connect-AzureAD");
@@ -101,7 +101,6 @@ namespace Office365Checker
                     JSON = JSON.Replace('\'', '§');
                     string sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID,500,00,@objectType, @JSON)";
                     SqliteCommand sqlCmd = new SqliteCommand(sql, App.DBconn);
-                    sqlCmd.CommandText = sql;
                     sqlCmd.Parameters.AddWithValue("@reportUID", (object)reportGUID ?? DBNull.Value);
                     sqlCmd.Parameters.AddWithValue("@objectType", objType);
                     sqlCmd.Parameters.AddWithValue("@JSON", JSON);
@@ -114,12 +113,12 @@ namespace Office365Checker
                     sqlCmd.ExecuteNonQuery();
                     return true;
                 }
-                pS.Commands = command;
+                shell.Commands = command;
                 try
                 {
                     // A failed sign-in is logged with the tag Logon500 and returns false before
                     // any Data row is written.
-                    pS.Invoke();
+                    shell.Invoke();
                 }
                 catch (Exception ex)
                 {
@@ -134,9 +133,9 @@ namespace Office365Checker
                         log.WriteLine("-------------------------------------------------------");
                         log.Close();
                     }
-                    rS.Close();
-                    pS.Dispose();
-                    rS.Dispose();
+                    runspace.Close();
+                    shell.Dispose();
+                    runspace.Dispose();
                     return false;
                 }
                 // Only entries with key 500 are handled. Any other subkey than 0 or 10 still
@@ -174,26 +173,26 @@ namespace Office365Checker
                             command = new PSCommand();
                             command.AddCommand("Invoke-Command");
                             command.AddParameter("ScriptBlock", ScriptBlock.Create("Get-AzureADServicePrincipal -All:$true | Where-Object {$_.DisplayName -like '*Workplace*'}"));
-                            pS.Commands = command;
-                            var results = pS.Invoke();
+                            shell.Commands = command;
+                            var principals = shell.Invoke();
                             // Role data is read only when exactly one service principal matches
                             // '*Workplace*'. With none or with several matches, the single
                             // placeholder role in the else branch is stored instead.
-                            if (results.Count() == 1) 
+                            if (principals.Count() == 1) 
                             {
-                                var objId = results[0].Properties["ObjectId"].Value.ToString();
+                                var principalId = principals[0].Properties["ObjectId"].Value.ToString();
                                 // AppRoles is read dynamically, so the property names used below
                                 // must match those on the AzureAD role objects.
-                                dynamic appRoles = results[0].Properties["AppRoles"].Value;
+                                dynamic appRoles = principals[0].Properties["AppRoles"].Value;
 
-                                foreach (var item2 in appRoles)
+                                foreach (var appRole in appRoles)
                                 {
                                     viva_Roles.Add(new Viva_Role
                                     {
-                                        description = item2.Description,
-                                        displayName = item2.DisplayName,
-                                        objectId = item2.Id,
-                                        isEnabled = item2.IsEnabled,
+                                        description = appRole.Description,
+                                        displayName = appRole.DisplayName,
+                                        objectId = appRole.Id,
+                                        isEnabled = appRole.IsEnabled,
                                         members = new Viva_RoleMembers()
                                     });
                                 }
@@ -201,55 +200,55 @@ namespace Office365Checker
                                 command = new PSCommand();
                                 command.AddCommand("Invoke-Command");
                                 command.AddParameter("ScriptBlock", ScriptBlock.Create("param($id) Get-AzureADServiceAppRoleAssignment -ObjectId $id -All $true"));
-                                command.AddParameter("ArgumentList", new object[] { objId });
-                                pS.Commands = command;
+                                command.AddParameter("ArgumentList", new object[] { principalId });
+                                shell.Commands = command;
                                 // The script returns all role assignments of the principal. Each
                                 // one costs an extra Get-AzureADUser call below.
-                                Collection<PSObject> results1 = pS.Invoke();
+                                Collection<PSObject> assignments = shell.Invoke();
 
-                                if (results1 != null)
+                                if (assignments != null)
                                 {
-                                    foreach (var item2 in results1)
+                                    foreach (var assignment in assignments)
                                     {
                                         command = new PSCommand();
                                         command.AddCommand("Invoke-Command");
                                         command.AddParameter("ScriptBlock", ScriptBlock.Create("param($id) Get-AzureADUser -ObjectId $id |Select-Object DisplayName, GivenName, Surname, Mail "));
                                         // A missing PrincipalId is passed as null instead of
                                         // throwing.
-                                        command.AddParameter("ArgumentList", new object[] { item2.Properties["PrincipalId"].Value?.ToString() });
-                                        pS.Commands = command;
-                                        var results2 = pS.Invoke();
+                                        command.AddParameter("ArgumentList", new object[] { assignment.Properties["PrincipalId"].Value?.ToString() });
+                                        shell.Commands = command;
+                                        var users = shell.Invoke();
 
                                         // An assignment whose principal is not returned as a user
                                         // is skipped. This covers a principal that is not a user.
-                                        if (results2.Count != 0)
+                                        if (users.Count != 0)
                                         {
                                             // The assignment is matched to roles by comparing its
                                             // Id with the role objectId.
-                                            var affectedMembers = viva_Roles.Where(s => s.objectId == item2.Properties["Id"].Value.ToString());
+                                            var affectedMembers = viva_Roles.Where(s => s.objectId == assignment.Properties["Id"].Value.ToString());
 
-                                            AAD_User aAD_User = new AAD_User
+                                            AAD_User member = new AAD_User
                                             {
-                                                displayName = results2[0].Properties["DisplayName"].Value.ToString(),
-                                                givenName = results2[0].Properties["GivenName"].Value?.ToString(),
-                                                surname = results2[0].Properties["Surname"].Value?.ToString(),
-                                                email = results2[0].Properties["Mail"].Value?.ToString()
+                                                displayName = users[0].Properties["DisplayName"].Value.ToString(),
+                                                givenName = users[0].Properties["GivenName"].Value?.ToString(),
+                                                surname = users[0].Properties["Surname"].Value?.ToString(),
+                                                email = users[0].Properties["Mail"].Value?.ToString()
                                             };
-                                            foreach (var item3 in affectedMembers)
+                                            foreach (var role in affectedMembers)
                                             {
-                                                item3.members.Add(aAD_User);
+                                                role.members.Add(member);
                                                 // In count-only mode the member list holds a single
                                                 // entry: its display name is the localized count
                                                 // label and its given name is the number.
                                                 if (App.adminCountOnly)
                                                 {
-                                                    int c = item3.members.Count;
-                                                    item3.members.Clear();
-                                                    aAD_User.displayName = Office365Checker.Properties.Language.str_count;
-                                                    aAD_User.givenName = c.ToString();
-                                                    aAD_User.surname = "";
-                                                    aAD_User.email = "";
-                                                    item3.members.Add(aAD_User);
+                                                    int memberCount = role.members.Count;
+                                                    role.members.Clear();
+                                                    member.displayName = Office365Checker.Properties.Language.str_count;
+                                                    member.givenName = memberCount.ToString();
+                                                    member.surname = "";
+                                                    member.email = "";
+                                                    role.members.Add(member);
                                                 }
                                             }
                                         }
@@ -284,7 +283,6 @@ namespace Office365Checker
                         // its service later.
                         string sql = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES(@reportUID,@key,@subkey,@objectType, @JSON)";
                         using SqliteCommand sqlCmd = new SqliteCommand(sql, App.DBconn);
-                        sqlCmd.CommandText = sql;
                         sqlCmd.Parameters.AddWithValue("@reportUID", (object)reportGUID ?? DBNull.Value);
                         sqlCmd.Parameters.AddWithValue("@key", item.key);
                         sqlCmd.Parameters.AddWithValue("@subkey", item.subKey);
@@ -299,8 +297,8 @@ namespace Office365Checker
                     }
 
                 }
-                pS.Dispose();
-                rS.Dispose();
+                shell.Dispose();
+                runspace.Dispose();
                 return true;
             }
             catch (Exception ex)
@@ -316,18 +314,18 @@ namespace Office365Checker
                     log.WriteLine("-------------------------------------------------------");
                     log.Close();
                 }
-                rS.Close();
-                pS.Dispose();
-                rS.Dispose();
+                runspace.Close();
+                shell.Dispose();
+                runspace.Dispose();
                 return false;
             }
             finally
             {
                 // This runs after each return as well, so the runspace is also closed and disposed
                 // on the success paths.
-                rS.Close();
-                pS.Dispose();
-                rS.Dispose();
+                runspace.Close();
+                shell.Dispose();
+                runspace.Dispose();
             }
 
         }

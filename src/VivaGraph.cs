@@ -76,7 +76,6 @@ namespace Office365Checker
                             "@reportUID, @key, @subkey, @objectType, @json)";
 
                             using var cmd = new Microsoft.Data.Sqlite.SqliteCommand(strSQL, App.DBconn);
-                            cmd.CommandText = strSQL;
                             cmd.Parameters.AddWithValue("@reportUID", reportGUID ?? "");
                             cmd.Parameters.AddWithValue("@key", srv.key);
                             cmd.Parameters.AddWithValue("@subkey", srv.subKey);

@@ -241,15 +241,15 @@ namespace Office365Checker
                                                     {
                                                         if (!App.adminCountOnly)
                                                         {
-                                                            foreach (PSObject Ousers in psObjectUsers)
+                                                            foreach (PSObject psUser in psObjectUsers)
                                                             {
                                                                 AAD_User tempUser = new AAD_User();
-                                                                if (Ousers != null)
+                                                                if (psUser != null)
                                                                 {
-                                                                    tempUser.displayName = (Ousers.Properties["DisplayName"].Value == null ? "" : Ousers.Properties["DisplayName"].Value.ToString());
-                                                                    tempUser.givenName = (Ousers.Properties["givenname"].Value == null ? "" : Ousers.Properties["givenname"].Value.ToString());
-                                                                    tempUser.surname = (Ousers.Properties["surname"].Value == null ? "" : Ousers.Properties["surname"].Value.ToString());
-                                                                    tempUser.email = (Ousers.Properties["mail"].Value == null ? "" : Ousers.Properties["mail"].Value.ToString());
+                                                                    tempUser.displayName = (psUser.Properties["DisplayName"].Value == null ? "" : psUser.Properties["DisplayName"].Value.ToString());
+                                                                    tempUser.givenName = (psUser.Properties["givenname"].Value == null ? "" : psUser.Properties["givenname"].Value.ToString());
+                                                                    tempUser.surname = (psUser.Properties["surname"].Value == null ? "" : psUser.Properties["surname"].Value.ToString());
+                                                                    tempUser.email = (psUser.Properties["mail"].Value == null ? "" : psUser.Properties["mail"].Value.ToString());
                                                                 }
                                                                 users.Add(tempUser);
                                                             }
@@ -427,15 +427,15 @@ namespace Office365Checker
                                                         cmd.AddCommand("Invoke-Command");
                                                         cmd.AddParameter("ScriptBlock", ScriptBlock.Create("Get-AzureADUser -ObjectId " + psQuote(assignment.subjectId)));
                                                         ps.Commands = cmd;
-                                                        foreach (PSObject usersingle in ps.Invoke())
+                                                        foreach (PSObject psUser in ps.Invoke())
                                                         {
                                                             AAD_User user = new AAD_User();
                                                             if (!App.adminCountOnly)
                                                             {
-                                                                user.displayName = (usersingle.Properties["DisplayName"].Value == null ? "" : usersingle.Properties["DisplayName"].Value.ToString());
-                                                                user.givenName = (usersingle.Properties["givenname"].Value == null ? "" : usersingle.Properties["givenname"].Value.ToString());
-                                                                user.surname = (usersingle.Properties["surname"].Value == null ? "" : usersingle.Properties["surname"].Value.ToString());
-                                                                user.email = (usersingle.Properties["mail"].Value == null ? "" : usersingle.Properties["mail"].Value.ToString());
+                                                                user.displayName = (psUser.Properties["DisplayName"].Value == null ? "" : psUser.Properties["DisplayName"].Value.ToString());
+                                                                user.givenName = (psUser.Properties["givenname"].Value == null ? "" : psUser.Properties["givenname"].Value.ToString());
+                                                                user.surname = (psUser.Properties["surname"].Value == null ? "" : psUser.Properties["surname"].Value.ToString());
+                                                                user.email = (psUser.Properties["mail"].Value == null ? "" : psUser.Properties["mail"].Value.ToString());
                                                             }
                                                             else
                                                             {
@@ -467,13 +467,13 @@ namespace Office365Checker
                                                         }
                                                         else
                                                         {
-                                                            foreach (PSObject Ousers in psObjectPIMUsers)
+                                                            foreach (PSObject psUser in psObjectPIMUsers)
                                                             {
                                                                 AAD_User user = new AAD_User();
-                                                                user.displayName = (Ousers.Properties["DisplayName"].Value == null ? "" : Ousers.Properties["DisplayName"].Value.ToString());
-                                                                user.givenName = (Ousers.Properties["givenname"].Value == null ? "" : Ousers.Properties["givenname"].Value.ToString());
-                                                                user.surname = (Ousers.Properties["surname"].Value == null ? "" : Ousers.Properties["surname"].Value.ToString());
-                                                                user.email = (Ousers.Properties["mail"].Value == null ? "" : Ousers.Properties["mail"].Value.ToString());
+                                                                user.displayName = (psUser.Properties["DisplayName"].Value == null ? "" : psUser.Properties["DisplayName"].Value.ToString());
+                                                                user.givenName = (psUser.Properties["givenname"].Value == null ? "" : psUser.Properties["givenname"].Value.ToString());
+                                                                user.surname = (psUser.Properties["surname"].Value == null ? "" : psUser.Properties["surname"].Value.ToString());
+                                                                user.email = (psUser.Properties["mail"].Value == null ? "" : psUser.Properties["mail"].Value.ToString());
                                                                 assignment.members.Add(user);
                                                             }
                                                         }
@@ -560,8 +560,8 @@ namespace Office365Checker
                                         if (App.Settings["useAADPreview"] == "1")
                                         {
                                             //Detailed Information
-                                            AAD_AppPermission sector01 = new AAD_AppPermission();
-                                            sector01.name = Office365Checker.Properties.Language.str_member;
+                                            AAD_AppPermission memberSection = new AAD_AppPermission();
+                                            memberSection.name = Office365Checker.Properties.Language.str_member;
                                             AAD_AppRole memCnt = new AAD_AppRole();
                                             AAD_AppRoles roles = new AAD_AppRoles();
                                             
@@ -627,13 +627,13 @@ namespace Office365Checker
                                             }
                                             roles.Add(memCnt);
 
-                                            sector01.roles = roles;
+                                            memberSection.roles = roles;
                                             AAD_AppPermissions list = new AAD_AppPermissions();
                                             singleAdminUnit.list = list;
-                                            singleAdminUnit.list.Add(sector01);
+                                            singleAdminUnit.list.Add(memberSection);
 
-                                            AAD_AppPermission sector02 = new AAD_AppPermission();
-                                            sector02.name = Office365Checker.Properties.Language.str_Admins;
+                                            AAD_AppPermission adminSection = new AAD_AppPermission();
+                                            adminSection.name = Office365Checker.Properties.Language.str_Admins;
 
                                             //Roles/admins
                                             cmd = new PSCommand();
@@ -642,7 +642,7 @@ namespace Office365Checker
                                             ps.Commands = cmd;
                                             Collection<PSObject> AUScopedMembers = ps.Invoke();
                                             
-                                            AAD_AppRoles roles01 = new AAD_AppRoles();
+                                            AAD_AppRoles adminRoles = new AAD_AppRoles();
                                             // A unit with no scoped role members gets one row with
                                             // the literal "none defined".
                                             if (AUScopedMembers.Count == 0)
@@ -650,7 +650,7 @@ namespace Office365Checker
                                                 AAD_AppRole memberRole = new AAD_AppRole();
                                                 memberRole.name = "none defined";
                                                 memberRole.description = "";
-                                                roles01.Add(memberRole);
+                                                adminRoles.Add(memberRole);
                                             }
                                             else
                                             {
@@ -677,42 +677,42 @@ namespace Office365Checker
                                                     // which goes in the row's description.
                                                     cmd.AddParameter("ScriptBlock", ScriptBlock.Create("Get-AzureADDirectoryRole -ObjectId " + psQuote(adminRole)));
                                                     ps.Commands = cmd;
-                                                    Collection<PSObject> psO = ps.Invoke();
-                                                    string adminDisplayName = psO[0].Properties["DisplayName"].Value.ToString();
+                                                    Collection<PSObject> directoryRole = ps.Invoke();
+                                                    string adminDisplayName = directoryRole[0].Properties["DisplayName"].Value.ToString();
 
                                                     AAD_AppRole memberRole = new AAD_AppRole();
                                                     memberRole.name = adminPerson;
                                                     memberRole.description = adminDisplayName;
-                                                    roles01.Add(memberRole);
+                                                    adminRoles.Add(memberRole);
                                                 }
 
                                             }
-                                            sector02.roles = roles01;
-                                            singleAdminUnit.list.Add(sector02);
+                                            adminSection.roles = adminRoles;
+                                            singleAdminUnit.list.Add(adminSection);
                                         }
                                         else
                                         {
-                                            AAD_AppPermission sector = new AAD_AppPermission();
-                                            sector.name = Office365Checker.Properties.Language.str_member;
+                                            AAD_AppPermission memberSection = new AAD_AppPermission();
+                                            memberSection.name = Office365Checker.Properties.Language.str_member;
                                             AAD_AppRole memCnt = new AAD_AppRole();
                                             memCnt.name = Office365Checker.Properties.Language.str_selection2;
                                             memCnt.description = Office365Checker.Properties.Language.str_AUPreview;
                                             AAD_AppRoles roles = new AAD_AppRoles();
-                                            sector.roles = roles;
-                                            sector.roles.Add(memCnt);
+                                            memberSection.roles = roles;
+                                            memberSection.roles.Add(memCnt);
                                             AAD_AppPermissions list = new AAD_AppPermissions();
                                             singleAdminUnit.list = list;
-                                            singleAdminUnit.list.Add(sector);
+                                            singleAdminUnit.list.Add(memberSection);
 
-                                            AAD_AppPermission sector01 = new AAD_AppPermission();
-                                            sector01.name = Office365Checker.Properties.Language.str_Admins;
+                                            AAD_AppPermission adminSection = new AAD_AppPermission();
+                                            adminSection.name = Office365Checker.Properties.Language.str_Admins;
                                             memCnt = new AAD_AppRole();
                                             memCnt.name = Office365Checker.Properties.Language.str_selection2;
                                             memCnt.description = Office365Checker.Properties.Language.str_AUPreview;
-                                            AAD_AppRoles roles01 = new AAD_AppRoles();
-                                            sector01.roles = roles01;
-                                            sector01.roles.Add(memCnt);
-                                            singleAdminUnit.list.Add(sector01);
+                                            AAD_AppRoles adminRoles = new AAD_AppRoles();
+                                            adminSection.roles = adminRoles;
+                                            adminSection.roles.Add(memCnt);
+                                            singleAdminUnit.list.Add(adminSection);
                                         }
                                         adminUnits.Add(singleAdminUnit);
                                     }
@@ -795,22 +795,22 @@ namespace Office365Checker
                                         {
                                             if (rows.Name == "RequiredResourceAccess")
                                             {
-                                                // test1 and test2 hold the same
-                                                // RequiredResourceAccess value. pos2 indexes test1
-                                                // in step with the enumeration of test2, so both
+                                                // requiredAccess and requiredAccessRows hold the same
+                                                // RequiredResourceAccess value. accessIndex indexes requiredAccess
+                                                // in step with the enumeration of requiredAccessRows, so both
                                                 // refer to the same resource entry.
-                                                dynamic test1 = rows.Value;
-                                                dynamic test2 = rows.Value;
+                                                dynamic requiredAccess = rows.Value;
+                                                dynamic requiredAccessRows = rows.Value;
                                                 //AppRoles && OAuth2Permissions
 
-                                                int pos2 = 0;
-                                                foreach (var row in test2)
+                                                int accessIndex = 0;
+                                                foreach (var row in requiredAccessRows)
                                                 {
                                                     AAD_AppPermission SubReqPerm = new AAD_AppPermission();
                                                     reqPerm.Add(SubReqPerm);
                                                     AAD_AppRoles SubAppRoles = new AAD_AppRoles();
                                                     SubReqPerm.roles = SubAppRoles;
-                                                    if (test1.Count != 0)
+                                                    if (requiredAccess.Count != 0)
                                                     {
                                                         cmd = new PSCommand();
                                                         cmd.AddCommand("Invoke-Command");
@@ -819,23 +819,23 @@ namespace Office365Checker
                                                         // principal listing, so this step's cost grows with
                                                         // the tenant size.
                                                         cmd.AddParameter("ScriptBlock", ScriptBlock.Create("Get-AzureADServicePrincipal -All $true |Where Appid -eq " +
-                                                            psQuote((string)test1[pos2].ResourceAppId) + " |select-Object DisplayName, ObjectId"));
+                                                            psQuote((string)requiredAccess[accessIndex].ResourceAppId) + " |select-Object DisplayName, ObjectId"));
                                                         ps.Commands = cmd;
-                                                        Collection<PSObject> psObjectx = ps.Invoke();
-                                                        if (psObjectx.Count > 0)
+                                                        Collection<PSObject> resourcePrincipal = ps.Invoke();
+                                                        if (resourcePrincipal.Count > 0)
                                                         {
                                                             //Resource Principal
-                                                            SubReqPerm.name = psObjectx[0].Properties["DisplayName"].Value.ToString();
-                                                            SubReqPerm.id = psObjectx[0].Properties["ObjectId"].Value.ToString();
+                                                            SubReqPerm.name = resourcePrincipal[0].Properties["DisplayName"].Value.ToString();
+                                                            SubReqPerm.id = resourcePrincipal[0].Properties["ObjectId"].Value.ToString();
                                                             // This overwrites the object ID set on the line
                                                             // before. The stored id is always the resource's
                                                             // AppId.
-                                                            SubReqPerm.id = test1[pos2].ResourceAppId;
+                                                            SubReqPerm.id = requiredAccess[accessIndex].ResourceAppId;
                                                         }
                                                         else
                                                         {
                                                             SubReqPerm.name = "unknown ServicePrincipal";
-                                                            SubReqPerm.id = test1[pos2].ResourceAppId;
+                                                            SubReqPerm.id = requiredAccess[accessIndex].ResourceAppId;
                                                         }
 
                                                         //Resource Permissions / Delegated/Application
@@ -846,26 +846,26 @@ namespace Office365Checker
                                                         // requested permission is then looked up against
                                                         // those.
                                                         cmd.AddParameter("ScriptBlock", ScriptBlock.Create("Get-AzureADServicePrincipal -All $true |Where Appid -eq " +
-                                                            psQuote((string)test1[pos2].ResourceAppId) + " |select-Object AppRoles, OAuth2Permissions"));
+                                                            psQuote((string)requiredAccess[accessIndex].ResourceAppId) + " |select-Object AppRoles, OAuth2Permissions"));
                                                         ps.Commands = cmd;
-                                                        Collection<PSObject> psObjectp = ps.Invoke();
+                                                        Collection<PSObject> principalPermissions = ps.Invoke();
                                                         //Application PERMISSIONS
-                                                        if (psObjectp.Count > 0)
+                                                        if (principalPermissions.Count > 0)
                                                         {
                                                             //AppRoles
-                                                            dynamic appRolesp = psObjectp[0].Properties["AppRoles"];
+                                                            dynamic principalAppRoles = principalPermissions[0].Properties["AppRoles"];
                                                             List<Microsoft.Graph.Models.AppRole> appRoles = new List<Microsoft.Graph.Models.AppRole>();
                                                             // Copies the principal's app roles into Graph
                                                             // AppRole objects so they can be searched by ID. new
                                                             // Guid throws if an Id is not a GUID string.
-                                                            foreach (var inBox in appRolesp.Value)
-                                                                appRoles.Add(new Microsoft.Graph.Models.AppRole { Id = new Guid(inBox.Id), Value = inBox.Value, DisplayName = inBox.DisplayName });
+                                                            foreach (var principalAppRole in principalAppRoles.Value)
+                                                                appRoles.Add(new Microsoft.Graph.Models.AppRole { Id = new Guid(principalAppRole.Id), Value = principalAppRole.Value, DisplayName = principalAppRole.DisplayName });
 
                                                             //OAuth2Permissions
-                                                            dynamic Oauth2p = psObjectp[0].Properties["OAuth2Permissions"];
+                                                            dynamic Oauth2p = principalPermissions[0].Properties["OAuth2Permissions"];
 
                                                             //Each Permission Requested?
-                                                            foreach (var permission in test2[pos2].ResourceAccess)
+                                                            foreach (var permission in requiredAccessRows[accessIndex].ResourceAccess)
                                                             {
                                                                 try
                                                                 {
@@ -884,11 +884,11 @@ namespace Office365Checker
                                                                     {
                                                                         // Matching is a substring test on the GUID's string
                                                                         // form. Only the first match is used. No match makes
-                                                                        // s[0] throw, which leads to the "unknown" entry.
-                                                                        List<Microsoft.Graph.Models.AppRole> s = (appRoles.Where(t => t.Id.ToString().Contains(permissionId)).ToList());
-                                                                        SubAppRoleP.description = (s[0].Value);
-                                                                        SubAppRoleP.id = (s[0].Id.ToString());
-                                                                        SubAppRoleP.name = (s[0].DisplayName);
+                                                                        // matches[0] throw, which leads to the "unknown" entry.
+                                                                        List<Microsoft.Graph.Models.AppRole> matches = appRoles.Where(t => t.Id.ToString().Contains(permissionId)).ToList();
+                                                                        SubAppRoleP.description = matches[0].Value;
+                                                                        SubAppRoleP.id = matches[0].Id.ToString();
+                                                                        SubAppRoleP.name = matches[0].DisplayName;
                                                                         SubAppRoleP.type = "Application";
                                                                     }
                                                                     else
@@ -896,13 +896,13 @@ namespace Office365Checker
                                                                         // A delegated scope that is not found leaves the
                                                                         // entry with its fields unset. No "unknown" entry is
                                                                         // produced in that case.
-                                                                        foreach (var desp in Oauth2p.Value)
+                                                                        foreach (var scope in Oauth2p.Value)
                                                                         {
-                                                                            if (desp.Id == permissionId)
+                                                                            if (scope.Id == permissionId)
                                                                             {
-                                                                                SubAppRoleP.description = desp.Value;
-                                                                                SubAppRoleP.id = desp.Id;
-                                                                                SubAppRoleP.name = desp.UserConsentDisplayName;
+                                                                                SubAppRoleP.description = scope.Value;
+                                                                                SubAppRoleP.id = scope.Id;
+                                                                                SubAppRoleP.name = scope.UserConsentDisplayName;
                                                                                 SubAppRoleP.type = "Delegated";
                                                                             }
                                                                         }
@@ -933,7 +933,7 @@ namespace Office365Checker
                                                             SubAppRoleP.name = "unknown Permission";
                                                         }
                                                     }
-                                                    pos2 += 1;
+                                                    accessIndex += 1;
                                                 }
                                             }
                                         }
@@ -998,7 +998,6 @@ namespace Office365Checker
                         // column name.
                         string insertSQL = "INSERT INTO Data(reportUID,[key], subkey,  objectType, JSON) VALUES($reportUID, $key, $subKey, $objectType, $json)";
                         Microsoft.Data.Sqlite.SqliteCommand myInsertSQL = new Microsoft.Data.Sqlite.SqliteCommand(insertSQL, App.DBconn);
-                        myInsertSQL.CommandText = insertSQL;
                         myInsertSQL.Parameters.AddWithValue("$reportUID", reportGUID ?? "");
                         myInsertSQL.Parameters.AddWithValue("$key", service.key);
                         myInsertSQL.Parameters.AddWithValue("$subKey", service.subKey);
