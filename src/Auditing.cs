@@ -200,21 +200,21 @@ namespace Office365Checker
                             App.debugKey = "90-00";
                             // The window runs from 100 days ago to tomorrow, so entries from the
                             // current day fall inside the end date.
-                            DateTime EndDateRaw = DateTime.Now.AddDays(1);
+                            DateTime endDateRaw = DateTime.Now.AddDays(1);
                             // This is the fallback form of the date, always month/day/year without
                             // padding. For example, month 3, day 5 gives "3/5/" followed by the
                             // year. It is used when the culture-formatted date below is rejected.
-                            string endDateStr = EndDateRaw.Month.ToString() + "/" + EndDateRaw.Day.ToString() + "/" + EndDateRaw.Year.ToString();
-                            DateTime StartDateRaw = DateTime.Now.AddDays(-100);
-                            string startDateStrAlt = StartDateRaw.Month.ToString() + "/" + StartDateRaw.Day.ToString() + "/" + StartDateRaw.Year.ToString();
+                            string endDateStrAlt = endDateRaw.Month.ToString() + "/" + endDateRaw.Day.ToString() + "/" + endDateRaw.Year.ToString();
+                            DateTime startDateRaw = DateTime.Now.AddDays(-100);
+                            string startDateStrAlt = startDateRaw.Month.ToString() + "/" + startDateRaw.Day.ToString() + "/" + startDateRaw.Year.ToString();
 
-                            string endDateStr1, StartDateStr1;
+                            string endDateStr, startDateStr;
                             // ToShortDateString follows the current culture. That format is tried
                             // first, and the fixed month/day/year strings above are the retry.
-                            endDateStr1 = DateTime.Now.AddDays(1.0).ToShortDateString();
-                            StartDateStr1 = DateTime.Now.AddDays(-100).ToShortDateString();
+                            endDateStr = DateTime.Now.AddDays(1.0).ToShortDateString();
+                            startDateStr = DateTime.Now.AddDays(-100).ToShortDateString();
 
-                            string psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + " -RecordType Discovery | group Operations";
+                            string psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + " -RecordType Discovery | group Operations";
                             cmd = new PSCommand();
 
                             cmd.AddCommand("Invoke-Command");
@@ -233,21 +233,21 @@ namespace Office365Checker
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
                                     result += err.ToString() + Environment.NewLine;
-                                    result += "StartDate: " + StartDateStr1 + " / EndDate: " + endDateStr1 + Environment.NewLine;
+                                    result += "StartDate: " + startDateStr + " / EndDate: " + endDateStr + Environment.NewLine;
                                 }
                                 // logError writes the first failure. Whatever the retry returns
                                 // replaces the results.
                                 logError(result);
-                                StartDateStr1 = startDateStrAlt;
-                                endDateStr1 = endDateStr;
-                                 psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + " -RecordType Discovery | group Operations";
+                                startDateStr = startDateStrAlt;
+                                endDateStr = endDateStrAlt;
+                                 psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + " -RecordType Discovery | group Operations";
                                 cmd = new PSCommand();
 
                                 cmd.AddCommand("Invoke-Command");
                                 cmd.AddParameter("ScriptBlock", ScriptBlock.Create(psCommand));
                                 ps.Commands = cmd;
                                 results = ps.Invoke();
-                                result = "ChangeDateFormat - StartDate: "+ StartDateStr1+ " / EndDate: "+ endDateStr1 + Environment.NewLine;
+                                result = "ChangeDateFormat - StartDate: "+ startDateStr+ " / EndDate: "+ endDateStr + Environment.NewLine;
                                 logError(result);
 
                             }
@@ -307,7 +307,7 @@ namespace Office365Checker
                             // Errors from the eDiscovery queries are removed here so they do not
                             // show up in the messages logged for the queries that follow.
                             ps.Streams.Error.Clear();
-                            psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + "  -RecordType AeD | group Operations";
+                            psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + "  -RecordType AeD | group Operations";
                             App.debugKey = "90-01";
                             cmd = new PSCommand();
 
@@ -323,13 +323,13 @@ namespace Office365Checker
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
                                     result += err.ToString() + Environment.NewLine;
-                                    result += "StartDate: " + StartDateStr1 + " / EndDate: " + endDateStr1 + Environment.NewLine;
+                                    result += "StartDate: " + startDateStr + " / EndDate: " + endDateStr + Environment.NewLine;
                                 }
                                 logError(result);
                                 // Unlike the eDiscovery retry, this retry uses the month/day/year
-                                // strings only for this call. StartDateStr1 and endDateStr1 keep
+                                // strings only for this call. startDateStr and endDateStr keep
                                 // their values.
-                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStr + "  -RecordType AeD | group Operations";
+                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStrAlt + "  -RecordType AeD | group Operations";
                                 cmd = new PSCommand();
 
                                 cmd.AddCommand("Invoke-Command");
@@ -338,7 +338,7 @@ namespace Office365Checker
                                 App.runningInfo.Component = "AuditLogs: Advanced eDiscovery";
                                 App.runningInfo.Elapsed += 0.2;
                                 results = ps.Invoke();
-                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStr + Environment.NewLine;
+                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStrAlt + Environment.NewLine;
                                 logError(result);
 
                             }
@@ -371,7 +371,7 @@ namespace Office365Checker
 
                             // Report Einstellungen/Zeitraum prüfen ---------------------------------------------
 
-                            psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + "  -RecordType CoreReportingSettings ";
+                            psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + "  -RecordType CoreReportingSettings ";
                             App.debugKey = "90-02";
                             cmd = new PSCommand();
 
@@ -387,10 +387,10 @@ namespace Office365Checker
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
                                     result += err.ToString() + Environment.NewLine;
-                                    result += "StartDate: " + StartDateStr1 + " / EndDate: " + endDateStr1 + Environment.NewLine;
+                                    result += "StartDate: " + startDateStr + " / EndDate: " + endDateStr + Environment.NewLine;
                                 }
                                 logError(result);
-                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStr + "  -RecordType CoreReportingSettings ";
+                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStrAlt + "  -RecordType CoreReportingSettings ";
                                 App.debugKey = "90-02";
                                 cmd = new PSCommand();
 
@@ -400,7 +400,7 @@ namespace Office365Checker
                                 App.runningInfo.Component = "AuditLogs: Report Settings";
                                 App.runningInfo.Elapsed += 0.2;
                                 results = ps.Invoke();
-                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStr + Environment.NewLine;
+                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStrAlt + Environment.NewLine;
                                 logError(result);
 
                             }
@@ -450,7 +450,7 @@ namespace Office365Checker
 
                             // A user added 1 member(s) to Role Exchange Administrator.
 
-                            psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + "  -RecordType AzureActiveDirectory -Operations \"Add member to role.\" ";
+                            psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + "  -RecordType AzureActiveDirectory -Operations \"Add member to role.\" ";
                             App.debugKey = "90-03";
                             cmd = new PSCommand();
 
@@ -466,10 +466,10 @@ namespace Office365Checker
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
                                     result += err.ToString() + Environment.NewLine;
-                                    result += "StartDate: " + StartDateStr1 + " / EndDate: " + endDateStr1 + Environment.NewLine;
+                                    result += "StartDate: " + startDateStr + " / EndDate: " + endDateStr + Environment.NewLine;
                                 }
                                 logError(result);
-                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStr + "  -RecordType AzureActiveDirectory -Operations \"Add member to role.\" ";
+                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStrAlt + "  -RecordType AzureActiveDirectory -Operations \"Add member to role.\" ";
                                 App.debugKey = "90-03";
                                 cmd = new PSCommand();
 
@@ -479,7 +479,7 @@ namespace Office365Checker
                                 App.runningInfo.Component = "AuditLogs: Added Role Members";
                                 App.runningInfo.Elapsed += 0.2;
                                 results = ps.Invoke();
-                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStr + Environment.NewLine;
+                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStrAlt + Environment.NewLine;
                                 logError(result);
 
 
@@ -534,7 +534,7 @@ namespace Office365Checker
                             }
                             // A user removed 1 member(s) from Role Exchange Administrator.
 
-                            psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + "  -RecordType AzureActiveDirectory -Operations \"Remove member from role.\" ";
+                            psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + "  -RecordType AzureActiveDirectory -Operations \"Remove member from role.\" ";
                             // The debug key 90-03 is shared with the add-member query, so the
                             // error log does not show which of the two role queries failed.
                             App.debugKey = "90-03";
@@ -552,10 +552,10 @@ namespace Office365Checker
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
                                     result += err.ToString() + Environment.NewLine;
-                                    result += "StartDate: " + StartDateStr1 + " / EndDate: " + endDateStr1 + Environment.NewLine;
+                                    result += "StartDate: " + startDateStr + " / EndDate: " + endDateStr + Environment.NewLine;
                                 }
                                 logError(result);
-                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStr + "  -RecordType AzureActiveDirectory -Operations \"Remove member from role.\" ";
+                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStrAlt + "  -RecordType AzureActiveDirectory -Operations \"Remove member from role.\" ";
                                 App.debugKey = "90-03";
                                 cmd = new PSCommand();
 
@@ -565,7 +565,7 @@ namespace Office365Checker
                                 App.runningInfo.Component = "AuditLogs: Remove Role Members";
                                 App.runningInfo.Elapsed += 0.2;
                                 results = ps.Invoke();
-                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStr + Environment.NewLine;
+                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStrAlt + Environment.NewLine;
                                 logError(result);
 
 
@@ -612,7 +612,7 @@ namespace Office365Checker
 
                             // Office365Checker WorkplaceAnalytics
 
-                            psCommand = "Search-UnifiedAuditLog -StartDate " + StartDateStr1 + " -EndDate " + endDateStr1 + " -RecordType WorkplaceAnalytics | group recordtype";
+                            psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStr + " -EndDate " + endDateStr + " -RecordType WorkplaceAnalytics | group recordtype";
 
                             App.debugKey = "90-05";
                             cmd = new PSCommand();
@@ -629,10 +629,10 @@ namespace Office365Checker
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
                                     result += err.ToString() + Environment.NewLine;
-                                    result += "StartDate: " + StartDateStr1 + " / EndDate: " + endDateStr1 + Environment.NewLine;
+                                    result += "StartDate: " + startDateStr + " / EndDate: " + endDateStr + Environment.NewLine;
                                 }
                                 logError(result);
-                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStr + " -RecordType WorkplaceAnalytics | group recordtype";
+                                psCommand = "Search-UnifiedAuditLog -StartDate " + startDateStrAlt + " -EndDate " + endDateStrAlt + " -RecordType WorkplaceAnalytics | group recordtype";
 
                                 App.debugKey = "90-05";
                                 cmd = new PSCommand();
@@ -643,7 +643,7 @@ namespace Office365Checker
                                 App.runningInfo.Component = "AuditLogs: Workspace Analytics";
                                 App.runningInfo.Elapsed += 0.2;
                                 results = ps.Invoke();
-                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStr + Environment.NewLine;
+                                result = "ChangeDateFormat - StartDate: " + startDateStrAlt + " / EndDate: " + endDateStrAlt + Environment.NewLine;
                                 logError(result);
 
                             }

@@ -62,7 +62,6 @@ namespace Office365Checker
 
                     try
                     {
-                        String cmdResult = "";
                         String objectType = "MSCommerce";
                         SSP_Policies policies = new SSP_Policies();
 
@@ -81,9 +80,6 @@ namespace Office365Checker
 
                                     string TeamsClientId = "YOUR_CLIENT_ID";
                                     string commerceToken = "";
-
-                                    Uri redirectUri;
-                                    Uri.TryCreate("http://localhost/m365/commerce", UriKind.Absolute, out redirectUri);
 
                                     // The authority is tenant-specific and built from the TenantId
                                     // setting. An empty setting would give an authority with no
@@ -123,25 +119,23 @@ namespace Office365Checker
                                     {
                                         // A new correlation id is sent with each request so that a
                                         // single call can be traced on the service side.
-                                        var CUID = Guid.NewGuid();
-                                        string cuid = CUID.ToString();
+                                        string cuid = Guid.NewGuid().ToString();
                                         client.DefaultRequestHeaders.Add("Authorization", $"Bearer {commerceToken}");
                                         client.DefaultRequestHeaders.Add("x-ms-correlation-id", cuid);
                                         client.DefaultRequestHeaders.Accept.Clear();
 
-                                        var dateTime = DateTime.Now;
                                         // This blocks on the request inside an async method.
                                         var response = client.GetAsync("https://licensing.m365.microsoft.com/v1.0/policies/AllowSelfServicePurchase/products").GetAwaiter().GetResult();
                                         if (response.IsSuccessStatusCode)
                                         {
 
                                             var responseJson = JObject.Parse(await response.Content.ReadAsStringAsync());
-                                            // Expects an "items" array. If it is missing, users is
+                                            // Expects an "items" array. If it is missing, products is
                                             // null, the loop throws, and the exception is caught
                                             // and logged below.
-                                            var users = responseJson["items"];
+                                            var products = responseJson["items"];
 
-                                            foreach (var item in users)
+                                            foreach (var item in products)
                                             {
                                                 SSP_Policy policy = new SSP_Policy();
                                                 policy.productID = item["productId"]?.ToString() ?? "--";

@@ -122,17 +122,17 @@ namespace Office365Checker
                         // is stored, so the report shows why the organisation data is missing.
                         if (ps.HadErrors)
                         {
-                            using (StreamWriter _testData = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
+                            using (StreamWriter log = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
                             {
-                                _testData.WriteLine("-------------------------------------------------------");
-                                _testData.WriteLine( DateTime.Now.ToString() + ": (Logon050) Error logging in to O365Essentials" + Environment.NewLine);
+                                log.WriteLine("-------------------------------------------------------");
+                                log.WriteLine( DateTime.Now.ToString() + ": (Logon050) Error logging in to O365Essentials" + Environment.NewLine);
                                 foreach (ErrorRecord err in ps.Streams.Error)
                                 {
-                                    _testData.WriteLine(err.ToString());
+                                    log.WriteLine(err.ToString());
 
                                 }
-                                _testData.WriteLine("-------------------------------------------------------");
-                                _testData.Close();
+                                log.WriteLine("-------------------------------------------------------");
+                                log.Close();
                             }
 
                             Org_Info dLoader = new Org_Info()
@@ -171,12 +171,12 @@ namespace Office365Checker
                         // fixed German note is appended.
                         string message = E.Message + (E.InnerException != null ? "\n" + E.InnerException.Message : " -Keine zusätzlichen Infos-");
 
-                        using (StreamWriter _testData = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
+                        using (StreamWriter log = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
                         {
-                            _testData.WriteLine("-------------------------------------------------------");
-                            _testData.WriteLine(DateTime.Now.ToString() + ": (Logon050) " + message + Environment.NewLine);
-                            _testData.WriteLine("-------------------------------------------------------");
-                            _testData.Close();
+                            log.WriteLine("-------------------------------------------------------");
+                            log.WriteLine(DateTime.Now.ToString() + ": (Logon050) " + message + Environment.NewLine);
+                            log.WriteLine("-------------------------------------------------------");
+                            log.Close();
                         }
 
                         runspace.Close();
@@ -718,16 +718,16 @@ namespace Office365Checker
                 catch (Exception E)
                 {
                     string message = E.Message + (E.InnerException != null ? "\n" + E.InnerException.Message : " -Keine zusätzlichen Infos-");
-                    using (StreamWriter _testData = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
+                    using (StreamWriter log = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
                     {
-                        _testData.WriteLine("-------------------------------------------------------");
+                        log.WriteLine("-------------------------------------------------------");
                         // The log names the failing step through debugKey. Sub-keys processed
                         // before the failure have already been inserted and stay in the database.
-                        _testData.WriteLine(DateTime.Now.ToString() + ": " + App.debugKey + " " + message + Environment.NewLine);
-                        _testData.WriteLine("The PowerShell module for OrgSettings occasionally has problems when it is in the same template as other services.");
-                        _testData.WriteLine("Try to read out the OrgSettings with a separate template.");
-                        _testData.WriteLine("-------------------------------------------------------");
-                        _testData.Close();
+                        log.WriteLine(DateTime.Now.ToString() + ": " + App.debugKey + " " + message + Environment.NewLine);
+                        log.WriteLine("The PowerShell module for OrgSettings occasionally has problems when it is in the same template as other services.");
+                        log.WriteLine("Try to read out the OrgSettings with a separate template.");
+                        log.WriteLine("-------------------------------------------------------");
+                        log.Close();
                     }
                     // The finally block below runs on every return path, including after this
                     // catch and the login catch, so Close and Dispose also run again there.

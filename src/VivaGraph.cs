@@ -100,7 +100,6 @@ namespace Office365Checker
             }
             catch
             {
-                blnReturn = false;
                 return false;
             }
 
@@ -205,21 +204,21 @@ namespace Office365Checker
                                     JObject jGroupMember = JObject.Parse(strGroupMember);
                                     if (jGroupMember["value"].Children().Count() > 0)
                                     {
-                                        foreach (var chiItem in jGroupMember["value"])
+                                        foreach (var member in jGroupMember["value"])
                                         {
                                             // Members that are not users are treated as groups and
                                             // expanded one level through the groups endpoint;
                                             // nested groups are not expanded further.
-                                            if (chiItem["@odata.type"].ToString() == "#microsoft.graph.user")
+                                            if (member["@odata.type"].ToString() == "#microsoft.graph.user")
                                             {
                                                 if (!App.adminCountOnly)
                                                 {
-                                                    AAD_User ausr = new AAD_User();
-                                                    ausr.displayName = chiItem["displayName"].ToString();
-                                                    ausr.givenName = chiItem["givenName"].ToString();
-                                                    ausr.surname = chiItem["surname"].ToString();
-                                                    ausr.email = chiItem["mail"].ToString();
-                                                    roleMembers.Add(ausr);
+                                                    AAD_User user = new AAD_User();
+                                                    user.displayName = member["displayName"].ToString();
+                                                    user.givenName = member["givenName"].ToString();
+                                                    user.surname = member["surname"].ToString();
+                                                    user.email = member["mail"].ToString();
+                                                    roleMembers.Add(user);
 
                                                 }
                                                 else
@@ -230,7 +229,7 @@ namespace Office365Checker
                                             }
                                             else
                                             {
-                                                response = await httpClient.GetAsync("https://graph.microsoft.com/v1.0/groups/" + chiItem["id"] + "/members?$select=type,displayName,givenName,surname,mail");
+                                                response = await httpClient.GetAsync("https://graph.microsoft.com/v1.0/groups/" + member["id"] + "/members?$select=type,displayName,givenName,surname,mail");
                                                 if (response.IsSuccessStatusCode)
                                                 {
                                                     string strGroupMemberItem = await response.Content.ReadAsStringAsync();
@@ -238,18 +237,18 @@ namespace Office365Checker
                                                     JObject jGroupMemberUser = JObject.Parse(strGroupMemberItem);
                                                     if (!App.adminCountOnly)
                                                     {
-                                                        foreach (var x in jGroupMemberUser["value"])
+                                                        foreach (var groupMember in jGroupMemberUser["value"])
                                                         {
-                                                            AAD_User auser = new AAD_User();
+                                                            AAD_User groupUser = new AAD_User();
                                                             // Group member entries may lack these properties, so
                                                             // missing fields become empty strings rather than
                                                             // throwing.
-                                                            auser.displayName = x["displayName"] != null ? x["displayName"].ToString() : "";
-                                                            auser.givenName = x["givenName"] != null ? x["givenName"].ToString() : "";
-                                                            auser.surname = x["surname"] != null ? x["surname"].ToString() : "";
-                                                            auser.email = x["mail"] != null ? x["mail"].ToString() : "";
+                                                            groupUser.displayName = groupMember["displayName"] != null ? groupMember["displayName"].ToString() : "";
+                                                            groupUser.givenName = groupMember["givenName"] != null ? groupMember["givenName"].ToString() : "";
+                                                            groupUser.surname = groupMember["surname"] != null ? groupMember["surname"].ToString() : "";
+                                                            groupUser.email = groupMember["mail"] != null ? groupMember["mail"].ToString() : "";
 
-                                                            roleMembers.Add(auser);
+                                                            roleMembers.Add(groupUser);
                                                         }
                                                     }
                                                     else
@@ -273,10 +272,10 @@ namespace Office365Checker
                                     {
                                         // A role with no members gets an explicit count row of
                                         // "0", so it is not mistaken for a lookup that never ran.
-                                        AAD_User countCount = new AAD_User();
-                                        countCount.displayName = Properties.Language.str_count;
-                                        countCount.givenName = "0";
-                                        roleMembers.Add(countCount);
+                                        AAD_User zeroCount = new AAD_User();
+                                        zeroCount.displayName = Properties.Language.str_count;
+                                        zeroCount.givenName = "0";
+                                        roleMembers.Add(zeroCount);
 
                                     }
                                     //
@@ -284,10 +283,10 @@ namespace Office365Checker
                                     //
                                     if (App.adminCountOnly && adminCount > 0)
                                     {
-                                        AAD_User admincount = new AAD_User();
-                                        admincount.displayName = Properties.Language.str_count;
-                                        admincount.givenName = adminCount.ToString();
-                                        roleMembers.Add(admincount);
+                                        AAD_User countRow = new AAD_User();
+                                        countRow.displayName = Properties.Language.str_count;
+                                        countRow.givenName = adminCount.ToString();
+                                        roleMembers.Add(countRow);
                                     }
                                 }
                                 aadAdmin.members = roleMembers;
