@@ -84,8 +84,8 @@ namespace Office365Checker
                 // Starting sizes. The loop below resets them each time a match is removed, so
                 // a drop in Count() shows that the current item found an equal item on the other
                 // side.
-                int t1 = temp1.Count();
-                int t2 = temp2.Count();
+                int temp1Count = temp1.Count();
+                int temp2Count = temp2.Count();
                 // Original is smaller than new
                 if (temp1.Count() <= temp2.Count())
                 {
@@ -97,12 +97,12 @@ namespace Office365Checker
                         // while enumerating it would break the enumeration.
                         temp2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
                         // A shrink shows that at least one equal item was found on the other side,
-                        // so the current item is removed as well. t2 then takes the new count, so
+                        // so the current item is removed as well. temp2Count then takes the new count, so
                         // the next item is removed only when it finds a match of its own.
-                        if (temp2.Count() < t2)
+                        if (temp2.Count() < temp2Count)
                         {
                             temp1.Remove(jt);
-                            t2 = temp2.Count();
+                            temp2Count = temp2.Count();
                             i--;
                         }
                     }
@@ -117,10 +117,10 @@ namespace Office365Checker
                         Newtonsoft.Json.Linq.JToken jt = temp2[i];
                         Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                         temp1.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                        if (temp1.Count() < t1)
+                        if (temp1.Count() < temp1Count)
                         {
                             temp2.Remove(jt);
-                            t1 = temp1.Count();
+                            temp1Count = temp1.Count();
                             i--;
                         }
                     }
@@ -207,8 +207,8 @@ namespace Office365Checker
                                         var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
                                         var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
 
-                                        int t11 = tempArray1.Count();
-                                        int t22 = tempArray2.Count();
+                                        int tempArray1Count = tempArray1.Count();
+                                        int tempArray2Count = tempArray2.Count();
 
                                         // Same exact-match removal as for the top-level items;
                                         // what is left in tempArray1 is old-only and what is left
@@ -220,10 +220,10 @@ namespace Office365Checker
                                                 Newtonsoft.Json.Linq.JToken jt = tempArray1[i];
                                                 Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                                 tempArray2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                                if (tempArray2.Count() < t22)
+                                                if (tempArray2.Count() < tempArray2Count)
                                                 {
                                                     tempArray1.Remove(jt);
-                                                    t22 = tempArray2.Count();
+                                                    tempArray2Count = tempArray2.Count();
                                                     i--;
                                                 }
                                             }
@@ -236,10 +236,10 @@ namespace Office365Checker
                                                 Newtonsoft.Json.Linq.JToken jt = tempArray2[i];
                                                 Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                                 tempArray1.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                                if (tempArray1.Count() < t11)
+                                                if (tempArray1.Count() < tempArray1Count)
                                                 {
                                                     tempArray2.Remove(jt);
-                                                    t11 = tempArray1.Count();
+                                                    tempArray1Count = tempArray1.Count();
                                                     i--;
                                                 }
                                             }
@@ -250,11 +250,11 @@ namespace Office365Checker
                                         // and value, and is used as the label of the entry.
                                         foreach (var token in tempArray1)
                                         {
-                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + Environment.NewLine + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + Environment.NewLine + token.ToString());
                                         }
                                         foreach (var token in tempArray2)
                                         {
-                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + Environment.NewLine + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + Environment.NewLine + token.ToString());
                                         }
                                         // Skips the plain text comparison below for this property,
                                         // so a members array is never also reported as one changed
@@ -338,22 +338,22 @@ namespace Office365Checker
                                         var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
                                         var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
 
-                                        int t11 = tempArray1.Count();
-                                        int t22 = tempArray2.Count();
+                                        int tempArray1Count = tempArray1.Count();
+                                        int tempArray2Count = tempArray2.Count();
 
-                                        // t22 was just set to tempArray2.Count(), so this test is
+                                        // tempArray2Count was just set to tempArray2.Count(), so this test is
                                         // always true and only the first branch runs.
-                                        if (tempArray2.Count() <= t22)
+                                        if (tempArray2.Count() <= tempArray2Count)
                                         {
                                             for (int i = 0; i < tempArray1.Count(); i++)
                                             {
                                                 Newtonsoft.Json.Linq.JToken jt = tempArray1[i];
                                                 Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                                 tempArray2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                                if (tempArray2.Count() < t22)
+                                                if (tempArray2.Count() < tempArray2Count)
                                                 {
                                                     tempArray1.Remove(jt);
-                                                    t22 = tempArray2.Count();
+                                                    tempArray2Count = tempArray2.Count();
                                                     i--;
                                                 }
                                             }
@@ -366,10 +366,10 @@ namespace Office365Checker
                                                 Newtonsoft.Json.Linq.JToken jt = tempArray2[i];
                                                 Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                                 tempArray1.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                                if (tempArray1.Count() < t11)
+                                                if (tempArray1.Count() < tempArray1Count)
                                                 {
                                                     tempArray2.Remove(jt);
-                                                    t11 = tempArray1.Count();
+                                                    tempArray1Count = tempArray1.Count();
                                                     i--;
                                                 }
                                             }
@@ -382,11 +382,11 @@ namespace Office365Checker
                                         // newer item has, so they are labelled as added.
                                         foreach (var token in tempArray1)
                                         {
-                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + token.ToString());
                                         }
                                         foreach (var token in tempArray2)
                                         {
-                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                            deepDifference.Add(item.First().ToString() + " => " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + token.ToString());
                                         }
 
 
@@ -467,20 +467,20 @@ namespace Office365Checker
                 // Output order: deleted lines first, then added lines, then changed lines.
                 foreach (var token in temp1)
                 {
-                    myList.Add(Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                    myList.Add(Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + token.ToString());
                 }
                 foreach (var token in temp2)
                 {
-                    myList.Add(Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                    myList.Add(Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + token.ToString());
                 }
                 foreach (var obj in deepDifference)
                 {
-                    myList.Add(Environment.NewLine + Office365Checker.Properties.Language.str_Changed + ": " + obj.ToString());
+                    myList.Add(Environment.NewLine + Office365Checker.Properties.Language.str_Changed + ": " + obj);
                 }
             }
             catch (Exception ex)
             {
-                myList.Add("Error at " + strOriginal[z, 0] + Environment.NewLine + ex.Message.ToString());
+                myList.Add("Error at " + strOriginal[z, 0] + Environment.NewLine + ex.Message);
             }
             return myList;
         }
@@ -522,8 +522,8 @@ namespace Office365Checker
                     temp1 = (Newtonsoft.Json.Linq.JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(strCompare[z, 1]);
                     temp2 = (Newtonsoft.Json.Linq.JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(strOriginal[z, 1]);
                 }
-                int t1 = temp1.Count();
-                int t2 = temp2.Count();
+                int temp1Count = temp1.Count();
+                int temp2Count = temp2.Count();
                 // Original is smaller than new
                 if (temp1.Count() <= temp2.Count())
                 {
@@ -532,10 +532,10 @@ namespace Office365Checker
                         Newtonsoft.Json.Linq.JToken jt = temp1[i];
                         Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                         temp2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                        if (temp2.Count() < t2)
+                        if (temp2.Count() < temp2Count)
                         {
                             temp1.Remove(jt);
-                            t2 = temp2.Count();
+                            temp2Count = temp2.Count();
                             i--;
                         }
                     }
@@ -548,10 +548,10 @@ namespace Office365Checker
                         Newtonsoft.Json.Linq.JToken jt = temp2[i];
                         Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                         temp1.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                        if (temp1.Count() < t1)
+                        if (temp1.Count() < temp1Count)
                         {
                             temp2.Remove(jt);
-                            t1 = temp1.Count();
+                            temp1Count = temp1.Count();
                             i--;
                         }
                     }
@@ -614,8 +614,8 @@ namespace Office365Checker
                                     var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
                                     var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
 
-                                    int t11 = tempArray1.Count();
-                                    int t22 = tempArray2.Count();
+                                    int tempArray1Count = tempArray1.Count();
+                                    int tempArray2Count = tempArray2.Count();
 
                                     if (tempArray1.Count() <= tempArray2.Count())
                                     {
@@ -624,10 +624,10 @@ namespace Office365Checker
                                             Newtonsoft.Json.Linq.JToken jt = tempArray1[i];
                                             Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                             tempArray2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                            if (tempArray2.Count() < t22)
+                                            if (tempArray2.Count() < tempArray2Count)
                                             {
                                                 tempArray1.Remove(jt);
-                                                t22 = tempArray2.Count();
+                                                tempArray2Count = tempArray2.Count();
                                                 i--;
                                             }
                                         }
@@ -640,10 +640,10 @@ namespace Office365Checker
                                             Newtonsoft.Json.Linq.JToken jt = tempArray2[i];
                                             Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                             tempArray1.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                            if (tempArray1.Count() < t11)
+                                            if (tempArray1.Count() < tempArray1Count)
                                             {
                                                 tempArray2.Remove(jt);
-                                                t11 = tempArray1.Count();
+                                                tempArray1Count = tempArray1.Count();
                                                 i--;
                                             }
                                         }
@@ -652,11 +652,11 @@ namespace Office365Checker
 
                                     foreach (var token in tempArray1)
                                     {
-                                        deepDifference.Add(item.First().ToString() + " A=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + Environment.NewLine + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                        deepDifference.Add(item.First().ToString() + " A=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + Environment.NewLine + token.ToString());
                                     }
                                     foreach (var token in tempArray2)
                                     {
-                                        deepDifference.Add(item.First().ToString() + " B=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + Environment.NewLine + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                        deepDifference.Add(item.First().ToString() + " B=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + Environment.NewLine + token.ToString());
                                     }
                                     continue;
                                 }
@@ -727,21 +727,21 @@ namespace Office365Checker
                                     var tempArray1 = Newtonsoft.Json.Linq.JArray.Parse(temp1Item[k].First().ToString());
                                     var tempArray2 = Newtonsoft.Json.Linq.JArray.Parse(temp2Item[k].First().ToString());
 
-                                    int t11 = tempArray1.Count();
-                                    int t22 = tempArray2.Count();
+                                    int tempArray1Count = tempArray1.Count();
+                                    int tempArray2Count = tempArray2.Count();
 
                                     // Always true for the same reason as in getDifference.
-                                    if (tempArray2.Count() <= t22)
+                                    if (tempArray2.Count() <= tempArray2Count)
                                     {
                                         for (int i = 0; i < tempArray1.Count(); i++)
                                         {
                                             Newtonsoft.Json.Linq.JToken jt = tempArray1[i];
                                             Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                             tempArray2.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                            if (tempArray2.Count() < t22)
+                                            if (tempArray2.Count() < tempArray2Count)
                                             {
                                                 tempArray1.Remove(jt);
-                                                t22 = tempArray2.Count();
+                                                tempArray2Count = tempArray2.Count();
                                                 i--;
                                             }
                                         }
@@ -754,10 +754,10 @@ namespace Office365Checker
                                             Newtonsoft.Json.Linq.JToken jt = tempArray2[i];
                                             Newtonsoft.Json.Linq.JTokenEqualityComparer comparer = new Newtonsoft.Json.Linq.JTokenEqualityComparer();
                                             tempArray1.Where(e => comparer.Equals(e, jt)).ToList().ForEach(e => e.Remove());
-                                            if (tempArray1.Count() < t11)
+                                            if (tempArray1.Count() < tempArray1Count)
                                             {
                                                 tempArray2.Remove(jt);
-                                                t11 = tempArray1.Count();
+                                                tempArray1Count = tempArray1.Count();
                                                 i--;
                                             }
                                         }
@@ -768,11 +768,11 @@ namespace Office365Checker
 
                                     foreach (var token in tempArray1)
                                     {
-                                        deepDifference.Add(item.First().ToString() + " D=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                        deepDifference.Add(item.First().ToString() + " D=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Added + ": " + token.ToString());
                                     }
                                     foreach (var token in tempArray2)
                                     {
-                                        deepDifference.Add(item.First().ToString() + " E=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + ((Newtonsoft.Json.Linq.JToken)token).ToString());
+                                        deepDifference.Add(item.First().ToString() + " E=> " + Environment.NewLine + Office365Checker.Properties.Language.str_Deleted + ": " + token.ToString());
                                     }
 
 

@@ -20,7 +20,7 @@ namespace Office365Checker
     public partial class view_Compare : UserControl
     {
         //
-        // See 'Complete.cs'
+        // See 'view_Compare.cs'
         //
 
         public view_Compare()
@@ -124,7 +124,7 @@ namespace Office365Checker
         private void details_click(object sender, RoutedEventArgs e)
         {
             Cursor = Cursors.Wait;
-            Object docss = null;
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 int order = 0;
@@ -152,14 +152,14 @@ namespace Office365Checker
                 }
 
                 //Start docx
-                docss = new Microsoft.Office.Interop.Word.Application();
-                docs = ((Microsoft.Office.Interop.Word.Application)docss).Documents;
-                ((Microsoft.Office.Interop.Word.Application)docss).Visible = false;
+                wordApp = new Microsoft.Office.Interop.Word.Application();
+                docs = wordApp.Documents;
+                wordApp.Visible = false;
                 // Missing.Value lets Word fill in its own defaults for the optional COM
                 // parameters.
                 object missing = System.Reflection.Missing.Value;
                 Microsoft.Office.Interop.Word.Document doc = docs.Add(ref missing, ref missing, ref missing, ref missing);
-                Microsoft.Office.Interop.Word.Selection selection = ((Microsoft.Office.Interop.Word.Application)docss).Selection;
+                Microsoft.Office.Interop.Word.Selection selection = wordApp.Selection;
                 Object styleHeading1 = Microsoft.Office.Interop.Word.WdBuiltinStyle.wdStyleHeading1;
 
                 // Header
@@ -215,11 +215,11 @@ namespace Office365Checker
                             // a second Details report after a comparison can wrap the five
                             // single-object areas again, and their sections then show an error
                             // line.
-                            List<String> test = getDifference(i, order);
+                            List<String> lines = getDifference(i, order);
 
-                            for (int j = 0; j < test.Count(); j++)
+                            for (int j = 0; j < lines.Count(); j++)
                             {
-                                selection.TypeText(test[j]);
+                                selection.TypeText(lines[j]);
                             }
 
                             selection.TypeParagraph();
@@ -249,8 +249,8 @@ namespace Office365Checker
                 ((Microsoft.Office.Interop.Word._Document)doc).Close(ref doNotSaveChanges, ref missing, ref missing);
                 Cursor = Cursors.Arrow;
 
-                ((Microsoft.Office.Interop.Word._Application)docss).Quit(ref missingValue, ref missingValue, ref missingValue);
-                docss = null;
+                ((Microsoft.Office.Interop.Word._Application)wordApp).Quit(ref missingValue, ref missingValue, ref missingValue);
+                wordApp = null;
 
                 if (System.Windows.MessageBox.Show(Office365Checker.Properties.Language.str_PDFtext, Office365Checker.Properties.Language.str_SavePDF, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
@@ -260,7 +260,7 @@ namespace Office365Checker
             catch (Exception ex)
             {
                 object missingValue = System.Type.Missing;
-                if (docss != null) ((Microsoft.Office.Interop.Word._Application)docss).Quit(ref missingValue, ref missingValue, ref missingValue);
+                if (wordApp != null) ((Microsoft.Office.Interop.Word._Application)wordApp).Quit(ref missingValue, ref missingValue, ref missingValue);
                 System.Windows.MessageBox.Show(ex.Message, Office365Checker.Properties.Language.str_error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             Cursor = Cursors.Arrow;
@@ -398,40 +398,40 @@ namespace Office365Checker
                 // Objects are the same
                 if (String.Equals(strOriginal[j, 1], strCompare[j, 1], StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    CompareItem boot = new CompareItem
+                    CompareItem compareItem = new CompareItem
                     {
                         img_Service = { Source = new BitmapImage(new Uri("/Images/" + strCompare[j, 3], UriKind.Relative)) },
                         lbl_RunDate = { Text = strOriginal[j, 2] },
                         lbl_Comment = { Text = Office365Checker.Properties.Language.str_nodifference }
                     };
-                    stpOriginal.Items.Add(boot);
+                    stpOriginal.Items.Add(compareItem);
                 }
                 else // Objects differ :-(
                 {
                     if ((strOriginal[j, 2] == "AuditLogs") || (strOriginal[j, 2] == "Unified Audit Log"))
                     {
-                        CompareItem boot = new CompareItem
+                        CompareItem compareItem = new CompareItem
                         {
                             img_Service = { Source = new BitmapImage(new Uri("/Images/" + strCompare[j, 3], UriKind.Relative)) },
                             lbl_RunDate = { Text = strOriginal[j, 2] },
                             lbl_Comment = { Text = Office365Checker.Properties.Language.str_nocompare }
                         };
-                        stpOriginal.Items.Add(boot);
+                        stpOriginal.Items.Add(compareItem);
                     }
                     else
                     {
-                        CompareItem boot = new CompareItem
+                        CompareItem compareItem = new CompareItem
                         {
                             img_Service = { Source = new BitmapImage(new Uri("/Images/" + strCompare[j, 3], UriKind.Relative)) },
                             lbl_RunDate = { Text = strOriginal[j, 2] },
                             lbl_Comment = { Text = Office365Checker.Properties.Language.str_difference },
                             border1 = { Background = System.Windows.Media.Brushes.Orange }
                         };
-                        stpOriginal.Items.Add(boot);
+                        stpOriginal.Items.Add(compareItem);
 
 
                         //
-                        CompareDifferenceNew blubb = new CompareDifferenceNew
+                        CompareDifferenceNew differenceTile = new CompareDifferenceNew
                         {
                             lbl_Text = { Text = strOriginal[j, 2] },
                             img_right = { Source = new BitmapImage(new Uri("/Images/" + strCompare[j, 3], UriKind.Relative)) },
@@ -441,26 +441,26 @@ namespace Office365Checker
                         };
                         // getDifferenceCount changes the JSON rows in place as well; see the note
                         // there about wrapping the value a second time.
-                        string[] temp1 = getDifferenceCount(j, order).Split('#');
+                        string[] counts = getDifferenceCount(j, order).Split('#');
                         // An error text has no '#' separators, so the split gives fewer than three
                         // parts.
-                        if (temp1.Count() < 3)
+                        if (counts.Count() < 3)
                         {
-                            blubb.lbl_AddedNo.Content = Office365Checker.Properties.Language.str_error;
+                            differenceTile.lbl_AddedNo.Content = Office365Checker.Properties.Language.str_error;
 
-                            blubb.lbl_Added.Content = "";
-                            blubb.lbl_Deleted.Content = "";
-                            blubb.lbl_Changed.Content = "";
+                            differenceTile.lbl_Added.Content = "";
+                            differenceTile.lbl_Deleted.Content = "";
+                            differenceTile.lbl_Changed.Content = "";
                         }
                         else
                         {
                             // The count string is ordered deleted#added#changed, so part 1 is
                             // shown as added and part 0 as deleted.
-                            blubb.lbl_AddedNo.Content = temp1[1];
-                            blubb.lbl_DeletedNo.Content = temp1[0];
-                            blubb.lbl_ChangedNo.Content = temp1[2];
+                            differenceTile.lbl_AddedNo.Content = counts[1];
+                            differenceTile.lbl_DeletedNo.Content = counts[0];
+                            differenceTile.lbl_ChangedNo.Content = counts[2];
                         }
-                        stpCompare.Items.Add(blubb);
+                        stpCompare.Items.Add(differenceTile);
                         cmdContainer.Children[2].Visibility = Visibility.Visible;
                         cmdContainer.Children[3].Visibility = Visibility.Visible;
                     }
@@ -478,8 +478,8 @@ namespace Office365Checker
         private void cmd1_click(object sender, RoutedEventArgs e)
         {
             MainWindow mw = (MainWindow)System.Windows.Application.Current.MainWindow;
-            view_Compare vm = new view_Compare();
-            mw.mainContainer.Content = vm;
+            view_Compare view = new view_Compare();
+            mw.mainContainer.Content = view;
             mw.areaTitle.Text = "";
         }
 
@@ -630,12 +630,12 @@ namespace Office365Checker
                             // as a mismatch.
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
+                                int bracketPos = difference.MemberPath.IndexOf("]");
                                 // The index comes from the comparer's path into the original, so
                                 // it is assumed to be in range for original. A path that does not
                                 // start with "[n]" makes Convert.ToInt32 throw.
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].displayName + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].displayName + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                                 values = values + "--------\n";
                             }
                             else
@@ -665,9 +665,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                                 myUC.lbl_Text.Text += values;
                             }
                             else
@@ -695,9 +695,9 @@ namespace Office365Checker
                         };
                         foreach (var difference in differences)
                         {
-                            // counter1 is not used here. The area is a single object, so the
+                            // bracketPos is not used here. The area is a single object, so the
                             // object's displayName is the label for every difference.
-                            int counter1 = difference.MemberPath.IndexOf("]");
+                            int bracketPos = difference.MemberPath.IndexOf("]");
                             values = original.displayName + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             myUC.lbl_Text.Text += values;
                         }
@@ -722,9 +722,9 @@ namespace Office365Checker
 
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].identity + "\n" + difference.DifferenceType.ToString() + "\n" + difference.MemberPath + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].identity + "\n" + difference.DifferenceType.ToString() + "\n" + difference.MemberPath + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -758,9 +758,9 @@ namespace Office365Checker
                                 if (difference.MemberPath.Length > 0)
                                 {
 
-                                    int counter1 = difference.MemberPath.IndexOf("]");
-                                    int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                    // myInt is not used; the label is always the object's
+                                    int bracketPos = difference.MemberPath.IndexOf("]");
+                                    int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                    // index is not used; the label is always the object's
                                     // displayName.
                                     values = original.displayName + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                                 }
@@ -795,9 +795,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -825,9 +825,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + " " + difference.MemberPath + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + " " + difference.MemberPath + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -855,9 +855,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -885,9 +885,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -915,9 +915,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -945,9 +945,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -975,9 +975,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1005,9 +1005,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                // myInt is not used; every difference is labelled with the fixed
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                // index is not used; every difference is labelled with the fixed
                                 // text "Admin Logging".
                                 values = "Admin Logging \n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
@@ -1037,9 +1037,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1067,9 +1067,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1100,9 +1100,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + " advanced\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + " advanced\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1130,9 +1130,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1162,9 +1162,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1193,9 +1193,9 @@ namespace Office365Checker
                             {
                                 if (difference.MemberPath.Length > 0)
                                 {
-                                    int counter1 = difference.MemberPath.IndexOf("]");
-                                    int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                    values = original[myInt].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                    int bracketPos = difference.MemberPath.IndexOf("]");
+                                    int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                    values = original[index].name + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                                 }
                                 else
                                 {
@@ -1249,9 +1249,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].identity + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].identity + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1279,9 +1279,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].identity + "\n" + difference.MemberPath + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].identity + "\n" + difference.MemberPath + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1310,9 +1310,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].identity + "\n" + difference.MemberPath + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].identity + "\n" + difference.MemberPath + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
@@ -1340,9 +1340,9 @@ namespace Office365Checker
                         {
                             if (difference.MemberPath.Length > 0)
                             {
-                                int counter1 = difference.MemberPath.IndexOf("]");
-                                int myInt = Convert.ToInt32(difference.MemberPath.Substring(1, counter1 - 1));
-                                values = original[myInt].identity + "\n" + difference.MemberPath + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
+                                int bracketPos = difference.MemberPath.IndexOf("]");
+                                int index = Convert.ToInt32(difference.MemberPath.Substring(1, bracketPos - 1));
+                                values = original[index].identity + "\n" + difference.MemberPath + "\n" + difference.DifferenceType.ToString() + "\nOriginal: " + difference.Value1 + "\n" + Office365Checker.Properties.Language.str_comparison + difference.Value2 + "\n--------\n";
                             }
                             else
                             {
