@@ -114,14 +114,14 @@ namespace Office365Checker
             {
                 while (rd.Read())
                 {
-                    Dataset dat = new Dataset();
+                    Dataset dataset = new Dataset();
                     // Data columns are read by position: 2 key, 3 subkey, 4 object type, 5 JSON.
                     // This is the same layout that getReport uses.
-                    dat.key = rd.GetInt32(2);
-                    dat.subkey = rd.GetInt32(3);
-                    dat.objectType = rd.GetString(4);
-                    dat.json = rd.GetString(5);
-                    this.exportReport.datasets.Add(dat);
+                    dataset.key = rd.GetInt32(2);
+                    dataset.subkey = rd.GetInt32(3);
+                    dataset.objectType = rd.GetString(4);
+                    dataset.json = rd.GetString(5);
+                    this.exportReport.datasets.Add(dataset);
                 }
                 
             }
@@ -647,8 +647,8 @@ namespace Office365Checker
                             showTmsAppPermissions(tmsAppPermissions);
                             break;
                         case "Tms_CompRecordings":
-                            Tms_CompRecordings tmsCompRecordingss = JsonConvert.DeserializeObject<Tms_CompRecordings>(json);
-                            showTmsCompRecordings(tmsCompRecordingss);
+                            Tms_CompRecordings tmsCompRecordings = JsonConvert.DeserializeObject<Tms_CompRecordings>(json);
+                            showTmsCompRecordings(tmsCompRecordings);
                             break;
                         case "AuditLogs":
                             AuditLogs auditLogs = JsonConvert.DeserializeObject<AuditLogs>(json);
@@ -668,8 +668,8 @@ namespace Office365Checker
                             showAuditLogsNew(auditLog);
                             break;
                         case "MSCommerce":
-                            SSP_Policies ssPolicie = JsonConvert.DeserializeObject<SSP_Policies>(json);
-                            showMSCommerce(ssPolicie);
+                            SSP_Policies sspPolicies = JsonConvert.DeserializeObject<SSP_Policies>(json);
+                            showMSCommerce(sspPolicies);
                             break;     
                         case "Org_Info":
                             Org_Info orgInfo = JsonConvert.DeserializeObject<Org_Info>(json);
@@ -684,8 +684,8 @@ namespace Office365Checker
                             showOrgLicenses(orgLic);
                             break;
                         case "Org_GraphDataConnect":
-                            Org_GraphDataConnect orgGrapg = JsonConvert.DeserializeObject<Org_GraphDataConnect>(json);
-                            showOrgGraph(orgGrapg);
+                            Org_GraphDataConnect orgGraph = JsonConvert.DeserializeObject<Org_GraphDataConnect>(json);
+                            showOrgGraph(orgGraph);
                             break;
                         case "Org_Lockbox":
                             Org_Lockbox lockbox = JsonConvert.DeserializeObject<Org_Lockbox>(json);
@@ -1781,17 +1781,17 @@ namespace Office365Checker
                 viewTmsAppPermissionsItem.lbl_Label3.Visibility = Visibility.Collapsed;
                 viewTmsAppPermissionsItem.txt_Text1.Visibility = Visibility.Collapsed;
 
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsAppPermissions = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
                     // identity, description and userCount are left out of the grid. For this item
                     // only identity is shown elsewhere, as the name.
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsAppPermission = new GridRowContent2();
-                        gridTmsAppPermission.Name = infoFeeml.Name;
-                        gridTmsAppPermission.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsAppPermission.Name = property.Name;
+                        gridTmsAppPermission.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsAppPermissions.Add(gridTmsAppPermission);
                     }
                 }
@@ -1820,17 +1820,17 @@ namespace Office365Checker
                 viewTmsEventRuleItem.lbl_Label3.Content = Properties.Language.str_user1 + ":";
                 viewTmsEventRuleItem.txt_Text1.Text = item.userCount.ToString();
 
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsEventRule = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
                     // identity, description and userCount are left out of the grid because they
                     // already appear in the header fields above it.
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsEventRule2 = new GridRowContent2();
-                        gridTmsEventRule2.Name = infoFeeml.Name;
-                        gridTmsEventRule2.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsEventRule2.Name = property.Name;
+                        gridTmsEventRule2.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsEventRule.Add(gridTmsEventRule2);
                     }
                 }
@@ -1861,15 +1861,15 @@ namespace Office365Checker
                 viewTmsAiPolicy.txt_Text1.Visibility = Visibility.Collapsed;
                 viewTmsAiPolicy.lbl_Label2.Visibility = Visibility.Collapsed;
                 viewTmsAiPolicy.lbl_Label3.Visibility = Visibility.Collapsed;
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsAiPolicy = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsAiPolicy2 = new GridRowContent2();
-                        gridTmsAiPolicy2.Name = infoFeeml.Name;
-                        gridTmsAiPolicy2.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsAiPolicy2.Name = property.Name;
+                        gridTmsAiPolicy2.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsAiPolicy.Add(gridTmsAiPolicy2);
                     }
                 }
@@ -1898,15 +1898,15 @@ namespace Office365Checker
                 viewTmsWpPolicy.txt_Text1.Visibility = Visibility.Collapsed;
                 viewTmsWpPolicy.lbl_Label2.Visibility = Visibility.Collapsed;
                 viewTmsWpPolicy.lbl_Label3.Visibility = Visibility.Collapsed;
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsWpPolicy = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsWpPolicy2 = new GridRowContent2();
-                        gridTmsWpPolicy2.Name = infoFeeml.Name;
-                        gridTmsWpPolicy2.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsWpPolicy2.Name = property.Name;
+                        gridTmsWpPolicy2.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsWpPolicy.Add(gridTmsWpPolicy2);
                     }
                 }
@@ -1935,15 +1935,15 @@ namespace Office365Checker
                 viewTmsMeetingRuleItem.lbl_Label3.Content = Properties.Language.str_user1+":";
                 viewTmsMeetingRuleItem.txt_Text1.Text = item.userCount.ToString();
 
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsMeetingRulen = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsMeetingRule = new GridRowContent2();
-                        gridTmsMeetingRule.Name = infoFeeml.Name;
-                        gridTmsMeetingRule.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsMeetingRule.Name = property.Name;
+                        gridTmsMeetingRule.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsMeetingRulen.Add(gridTmsMeetingRule);
                     }
                 }
@@ -1974,15 +1974,15 @@ namespace Office365Checker
                 viewTmsMsgRuleItem.lbl_Label3.Content = Properties.Language.str_user1 + ":";
                 viewTmsMsgRuleItem.txt_Text1.Text = item.userCount.ToString();
 
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsMsgRulen = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsMsgRule = new GridRowContent2();
-                        gridTmsMsgRule.Name = infoFeeml.Name;
-                        gridTmsMsgRule.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsMsgRule.Name = property.Name;
+                        gridTmsMsgRule.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsMsgRulen.Add(gridTmsMsgRule);
                     }
                 }
@@ -2012,15 +2012,15 @@ namespace Office365Checker
                 viewTmsPolicy.txt_Description.Text = item.description;
                 viewTmsPolicy.lbl_Label3.Visibility = Visibility.Collapsed;
                 viewTmsPolicy.txt_Text1.Visibility = Visibility.Collapsed;
-                PropertyInfo[] infoFeml = item.GetType().GetProperties();
+                PropertyInfo[] properties = item.GetType().GetProperties();
                 GridContent2 gridTmsPolicy = new GridContent2();
-                foreach (var infoFeeml in infoFeml)
+                foreach (var property in properties)
                 {
-                    if ((infoFeeml.Name != "identity") && (infoFeeml.Name != "description") && (infoFeeml.Name != "userCount"))
+                    if ((property.Name != "identity") && (property.Name != "description") && (property.Name != "userCount"))
                     {
                         GridRowContent2 gridTmsPolicy2 = new GridRowContent2();
-                        gridTmsPolicy2.Name = infoFeeml.Name;
-                        gridTmsPolicy2.Wert = (infoFeeml.GetValue(item) != null) ? (string)infoFeeml.GetValue(item).ToString() : "";
+                        gridTmsPolicy2.Name = property.Name;
+                        gridTmsPolicy2.Wert = (property.GetValue(item) != null) ? property.GetValue(item).ToString() : "";
                         gridTmsPolicy.Add(gridTmsPolicy2);
                     }
                 }

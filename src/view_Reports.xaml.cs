@@ -92,30 +92,30 @@ namespace Office365Checker
                 App.DBconn.Open();
             }
 
-            SqliteDataReader dmq1 = cmd.ExecuteReader();
+            SqliteDataReader reader = cmd.ExecuteReader();
 
-            while (dmq1.Read())
+            while (reader.Read())
             {
-                Report r1 = new Report();
+                Report report = new Report();
 
-                r1.GUID = !dmq1.IsDBNull(0) ? dmq1.GetString(0) : "";
-                r1.template = !dmq1.IsDBNull(1) ? dmq1.GetInt32(1) : 0;
-                r1.runDate = !dmq1.IsDBNull(2) ? DateTime.Parse(dmq1.GetString(2), cultureinfo) : DateTime.Now;
-                r1.result = !dmq1.IsDBNull(3) ? dmq1.GetString(3) : "";
-                r1.comment = !dmq1.IsDBNull(4) ? dmq1.GetString(4) : "";
-                r1.export = !dmq1.IsDBNull(5) ? dmq1.GetInt32(5) : 0;
-                r1.print = !dmq1.IsDBNull(6) ? dmq1.GetInt32(6) : 0;
-                r1.baseline = !dmq1.IsDBNull(7) ? dmq1.GetBoolean(7) : false;
-                r1.templateName = !dmq1.IsDBNull(8) ? dmq1.GetString(8) : "";
+                report.GUID = !reader.IsDBNull(0) ? reader.GetString(0) : "";
+                report.template = !reader.IsDBNull(1) ? reader.GetInt32(1) : 0;
+                report.runDate = !reader.IsDBNull(2) ? DateTime.Parse(reader.GetString(2), cultureinfo) : DateTime.Now;
+                report.result = !reader.IsDBNull(3) ? reader.GetString(3) : "";
+                report.comment = !reader.IsDBNull(4) ? reader.GetString(4) : "";
+                report.export = !reader.IsDBNull(5) ? reader.GetInt32(5) : 0;
+                report.print = !reader.IsDBNull(6) ? reader.GetInt32(6) : 0;
+                report.baseline = !reader.IsDBNull(7) ? reader.GetBoolean(7) : false;
+                report.templateName = !reader.IsDBNull(8) ? reader.GetString(8) : "";
 
-                reportList.Add(r1);
+                reportList.Add(report);
               
             }
 
             var sortedList = from x in reportList
                          orderby x.runDate descending
                          select x;
-            dmq1.Close();
+            reader.Close();
             dataGrid.DataContext = sortedList;
 
 
@@ -520,7 +520,6 @@ namespace Office365Checker
 
                 if (dataGrid.SelectedItems.Count == 1)
                 {
-                    string UID = (dataGrid.SelectedItem as Report).GUID;
                     string runDate = (dataGrid.SelectedItem as Report).runDate.ToString();
 
                     resMess = MessageBox.Show(Properties.Language.str_delete1 + "\n" + runDate + "\n" + Properties.Language.str_delete2, Properties.Language.str_question, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -601,8 +600,7 @@ namespace Office365Checker
 
                         string filecontent = Encrypt.DecryptString(filestring, Settings.Default.TempDir);
 
-                        ExportReport inReport = new ExportReport();
-                        inReport = JsonConvert.DeserializeObject<ExportReport>(filecontent);
+                        ExportReport inReport = JsonConvert.DeserializeObject<ExportReport>(filecontent);
 
                         inReport.comment = "[IMPORT] " + inReport.comment;
                         string sqlCommand = "SELECT GUID FROM Reports WHERE GUID=@guid";
@@ -614,15 +612,15 @@ namespace Office365Checker
                             App.DBconn.Open();
                         }
 
-                        SqliteDataReader dmq = cmd.ExecuteReader();
-                            dmq.Read();
-                            if (dmq.HasRows)
+                        SqliteDataReader reader = cmd.ExecuteReader();
+                            reader.Read();
+                            if (reader.HasRows)
                             {
-                            dmq.Close();
+                            reader.Close();
                                 MessageBox.Show(Properties.Language.str_ReportExists, Properties.Language.str_error, MessageBoxButton.OK, MessageBoxImage.Hand);
                                 return;
                             }
-                        dmq.Close();
+                        reader.Close();
 
                         if (App.Settings["DBID"] == inReport.DBID)
                         {
@@ -640,17 +638,17 @@ namespace Office365Checker
                         {
                             App.DBconn.Open();
                         }
-                        dmq = cmd.ExecuteReader();
+                        reader = cmd.ExecuteReader();
                         int templateID;
 
-                            dmq.Read();
-                            if (dmq.HasRows) //Template ist vorhanden
+                            reader.Read();
+                            if (reader.HasRows) //Template ist vorhanden
                             {
-                                templateID = dmq.GetInt32(0);
+                                templateID = reader.GetInt32(0);
                             }
                             else //Füge Template als Import Template ein
                             {
-                                dmq.Close();
+                                reader.Close();
                                 SqliteCommand cmd2 = new SqliteCommand("INSERT INTO Templates(Name, Description,Active,ImportGUID, ImportID) Values(@name, 'Import',1,@dbid,@importId)", App.DBconn); //Template erstellen
                                 cmd2.Parameters.AddWithValue("@name", "[IMPORT] " + inReport.templateName);
                                 cmd2.Parameters.AddWithValue("@dbid", inReport.DBID ?? "");
@@ -663,10 +661,10 @@ namespace Office365Checker
 
                                 sqlCommand = "SELECT MAX(Id) FROM Templates";
                                 cmd = new SqliteCommand(sqlCommand, App.DBconn);
-                                dmq = cmd.ExecuteReader();
-                                dmq.Read();
-                                templateID = dmq.GetInt32(0);
-                                dmq.Close();
+                                reader = cmd.ExecuteReader();
+                                reader.Read();
+                                templateID = reader.GetInt32(0);
+                                reader.Close();
 
                             
                             foreach (Dataset data in inReport.datasets.GroupBy(d => new { d.key, d.subkey }).Select(g => g.First()))
@@ -676,10 +674,10 @@ namespace Office365Checker
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.AddWithValue("@key", data.key);
                                     cmd.Parameters.AddWithValue("@subkey", data.subkey);
-                                    dmq = cmd.ExecuteReader();
-                                    dmq.Read();
-                                    int serviceID = dmq.GetInt32(0);
-                                    dmq.Close();
+                                    reader = cmd.ExecuteReader();
+                                    reader.Read();
+                                    int serviceID = reader.GetInt32(0);
+                                    reader.Close();
                                     sqlCommand = "INSERT INTO Template_config(TemplateID, ServiceId) VALUES(@templateId,@serviceId)";
                                     cmd.CommandText = sqlCommand;
                                     cmd.Parameters.Clear();
@@ -688,7 +686,7 @@ namespace Office365Checker
                                     cmd.ExecuteNonQuery();
                                 }
                         }
-                            dmq.Close();                   
+                            reader.Close();                   
                         sqlCommand = "INSERT INTO Reports(GUID, TemplateID,RunDate,Result,Comment,Export) VALUES(@guid,@templateId,@runDate,@result,@comment,1)";
                         cmd.CommandText = sqlCommand;
                         cmd.Parameters.Clear();
@@ -743,28 +741,28 @@ namespace Office365Checker
                 Azure getData = new Azure();
 
 
-                AzureGraph getData1 = new AzureGraph();
+                AzureGraph graphData = new AzureGraph();
 
                 foreach (Service service in report.services.Where(a => a.key == 100))
                 {
                     s.Add(service);
                 }
 
-                    bool AzureSucceed = false;
+                    bool azureSucceed = false;
 
                 if (App.Settings["useGraph"] == "1")
                 {
 
-                    AzureSucceed = getData1.getInfo(report.GUID,s).Result;
+                    azureSucceed = graphData.getInfo(report.GUID,s).Result;
                 }
                 else
                 {
-                    AzureSucceed = getData.getInfo(report.GUID, s);
+                    azureSucceed = getData.getInfo(report.GUID, s);
 
                 }
 
 
-                    if (!AzureSucceed) { error = true; }
+                    if (!azureSucceed) { error = true; }
 
             }
 
@@ -816,7 +814,7 @@ namespace Office365Checker
             if (report.services.Where(a => a.key == 500).Count() > 0) //Viva Insights Settings
             {
                 Viva getData = new Viva();
-                VivaGraph getData1 = new VivaGraph();
+                VivaGraph graphData = new VivaGraph();
                 foreach (Service service in report.services.Where(a => a.key == 500))
                 {
                     s.Add(service);
@@ -827,7 +825,7 @@ namespace Office365Checker
                 if (App.Settings["useGraph"] == "1")
                 {
 
-                    vivaSucceed = getData1.getInfo(report.GUID,s).Result;
+                    vivaSucceed = graphData.getInfo(report.GUID,s).Result;
                 }
                 else
                 {
@@ -867,8 +865,8 @@ namespace Office365Checker
                 }
                 else
                 {
-                    MSCommerceGraph getData1 = new MSCommerceGraph();
-                     commerceSucceed = getData1.getInfo(report.GUID, s).Result;
+                    MSCommerceGraph graphData = new MSCommerceGraph();
+                     commerceSucceed = graphData.getInfo(report.GUID, s).Result;
                 }
 
                 if (!commerceSucceed) { error = true; }

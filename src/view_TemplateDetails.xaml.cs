@@ -133,11 +133,11 @@ namespace Office365Checker
             // only the text fields are filled.
             if (Mode == 0)
             {
-                ImageTreeViewItem hammie = new ImageTreeViewItem();
-                hammie.name = "Office 365";
-                hammie.ImageUrl = new Uri(@"/images/O365.png", UriKind.Relative);
-                hammie.Service = "17";
-                hammie.IsExpanded = true;
+                ImageTreeViewItem rootItem = new ImageTreeViewItem();
+                rootItem.name = "Office 365";
+                rootItem.ImageUrl = new Uri(@"/images/O365.png", UriKind.Relative);
+                rootItem.Service = "17";
+                rootItem.IsExpanded = true;
                 // Rows with subkey 0 are the main services, and each one's key selects the group
                 // of rows read below.
                 SqliteCommand cmdS = new SqliteCommand("SELECT [key] FROM Services WHERE subkey=0 ORDER BY [key]", App.DBconn);
@@ -150,12 +150,12 @@ namespace Office365Checker
                     while (rdrS.Read())
                     {
                         // Main services
-                        int utmp = rdrS.GetInt32(0);
+                        int serviceKey = rdrS.GetInt32(0);
                         // Main service key 10 is left out of the tree together with all of its sub
                         // services.
-                        if (utmp != 10)
+                        if (serviceKey != 10)
                         {
-                            SqliteCommand cmd = new SqliteCommand("SELECT * FROM Services WHERE [key]=" + utmp.ToString() + " ORDER BY [subkey]", App.DBconn);
+                            SqliteCommand cmd = new SqliteCommand("SELECT * FROM Services WHERE [key]=" + serviceKey.ToString() + " ORDER BY [subkey]", App.DBconn);
                             if (App.DBconn.State != System.Data.ConnectionState.Open)
                                 App.DBconn.Open();
 
@@ -164,28 +164,28 @@ namespace Office365Checker
                             // One item per key, filled by the subkey 0 row; ORDER BY subkey makes
                             // that row come first, so sub services are added to a header that is
                             // already set up.
-                            ImageTreeViewItem hardy = new ImageTreeViewItem();
+                            ImageTreeViewItem serviceItem = new ImageTreeViewItem();
                             while (rdr.Read())
                             {
                                 if (rdr.GetInt32(2) == 0)
                                 {
 
-                                    hardy.name = rdr.GetString(3 + isDE);
+                                    serviceItem.name = rdr.GetString(3 + isDE);
                                     // service ID
-                                    hardy.Service = rdr.GetInt32(0).ToString();
-                                    hardy.ImageUrl = new Uri(" /images/" + rdr.GetString(4), UriKind.Relative);
-                                    hardy.IsExpanded = true;
+                                    serviceItem.Service = rdr.GetInt32(0).ToString();
+                                    serviceItem.ImageUrl = new Uri(" /images/" + rdr.GetString(4), UriKind.Relative);
+                                    serviceItem.IsExpanded = true;
                                     // Key 300 is shown but greyed out, so clicks cannot change its
                                     // selection.
                                     if (rdr.GetInt32(1) == 300)
                                     {
-                                        hardy.IsEnabled = false;
+                                        serviceItem.IsEnabled = false;
                                     }
                                     // Key 30 is added only if the MSCommerce setting is not "0",
                                     // and key 50 only if OrgSettings is not "0"; every other key
                                     // is always added.
                                     if ((rdr.GetInt32(1) != 30 || App.Settings["MSCommerce"] != "0") && (rdr.GetInt32(1) != 50 || App.Settings["OrgSettings"] != "0"))
-                                        hammie.Items.Add(hardy);
+                                        rootItem.Items.Add(serviceItem);
 
                                 }
                                 else
@@ -198,16 +198,16 @@ namespace Office365Checker
                                     childitem.IsExpanded = true;
                                     // Under key 200, the sub services with service id 8 and 10 are
                                     // skipped.
-                                    if (utmp == 200 && (childitem.Service == "8" || childitem.Service == "10"))
+                                    if (serviceKey == 200 && (childitem.Service == "8" || childitem.Service == "10"))
                                         continue;
                                     // This sub service is listed only when the useAADPreview
                                     // setting is "1".
                                     if (childitem.name == "Privileged Identity Management")
                                     {
                                         if (App.Settings["useAADPreview"] == "1")
-                                            hardy.Items.Add(childitem);
+                                            serviceItem.Items.Add(childitem);
                                     }
-                                    else hardy.Items.Add(childitem);
+                                    else serviceItem.Items.Add(childitem);
                                 }
                             }
                             rdr.Close();
@@ -215,7 +215,7 @@ namespace Office365Checker
                     }
                     // The root is added only when the query returned at least one main service, so
                     // an empty Services table leaves the tree empty.
-                    treeView.Items.Add(hammie);
+                    treeView.Items.Add(rootItem);
                     rdrS.Close();
                 }
             }
@@ -247,10 +247,10 @@ namespace Office365Checker
 
             foreach (TreeViewItem item in items)
             {
-                UIElement gPanel1 = GetChildControl((UIElement)item, "chk");
-                if (gPanel1 != null)
+                UIElement checkBoxElement = GetChildControl((UIElement)item, "chk");
+                if (checkBoxElement != null)
                 {
-                    CheckBox checkBox1 = (CheckBox)gPanel1;
+                    CheckBox checkBox1 = (CheckBox)checkBoxElement;
                     if (checkBox1.IsChecked.HasValue)
                     {
                         if (checkBox1.IsChecked.Value)
@@ -273,10 +273,10 @@ namespace Office365Checker
             UIElement control = null;
             if (parentObject != null)
             {
-                int childCounts = VisualTreeHelper.GetChildrenCount(parentObject as DependencyObject);
+                int childCounts = VisualTreeHelper.GetChildrenCount(parentObject);
                 for (int i = 0; i < childCounts; i++)
                 {
-                    DependencyObject childObject = VisualTreeHelper.GetChild((DependencyObject)parentObject, i);
+                    DependencyObject childObject = VisualTreeHelper.GetChild(parentObject, i);
                     if ((childObject is System.Windows.FrameworkElement) && (((FrameworkElement)childObject).Name == childName))
                     {
                         control = childObject as UIElement;
@@ -307,16 +307,14 @@ namespace Office365Checker
             if (newSelectedItem != null)
             {
                 // Set IsChecked to the opposite of its current value.
-                bool flag = !newSelectedItem.isChecked;
-                newSelectedItem.isChecked = flag;
+                bool newState = !newSelectedItem.isChecked;
+                newSelectedItem.isChecked = newState;
 
                 // As this item will still be Selected, the colour will not
                 // change from SystemColors.HighlightBrushKey when the treeview
                 // loses focus.  This is not the norm, so we manually Deselect
                 // this item to get the typical appearance.
-                ImageTreeViewItem twi = newSelectedItem;
-                if (twi != null)
-                    twi.IsSelected = false;
+                newSelectedItem.IsSelected = false;
 
                 // Set the IsChecked state of the TreeViewItem's descendants
                 // to be the same as our newSelectedItem item.
@@ -328,10 +326,10 @@ namespace Office365Checker
                     // the name.
                     if (item.Box != Properties.Language.str_OrgSettings && item.Box != Properties.Language.str_MSCommerce && item.Box != "Microsoft Viva")
                     {
-                        item.isChecked = flag;
+                        item.isChecked = newState;
                         foreach (ImageTreeViewItem item2 in item.Items)
                         {
-                            item2.isChecked = flag;
+                            item2.isChecked = newState;
                         }
                     }
                 }
