@@ -187,10 +187,10 @@ namespace Office365Checker
         {
             string strSlots = "";
 
-            Runspace _runspace = RunspaceFactory.CreateRunspace();
-            _runspace.Open();
+            Runspace runspace = RunspaceFactory.CreateRunspace();
+            runspace.Open();
             PowerShell ps = PowerShell.Create();
-            ps.Runspace = _runspace;
+            ps.Runspace = runspace;
             ps.Runspace.SessionStateProxy.SetVariable("p", "");
             ps.AddScript("$p = [Environment]::GetEnvironmentVariable('PSModulePath')");
             ps.AddScript("$p += '; C:\\Data\\Office365Checker\\PS\\'");
@@ -205,9 +205,9 @@ namespace Office365Checker
             // then prints the collection's type name rather than the individual errors.
             if (ps.Streams.Error.Count > 0)
             {
-                _runspace.Close();
+                runspace.Close();
                 ps.Dispose();
-                _runspace.Dispose();
+                runspace.Dispose();
 
                 MessageBox.Show("Die Liste der PowerShell Module konnte nicht geladen werden.", "Fehler", MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -221,9 +221,9 @@ namespace Office365Checker
             }
             else
             {
-                _runspace.Close();
+                runspace.Close();
                 ps.Dispose();
-                _runspace.Dispose();
+                runspace.Dispose();
                 foreach (var outputItem in PSOutput)
                 {
                     // Names are joined as "AzureAD#MicrosoftTeams#...". IndexOf then finds
@@ -624,11 +624,11 @@ namespace Office365Checker
         {
             bool exists = false;
 
-            using Runspace _runspace = RunspaceFactory.CreateRunspace();
-            _runspace.Open();
+            using Runspace runspace = RunspaceFactory.CreateRunspace();
+            runspace.Open();
 
             using PowerShell ps = PowerShell.Create();
-            ps.Runspace = _runspace;
+            ps.Runspace = runspace;
 
             PSCommand psCommand = new PSCommand();
             // The execution policy is set for the current user before scripts are run. Later
@@ -692,8 +692,8 @@ namespace Office365Checker
 
                     Collection<PSObject> psOutput = ps.Invoke();
                     ps.Dispose();
-                    _runspace.Close();
-                    _runspace.Dispose();
+                    runspace.Close();
+                    runspace.Dispose();
                     // Resets the flag so the result reflects only the provider list queried after
                     // the script ran.
                     exists = false;
@@ -731,11 +731,11 @@ namespace Office365Checker
         {
             try
             {
-                using Runspace _runspace = RunspaceFactory.CreateRunspace();
-                _runspace.Open();
+                using Runspace runspace = RunspaceFactory.CreateRunspace();
+                runspace.Open();
 
                 using PowerShell ps = PowerShell.Create();
-                ps.Runspace = _runspace;
+                ps.Runspace = runspace;
 
                 PSCommand psCommand = new PSCommand();
                 psCommand.AddCommand("Set-ExecutionPolicy");

@@ -199,7 +199,7 @@ namespace Office365Checker
                     using (StreamWriter outputFile = new StreamWriter(@"C:\Data\office365checker\log.txt", true))
                     {
                         outputFile.WriteLine("-------------------------------------------------------");
-                        outputFile.WriteLine(DateTime.Now.ToString() + ": MakeCert " + ex.Message.ToString() + Environment.NewLine);
+                        outputFile.WriteLine(DateTime.Now.ToString() + ": MakeCert " + ex.Message + Environment.NewLine);
                         outputFile.WriteLine(file);
                         outputFile.WriteLine("-------------------------------------------------------");
                         outputFile.Close();

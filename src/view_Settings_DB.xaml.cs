@@ -226,16 +226,15 @@ namespace Office365Checker
 
         private void btn_sync_Click(object sender, RoutedEventArgs e)
         {
-            var DBPath = Settings.Default.DBPath;
-            var dlgsave = new OpenFileDialog();
-            dlgsave.Title = "Andere Datenbank wählen";
-            dlgsave.Filter = "Datenbank |*.db3";
-            dlgsave.FileName = "Office365Checker";
+            var dlgopen = new OpenFileDialog();
+            dlgopen.Title = "Andere Datenbank wählen";
+            dlgopen.Filter = "Datenbank |*.db3";
+            dlgopen.FileName = "Office365Checker";
 
             // Same as == true: only a confirmed choice updates the path.
-            if (dlgsave.ShowDialog() != false)
+            if (dlgopen.ShowDialog() != false)
             {
-                var filepath = dlgsave.FileName;
+                var filepath = dlgopen.FileName;
                 txt_DBPath.Text = filepath;
                 App.DBconn.Dispose();
                 App.DBconn = new SqliteConnection(@"Data Source=" + filepath);
@@ -249,13 +248,13 @@ namespace Office365Checker
 
         private void btn_pricelist_Click(object sender, RoutedEventArgs e)
         {
-            var dlgsave = new OpenFileDialog
+            var dlgopen = new OpenFileDialog
             {
                 Title = "Import Pfad wählen",
                 Filter = "Preislistendatei |*.plex"
             };
 
-            dlgsave.ShowDialog();
+            dlgopen.ShowDialog();
         }
 
         /// <summary>

@@ -334,17 +334,17 @@ namespace Office365Checker
 
         private void Txt_pw_1_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string str = txt_pw_1.Text;
+            string password = txt_pw_1.Text;
 
             txt_pw.Text = "";
             // One asterisk per character, so a 5-character password shows as "*****".
-            for (int i = 1; i <= str.Length; i++)
+            for (int i = 1; i <= password.Length; i++)
             {
                 txt_pw.Text += "*";
             }
 
             // Export and login check stay disabled until a password is typed.
-            if (str.Length > 0)
+            if (password.Length > 0)
             {
                 btn_lockedMode.IsEnabled = true;
             }
@@ -366,11 +366,11 @@ namespace Office365Checker
                 sec_pw.AppendChar(c);
             }
 
-            Runspace ps_rs = RunspaceFactory.CreateRunspace();
-            ps_rs.Open();
+            Runspace runspace = RunspaceFactory.CreateRunspace();
+            runspace.Open();
 
             PowerShell ps = PowerShell.Create();
-            ps.Runspace = ps_rs;
+            ps.Runspace = runspace;
 
             try
             {
@@ -383,7 +383,6 @@ namespace Office365Checker
                 ps.Invoke();
 
                 PSCommand cmd = new PSCommand();
-                cmd = new PSCommand();
                 cmd.AddCommand("Import-Module");
                 cmd.AddParameter("Name", "AzureAD");
                 cmd.AddParameter("Force", true);
@@ -404,16 +403,16 @@ namespace Office365Checker
 
                 // The runspace, the PowerShell instance and the wait cursor are released on both
                 // the success and the failure paths.
-                ps_rs.Close();
-                ps_rs.Dispose();
+                runspace.Close();
+                runspace.Dispose();
                 ps.Dispose();
                 this.Cursor = Cursors.Arrow;
                 return true;
             }
             catch
             {
-                ps_rs.Close();
-                ps_rs.Dispose();
+                runspace.Close();
+                runspace.Dispose();
                 ps.Dispose();
                 this.Cursor = Cursors.Arrow;
                 return false;

@@ -81,9 +81,9 @@ namespace Office365Checker
 
             // An existing file of the same name is overwritten, because append is false. The
             // extension is always .o3s.
-            using (StreamWriter newTask = new StreamWriter(filePath + txt_FileName.Text + ".o3s", false))
+            using (StreamWriter writer = new StreamWriter(filePath + txt_FileName.Text + ".o3s", false))
             {
-                newTask.WriteLine(obfuscated);
+                writer.WriteLine(obfuscated);
             }
             Close();
         }
