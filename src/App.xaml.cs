@@ -26,10 +26,10 @@ namespace Office365Checker
         }
         private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            ShowUnhandeledException(e);
+            ShowUnhandledException(e);
         }
 
-        private void ShowUnhandeledException(DispatcherUnhandledExceptionEventArgs e)
+        private void ShowUnhandledException(DispatcherUnhandledExceptionEventArgs e)
         {
             // Handled is set before the filter, so an exception whose message contains
             // "PointOfService" is swallowed without any log entry or dialog, and the application
@@ -70,7 +70,7 @@ namespace Office365Checker
                 }
             }
         }
-        public static Object WordApp = null;
+        public static Microsoft.Office.Interop.Word.Application WordApp = null;
         public static string userName = string.Empty;
         public static SecureString password = new SecureString();
         public static bool disableNew = false;

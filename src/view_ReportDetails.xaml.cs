@@ -247,7 +247,7 @@ namespace Office365Checker
             {
                 App.WordApp = new Microsoft.Office.Interop.Word.Application();
             }
-            Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
+            Microsoft.Office.Interop.Word.Application word = App.WordApp;
             object missing = System.Reflection.Missing.Value;
             word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
             word.Visible = true;
@@ -263,7 +263,7 @@ namespace Office365Checker
         /// </summary>
         internal static void saveWordDocument(string name)
         {
-            Microsoft.Office.Interop.Word.Application word = (Microsoft.Office.Interop.Word.Application)App.WordApp;
+            Microsoft.Office.Interop.Word.Application word = App.WordApp;
             word.ActiveDocument.SaveAs2(App.Settings["docPath"] + "\\" + docFileName(name) + ".docx", Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatXMLDocument);
         }
 
