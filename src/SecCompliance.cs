@@ -1171,7 +1171,6 @@ namespace Office365Checker
                             // Compliance Boundaries
                             App.debugKey = "120-95";
                             SC_ComplianceBoundaries scCB = new SC_ComplianceBoundaries();
-                            SC_CBmembers scCBmembers = new SC_CBmembers();
 
                             cmdPS = new PSCommand();
                             cmdPS.AddCommand("Invoke-Command");

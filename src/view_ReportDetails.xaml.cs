@@ -44,19 +44,19 @@ namespace Office365Checker
             cmdItem cmd = new cmdItem();
             cmd.tb_command.Text = Properties.Language.btn_close;
             cmd.image.Source = new BitmapImage(new Uri("/Images/okay.png", UriKind.Relative));
-            cmd.button1.Click += new RoutedEventHandler(this.newTemplate);
+            cmd.button1.Click += new RoutedEventHandler(this.closeReport);
             this.cmdContainer.Children.Add(cmd);
 
             cmdItem cmd1 = new cmdItem();
             cmd1.tb_command.Text = Properties.Language.btn_save;
             cmd1.image.Source = new BitmapImage(new Uri("/Images/save.png", UriKind.Relative));
-            cmd1.button1.Click += new RoutedEventHandler(this.changeTemplate);
+            cmd1.button1.Click += new RoutedEventHandler(this.saveReport);
             this.cmdContainer.Children.Add(cmd1);
 
             cmdItem cmd2 = new cmdItem();
             cmd2.tb_command.Text = "Word";
             cmd2.image.Source = new BitmapImage(new Uri("/Images/word.png", UriKind.Relative));
-            cmd2.button1.Click += new RoutedEventHandler(this.printTemplate);
+            cmd2.button1.Click += new RoutedEventHandler(this.printReport);
             this.cmdContainer.Children.Add(cmd2);
 
 
@@ -70,7 +70,7 @@ namespace Office365Checker
             cmdItem cmd4 = new cmdItem();
             cmd4.tb_command.Text = Properties.Language.btn_delete;
             cmd4.image.Source = new BitmapImage(new Uri("/Images/delete.png", UriKind.Relative));
-            cmd4.button1.Click += new RoutedEventHandler(this.deleteTemplate);
+            cmd4.button1.Click += new RoutedEventHandler(this.deleteReport);
             this.cmdContainer.Children.Add(cmd4);
 
 
@@ -188,7 +188,7 @@ namespace Office365Checker
         /// comment, then each area's header and the texts of its entries. The document is saved into
         /// the docPath folder under the title shown above the report, and Word stays open with it.
         /// </summary>
-        void printTemplate(Object sender, RoutedEventArgs e)
+        void printReport(Object sender, RoutedEventArgs e)
         {
             this.Cursor = System.Windows.Input.Cursors.Wait;
             try
@@ -300,7 +300,7 @@ namespace Office365Checker
                 }
             }
         }
-        void newTemplate(Object sender, RoutedEventArgs e)
+        void closeReport(Object sender, RoutedEventArgs e)
         {
             MainWindow win = Application.Current.MainWindow as MainWindow;
             view_Reports cu = new view_Reports();
@@ -308,7 +308,7 @@ namespace Office365Checker
             // dropped.
             win.mainContainer.Content = cu;
         }
-        void changeTemplate(Object sender, RoutedEventArgs e)
+        void saveReport(Object sender, RoutedEventArgs e)
         {
             string query = "";
             SqliteCommand cmd = new SqliteCommand(query, App.DBconn);
@@ -351,7 +351,7 @@ namespace Office365Checker
             view_Reports cu = new view_Reports();
             win.mainContainer.Content = cu;
         }
-        void deleteTemplate(Object sender, RoutedEventArgs e)
+        void deleteReport(Object sender, RoutedEventArgs e)
         {
             string date = this.txt_runDate.Text;
             MessageBoxResult result = MessageBox.Show(Properties.Language.str_delete1 + "\n" + date + "\n" + Properties.Language.str_delete2, Properties.Language.str_question, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -747,7 +747,6 @@ namespace Office365Checker
         private void showAAD_Roles(AAD_Roles roles)
         {
             view_AADRoles viewRoles = new view_AADRoles();
-            AAD_Roles aadRoles = new AAD_Roles();
             foreach (var item in roles)
             {
                 bool addRecord = true;

@@ -192,7 +192,6 @@ namespace Office365Checker
                     System.Diagnostics.Process process = System.Diagnostics.Process.Start(info);
                     // This blocks the UI thread until the helper exits.
                     process.WaitForExit();
-                    int resultCode = process.ExitCode;
                 }
                 catch (Exception ex)
                 {
