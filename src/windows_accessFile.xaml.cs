@@ -73,10 +73,10 @@ namespace Office365Checker
             // id, client secret, filter field, filter value and the admin-count flag. The flag is
             // written as the bool's text, such as "True" or "False".
             clear = "office365checker#" + txt_certPwd.Text + "#" + txt_tenantId.Text + "#" + txt_clientId.Text + "#" +
-                  txt_clientSecret.Text + "#" + cmb_Field.Text.ToString() + "#" + txt_Value.Text + "#" + chk_AdminCountOnly.IsChecked.ToString();
+                  txt_clientSecret.Text + "#" + cmb_Field.Text + "#" + txt_Value.Text + "#" + chk_AdminCountOnly.IsChecked.ToString();
             // The key is the password typed on the certificate tab, so the same text is needed to
             // read the file back.
-            obfuscatedOutput = Encrypt.EncryptString(clear, pwd_password.Text.ToString());
+            obfuscatedOutput = Encrypt.EncryptString(clear, pwd_password.Text);
             obfuscated += obfuscatedOutput;
 
             // An existing file of the same name is overwritten, because append is false. The
